@@ -1,0 +1,38 @@
+using UnityEngine;
+
+public class CardSeEffect : SeEffect 
+{
+    private bool isPlayingAudio;
+
+    private void Update()
+    {
+        if(!source.isPlaying && !isPlayingAudio)
+        {
+            NoteGenerator.Instance.onPauseGame -= OnPuaseGame;
+            NoteGenerator.Instance.onUnpauseGame -= OnUnpauseGame;
+            
+            Destroy(gameObject);
+        }
+    }
+
+    public override void SetSE(AudioClip clip, float volumn)
+    {
+        base.SetSE(clip, volumn);
+
+        NoteGenerator.Instance.onPauseGame += OnPuaseGame;
+        NoteGenerator.Instance.onUnpauseGame += OnUnpauseGame;
+    }
+
+    private void OnPuaseGame()
+    {
+        isPlayingAudio = source.isPlaying;
+
+        if(isPlayingAudio) source.Pause();
+    }
+
+    private void OnUnpauseGame()
+    {
+        if(isPlayingAudio) source.Play();
+        isPlayingAudio = false;
+    }
+}

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class Tool
+{
+    public static void Shuffle<T>(this T[] array, int count)
+    {
+        for (int i = 0; i < count; ++i)
+        {
+            int n = Random.Range(0, array.Length);
+            int m = Random.Range(0, array.Length);
+            T temp = array[n];
+            array[n] = array[m];
+            array[m] = temp;
+        }
+    }
+    public static void Shuffle<T>(this List<T> array, int count)
+    {
+        for (int i = 0; i < count; ++i)
+        {
+            int n = Random.Range(0, array.Count);
+            int m = Random.Range(0, array.Count);
+            T temp = array[n];
+            array[n] = array[m];
+            array[m] = temp;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class BeatBarLineHandler : MonoBehaviour
+{
+    [SerializeField] private EditBeatBarLine editBeatLine;
+
+    public EditBeatBarLine GetEditNoteLine()
+    {
+        return editBeatLine;
+    }
+}

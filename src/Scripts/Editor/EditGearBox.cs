@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public class EditGearBox : GearBox 
+{
+    protected override void OnSetupBGA()
+    {
+    }
+}
