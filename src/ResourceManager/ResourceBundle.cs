@@ -222,7 +222,7 @@ public class ResourceBundle : ScriptableObject
                 else
                 {
                     var next = storyBundle.value.storyLevel + 1;
-                    if (storyBundle.GetModes(storyBundle.value.difficult)[next].plus <= 0)
+                    if (storyBundle.GetModes(storyBundle.value.difficult)[next].Item1 <= 0)
                         continue;
                 }
             }

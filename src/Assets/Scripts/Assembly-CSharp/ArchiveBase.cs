@@ -32,7 +32,7 @@ public class ArchiveBase : MenuWindow
     private IEnumerator IELocked()
     {
         isLockUpdate = true;
-        ShopPopup popup = ShopPopup.Instance;
+        Popup popup = Popup.Instance;
         while (popup.IsShowing)
         {
             yield return null;

@@ -33,7 +33,7 @@ public class Note : MonoBehaviour
             skin = BundlePackage.resourceBundle.GetGearBundle(closet.skinID);
         }
 
-        gameObject.name = (type == NOTE.SINGLE) ? string.Format("Note_{0}_{1}", noteIndex, data.index) : string.Format("LongNote_{0}_{1}", noteIndex, data.index);
+        gameObject.name = (type == NOTE.Single) ? string.Format("Note_{0}_{1}", noteIndex, data.index) : string.Format("LongNote_{0}_{1}", noteIndex, data.index);
         noteImage.sprite = BundlePackage.closet.isCircleNote ? skin.singleNoteC[data.index] : skin.singleNote[data.index];
         
         UpdatePosition();

@@ -296,7 +296,7 @@ public class NoteGenerator : Generator
 
         if (hp < maxHp)
         {
-            if (judge == JUDGE.PERFECT || judge == JUDGE.COOL || judge == JUDGE.GOOD)
+            if (judge == JUDGE.Perfect || judge == JUDGE.Great || judge == JUDGE.Good)
             {
                 hp = Mathf.Clamp(hp + (isActiveWater ? 2 : 1), 0, maxHp);
                 gearBack.UpdateHp(hp, maxHp);

@@ -33,7 +33,7 @@ public class ClosetIconManager : UIButton
         HIT_ID[] GetSeHits()
         {
             var se = (HIT_ID[])System.Enum.GetValues(typeof(HIT_ID));
-            var hits = se.Where(id => id != HIT_ID.COUNT && id != HIT_ID.RANDOM).ToList();
+            var hits = se.Where(id => id != HIT_ID.MAX && id != HIT_ID.RANDOM).ToList();
             hits.Insert(0, HIT_ID.RANDOM);
 
             return hits.ToArray();
@@ -42,7 +42,7 @@ public class ClosetIconManager : UIButton
         SKIN_ID[] GetSkins()
         {
             var allSkins = (SKIN_ID[])System.Enum.GetValues(typeof(SKIN_ID));
-            var skins = allSkins.Where(id => id != SKIN_ID.COUNT && id != SKIN_ID.RANDOM).ToList();
+            var skins = allSkins.Where(id => id != SKIN_ID.MAX && id != SKIN_ID.RANDOM).ToList();
             skins.Insert(0, SKIN_ID.RANDOM);
 
             return skins.ToArray();

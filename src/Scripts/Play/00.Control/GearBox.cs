@@ -28,7 +28,7 @@ public class GearBox : MonoBehaviour
             videoTexture.enabled = false;
         }
 
-        else if (BundlePackage.setting.videoShow == VIDEO_SHOW.MV || string.IsNullOrEmpty(BundlePackage.user.selectedBundle.original.videoUrl))
+        else if (BundlePackage.setting.videoShow == VIDEO_SHOW.THUMNAIL || string.IsNullOrEmpty(BundlePackage.user.selectedBundle.original.videoUrl))
         {
             backImage.sprite = BundlePackage.user.selectedBundle?.album;
             backImage.enabled = backImage.sprite != null;

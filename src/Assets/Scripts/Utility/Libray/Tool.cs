@@ -3,7 +3,7 @@ using UnityEngine;
 
 public static class Tool
 {
-    public static void Shuffle<T>(this T[] array, int count)
+    public static void Shuffle<T>(this T[] array, int count = 100)
     {
         for (int i = 0; i < count; ++i)
         {
@@ -14,7 +14,7 @@ public static class Tool
             array[m] = temp;
         }
     }
-    public static void Shuffle<T>(this List<T> array, int count)
+    public static void Shuffle<T>(this List<T> array, int count = 100)
     {
         for (int i = 0; i < count; ++i)
         {

@@ -31,7 +31,7 @@ public class OptionDataExport : MenuWindow
 	public void OnTryExportData()
 	{
 		SwitchLockUpdate(isLock: true);
-		ShopPopup.Instance.Show("<size=120%>데이터 내보내기</size>\n유저 데이터를 로컬 파일로 내보내겠습니까?", "예", "아니오", delegate(int index)
+		Popup.Instance.Show("<size=120%>데이터 내보내기</size>\n유저 데이터를 로컬 파일로 내보내겠습니까?", "예", "아니오", delegate(int index)
 		{
 			if (index == 0)
 			{
@@ -49,12 +49,12 @@ public class OptionDataExport : MenuWindow
 	public void OnTryRemoveSetting()
 	{
 		SwitchLockUpdate(isLock: true);
-		ShopPopup.Instance.Show("<size=120%>옵션 값 되돌리기</size>\n시스템 설정 값을 초기화 할까요?\n<size=80%>(해상도,기어,볼륨 등등)</size>", "예", "아니오", delegate(int index)
+		Popup.Instance.Show("<size=120%>옵션 값 되돌리기</size>\n시스템 설정 값을 초기화 할까요?\n<size=80%>(해상도,기어,볼륨 등등)</size>", "예", "아니오", delegate(int index)
 		{
 			if (index == 0)
 			{
 				PlayerPrefs.DeleteKey(Paths.KEY_SAVE_SETTING);
-                BundlePackage.setting.Init(isAdm: true);
+                BundlePackage.setting.Init(isForce: true);
 				Singleton<Fader>.Instance.FadeOut(delegate
 				{
 					InitializeGame();
@@ -70,7 +70,7 @@ public class OptionDataExport : MenuWindow
 	public void OnTryRemoveAll()
 	{
 		SwitchLockUpdate(isLock: true);
-		ShopPopup.Instance.Show("<size=120%>유저 데이터 초기화</size>\n모든 세이브 데이터를 초기화할까요?\n<color=#AA1111><size=80%>(경고:삭제시킨 데이터는 책임 못집니다?)</size></color>", "예", "아니오", delegate(int index)
+		Popup.Instance.Show("<size=120%>유저 데이터 초기화</size>\n모든 세이브 데이터를 초기화할까요?\n<color=#AA1111><size=80%>(경고:삭제시킨 데이터는 책임 못집니다?)</size></color>", "예", "아니오", delegate(int index)
 		{
 			if (index == 0)
 			{

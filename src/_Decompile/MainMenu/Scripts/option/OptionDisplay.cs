@@ -53,10 +53,10 @@ public class OptionDisplay : UIButton
 		switch (type)
 		{
 		case DISPLAY_SETTING.Display:
-            isChanged = BundlePackage.setting.ChangeDisplayMode(reverse: true);
+            isChanged = BundlePackage.setting.ChangeDisplayMode(isLeft: true);
 			break;
 		case DISPLAY_SETTING.Resolution:
-            isChanged = BundlePackage.setting.ChangeResolution(reverse: true);
+            isChanged = BundlePackage.setting.ChangeResolution(isLeft: true);
 			break;
 		}
 		if (isChanged)
@@ -73,10 +73,10 @@ public class OptionDisplay : UIButton
 		switch (type)
 		{
 		case DISPLAY_SETTING.Display:
-            isChanged = BundlePackage.setting.ChangeDisplayMode(reverse: false);
+            isChanged = BundlePackage.setting.ChangeDisplayMode(isLeft: false);
 			break;
 		case DISPLAY_SETTING.Resolution:
-            isChanged = BundlePackage.setting.ChangeResolution(reverse: false);
+            isChanged = BundlePackage.setting.ChangeResolution(isLeft: false);
 			break;
 		}
 		if (isChanged)

@@ -64,10 +64,10 @@ public class OptionGameSetting : UIButton
 		switch (type)
 		{
 		case GAME_SETTING.Video:
-            isChanged = BundlePackage.setting.ChangeVideoShowing(reverse: true);
+            isChanged = BundlePackage.setting.ChangeVideoShowing(isLeft: true);
 			break;
 		case GAME_SETTING.GearPosition:
-            isChanged = BundlePackage.setting.ChangeGearPosition(reverse: true);
+            isChanged = BundlePackage.setting.ChangeGearPosition(isLeft: true);
 			break;
 		}
 		if (isChanged)
@@ -84,10 +84,10 @@ public class OptionGameSetting : UIButton
 		switch (type)
 		{
 		case GAME_SETTING.Video:
-            isChanged = BundlePackage.setting.ChangeVideoShowing(reverse: false);
+            isChanged = BundlePackage.setting.ChangeVideoShowing(isLeft: false);
 			break;
 		case GAME_SETTING.GearPosition:
-            isChanged = BundlePackage.setting.ChangeGearPosition(reverse: false);
+            isChanged = BundlePackage.setting.ChangeGearPosition(isLeft: false);
 			break;
 		}
 		if (isChanged)

@@ -216,10 +216,10 @@ public class StoryMain : MusicSelectRoot
         if (save.isBeforeFail)
         {
             var mode = playBundle.sheet.mode;
-            if ((save.difficult == STORY_DIFFICULT.Easy && mode > MODE.Easy) ||
-                (save.difficult == STORY_DIFFICULT.Normal && mode > MODE.Easy) ||
-                (save.difficult == STORY_DIFFICULT.Hard && mode >= MODE.Hard) ||
-                (save.difficult == STORY_DIFFICULT.Trials && mode >= MODE.Trials))
+            if ((save.difficult == STORY_DIFFICULT.Easy && mode > MODE.Messi) ||
+                (save.difficult == STORY_DIFFICULT.Normal && mode > MODE.Messi) ||
+                (save.difficult == STORY_DIFFICULT.Hard && mode >= MODE.Wakgood) ||
+                (save.difficult == STORY_DIFFICULT.Trials && mode >= MODE.Minsu))
             {
                 bool isSelect = false;
 
@@ -255,7 +255,7 @@ public class StoryMain : MusicSelectRoot
         var mode = modes[BundlePackage.story.value.storyLevel].Item1;
         if (BundlePackage.story.GetHaveCard(CARD.Subscribe) != null)
         {
-            if (mode > MODE.Easy)
+            if (mode > MODE.Messi)
             {
                 mode = (MODE)Mathf.Clamp((int)mode - 1, 0, 3);
             }
@@ -267,7 +267,7 @@ public class StoryMain : MusicSelectRoot
             mode = (MODE)Mathf.Clamp((int)mode - downLevelCount, 0, 3);
         }
 
-        BundlePackage.closet.gameMode = modes[BundlePackage.story.value.storyLevel].Item2 ? GAMEMODE.Plus : GAMEMODE.Normal;
+        BundlePackage.closet.gameMode = modes[BundlePackage.story.value.storyLevel].Item2 ? GAMEMODE.PLUS : GAMEMODE.OFF;
         var stage = BundlePackage.story.GetCurrentStage();
         playBundle = BundlePackage.allBundles.Where(b => b.rootFileName == stage.readyList[BundlePackage.story.waveIndex]).First();
         playBundle.ChangeMode(mode);

@@ -1,0 +1,37 @@
+// Scene DataLoad: the game's first scene. BundlePackage with the save bundles, the persistent
+// Fader, AudioManager and DirectWav, the version check and the loading UI.
+using DALTENIA.Version;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static partial class Game
+{
+    // the version data the scene holds: the same client version as the shipped ClientInfo.txt
+    public static int serverVersion = 1;
+
+    static void RegisterScenes()
+    {
+        SceneManager.RegisterBuilder("DataLoad", BuildDataLoad);
+        SceneManager.RegisterBuilder("Title", BuildTitle);
+    }
+
+    static void BuildDataLoad()
+    {
+        Add<BundlePackage>("BundlePackage")
+            .Set("_resourceBundle", GameAssets.resource)
+            .Set("_userClosetBundle", GameAssets.closet)
+            .Set("_archivementBundle", GameAssets.archivement)
+            .Set("_userRecordBundle", GameAssets.userRecord)
+            .Set("_storyBundle", GameAssets.story)
+            .Set("_settingBundle", GameAssets.setting)
+            .Set("_userBundle", GameAssets.user);
+        Add<Fader>("Fader");
+        Add<AudioManager>("AudioManager");
+        Add<DirectWav>("DirectWav");
+
+        var version = Add<VersionBundle>("VersionBundle");
+        Add<DataLoad>("DataLoad")
+            .Set("versionBundle", version)
+            .Set("serverData", new VersionData { versionClient = serverVersion });
+    }
+}

@@ -1,0 +1,204 @@
+// Stand-in for Unity's Transform, RectTransform, RectTransformUtility, Quaternion and Space (positions are plain translations).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum Space { World, Self }
+
+    [Serializable]
+    public struct Quaternion
+    {
+        public float x, y, z, w;
+        // Kept beside the components so that a rotation made with Euler reads back exactly.
+        private Vector3 euler;
+
+        public static Quaternion identity => new Quaternion { w = 1f };
+
+        public static Quaternion Euler(float x, float y, float z) => Euler(new Vector3(x, y, z));
+
+        public static Quaternion Euler(Vector3 angles)
+        {
+            float d = MathF.PI / 360f;
+            float sx = MathF.Sin(angles.x * d), cx = MathF.Cos(angles.x * d);
+            float sy = MathF.Sin(angles.y * d), cy = MathF.Cos(angles.y * d);
+            float sz = MathF.Sin(angles.z * d), cz = MathF.Cos(angles.z * d);
+            return new Quaternion
+            {
+                x = cy * sx * cz + sy * cx * sz,
+                y = sy * cx * cz - cy * sx * sz,
+                z = cy * cx * sz - sy * sx * cz,
+                w = cy * cx * cz + sy * sx * sz,
+                euler = angles,
+            };
+        }
+
+        public Vector3 eulerAngles => euler;
+    }
+
+    public class Transform : Component, IEnumerable
+    {
+        internal readonly List<Transform> children = new List<Transform>();
+        private Transform parentTransform;
+
+        public Vector3 localPosition { get; set; }
+        public Vector3 localScale { get; set; } = Vector3.one;
+        public Vector3 localEulerAngles { get; set; }
+
+        public Vector3 position
+        {
+            get => parentTransform == null ? localPosition : parentTransform.position + localPosition;
+            set => localPosition = parentTransform == null ? value : value - parentTransform.position;
+        }
+
+        public Vector3 eulerAngles
+        {
+            get => parentTransform == null ? localEulerAngles : parentTransform.eulerAngles + localEulerAngles;
+            set => localEulerAngles = parentTransform == null ? value : value - parentTransform.eulerAngles;
+        }
+
+        public Quaternion localRotation
+        {
+            get => Quaternion.Euler(localEulerAngles);
+            set => localEulerAngles = value.eulerAngles;
+        }
+
+        public Quaternion rotation
+        {
+            get => Quaternion.Euler(eulerAngles);
+            set => eulerAngles = value.eulerAngles;
+        }
+
+        public void Rotate(Vector3 eulers) => localEulerAngles += eulers;
+
+        public void Rotate(Vector3 eulers, Space relativeTo) => localEulerAngles += eulers;
+
+        public Transform parent
+        {
+            get => parentTransform;
+            set => SetParent(value, true);
+        }
+
+        public Transform root
+        {
+            get
+            {
+                var t = this;
+                while (t.parentTransform != null) t = t.parentTransform;
+                return t;
+            }
+        }
+
+        public void SetParent(Transform p) => SetParent(p, true);
+
+        public void SetParent(Transform p, bool worldPositionStays)
+        {
+            if (p == this) throw new ArgumentException("A transform cannot be its own parent");
+            for (var t = p; t != null; t = t.parentTransform)
+                if (t == this) throw new ArgumentException("A transform cannot be parented under its own child");
+            if (p == parentTransform) return;
+            var world = position;
+            bool wasActive = gameObject.activeInHierarchy;
+            var oldRoot = root.gameObject;
+            if (parentTransform != null) parentTransform.children.Remove(this);
+            parentTransform = p;
+            if (p != null) p.children.Add(this);
+            else gameObject.sceneData = oldRoot.sceneData;
+            if (worldPositionStays) position = world;
+            Life.OnParentChanged(gameObject, wasActive);
+        }
+
+        // Links a child without activation messages (used while a clone is being built).
+        internal void AttachTo(Transform p)
+        {
+            parentTransform = p;
+            p.children.Add(this);
+        }
+
+        public int childCount => children.Count;
+
+        public Transform GetChild(int index) => children[index];
+
+        public int GetSiblingIndex() => parentTransform == null ? Life.RootIndex(gameObject) : parentTransform.children.IndexOf(this);
+
+        public void SetSiblingIndex(int index)
+        {
+            if (parentTransform == null) return;
+            var list = parentTransform.children;
+            list.Remove(this);
+            list.Insert(Math.Clamp(index, 0, list.Count), this);
+        }
+
+        public void SetAsFirstSibling() => SetSiblingIndex(0);
+
+        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+
+        // Finds a child by name; a path "a/b" goes down several levels.
+        public Transform Find(string n)
+        {
+            Transform cur = this;
+            foreach (var part in n.Split('/'))
+            {
+                Transform next = null;
+                foreach (var c in cur.children)
+                    if (c.name == part) { next = c; break; }
+                if (next == null) return null;
+                cur = next;
+            }
+            return cur;
+        }
+
+        public bool IsChildOf(Transform p)
+        {
+            for (var t = this; t != null; t = t.parentTransform)
+                if (t == p) return true;
+            return false;
+        }
+
+        public Vector3 TransformPoint(Vector3 p) => position + p;
+
+        public Vector3 InverseTransformPoint(Vector3 p) => p - position;
+
+        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
+    }
+
+    public class RectTransform : Transform
+    {
+        public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
+        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
+
+        public Vector2 anchoredPosition
+        {
+            get => new Vector2(localPosition.x, localPosition.y);
+            set => localPosition = new Vector3(value.x, value.y, localPosition.z);
+        }
+
+        public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
+
+        // Bottom-left, top-left, top-right, bottom-right.
+        public void GetWorldCorners(Vector3[] corners)
+        {
+            var r = rect;
+            var p = position;
+            corners[0] = new Vector3(p.x + r.xMin, p.y + r.yMin, p.z);
+            corners[1] = new Vector3(p.x + r.xMin, p.y + r.yMax, p.z);
+            corners[2] = new Vector3(p.x + r.xMax, p.y + r.yMax, p.z);
+            corners[3] = new Vector3(p.x + r.xMax, p.y + r.yMin, p.z);
+        }
+    }
+
+    public static class RectTransformUtility
+    {
+        // Screen and world coordinates are the same plane here (an overlay canvas).
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint)
+        {
+            var r = rect.rect;
+            var p = rect.position;
+            return screenPoint.x >= p.x + r.xMin && screenPoint.x <= p.x + r.xMax
+                && screenPoint.y >= p.y + r.yMin && screenPoint.y <= p.y + r.yMax;
+        }
+    }
+}

@@ -1,0 +1,72 @@
+// Stand-in for Unity UI's controls (UnityEngine.UI): Selectable, Button, Toggle, Slider; plain state and events.
+using System;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    public class Selectable : Behaviour
+    {
+        [SerializeField] private bool m_Interactable = true;
+
+        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+    }
+
+    public class Button : Selectable
+    {
+        [Serializable] public class ButtonClickedEvent : UnityEvent { }
+
+        [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+    }
+
+    public class Toggle : Selectable
+    {
+        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
+
+        [SerializeField] private bool m_IsOn;
+
+        public ToggleEvent onValueChanged = new ToggleEvent();
+
+        // Setting a new value raises onValueChanged.
+        public bool isOn
+        {
+            get => m_IsOn;
+            set
+            {
+                if (m_IsOn == value) return;
+                m_IsOn = value;
+                onValueChanged?.Invoke(value);
+            }
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        [Serializable] public class SliderEvent : UnityEvent<float> { }
+
+        [SerializeField] private float m_MinValue;
+        [SerializeField] private float m_MaxValue = 1f;
+        [SerializeField] private bool m_WholeNumbers;
+        [SerializeField] private float m_Value;
+        [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
+
+        public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+
+        public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, false); } }
+        public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, false); } }
+        public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, false); } }
+
+        // Kept within minValue..maxValue (rounded with wholeNumbers); a change raises onValueChanged.
+        public float value { get => m_Value; set => Set(value, true); }
+
+        private void Set(float input, bool notify)
+        {
+            var v = Mathf.Clamp(input, Math.Min(m_MinValue, m_MaxValue), Math.Max(m_MinValue, m_MaxValue));
+            if (m_WholeNumbers) v = Mathf.Round(v);
+            if (v == m_Value) return;
+            m_Value = v;
+            if (notify) m_OnValueChanged?.Invoke(v);
+        }
+    }
+}

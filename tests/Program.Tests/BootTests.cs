@@ -1,0 +1,105 @@
+using System.IO;
+using System.Linq;
+using DALTENIA.Version;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class BootTests : GameTest
+{
+    static readonly string[] saveKeys = { "USER_CLOSET", "USER_STORY", "USER_RECORD", "USER_ARCHIVEMENT", "USER_SETTING", "USER_INFO" };
+
+    [Fact]
+    public void BootLoadsLibraryAndSavesThenTitle()
+    {
+        Boot("Title");
+
+        Assert.Equal(new[] { "Random", "Sample01", "Sample02", "Sample03" }, BundlePackage.allBundles.Select(b => b.rootFileName).OrderBy(n => n));
+        Assert.True(BundlePackage.allBundles.First().isRandom);
+        Assert.Equal(4, BundlePackage.allBundles.First(b => b.rootFileName == "Sample01").ActiveModes.Length);
+        // 옷장은 처음 바뀔 때 저장된다 (ClosetBundle.Load)
+        foreach (var key in saveKeys.Where(k => k != "USER_CLOSET"))
+        {
+            var saved = PlayerPrefs.GetString(key);
+            Assert.DoesNotContain("{", saved);
+            Assert.StartsWith("{", CryptManager.Decrypt(saved).Trim());
+        }
+        Assert.NotNull(BundlePackage.user.UserID);
+    }
+
+    [Theory]
+    [InlineData(0, "Gift")]
+    [InlineData(1, "Title")]
+    public void BingoSongGoesToGiftOnce(int giftBingo, string scene)
+    {
+        var from = Path.Combine(dataPath, "Music", "Sample02");
+        var to = Path.Combine(dataPath, "Music", "BINGO");
+        Directory.CreateDirectory(to);
+        foreach (var file in Directory.GetFiles(from))
+            File.Copy(file, Path.Combine(to, Path.GetFileName(file).Replace("Sample02", "BINGO")));
+        PlayerPrefs.SetInt("GIFT_BINGO", giftBingo);
+
+        Boot(scene);
+    }
+
+    [Fact]
+    public void SaveFileInSaveDataIsImported()
+    {
+        var user = new User();
+        user.UserName = "가져온 유저";
+        var folder = Path.Combine(dataPath, "SaveData");
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "User.lordetra"), CryptManager.Encrypt(JsonUtility.ToJson(user)));
+
+        Boot();
+
+        Assert.Equal("가져온 유저", BundlePackage.user.UserName);
+        Assert.False(Directory.Exists(folder));
+        Assert.Contains("가져온 유저", CryptManager.Decrypt(PlayerPrefs.GetString("USER_INFO")));
+        Assert.All(saveKeys, key => Assert.True(PlayerPrefs.HasKey(key)));
+    }
+
+    [Fact]
+    public void VersionCheckResetsMusicWithoutClientInfoAndFlagsNewerServer()
+    {
+        File.Delete(Path.Combine(dataPath, "ClientInfo.txt"));
+        var version = new GameObject("Version").AddComponent<VersionBundle>();
+
+        Assert.False(version.Init(new VersionData { versionClient = 0 }));
+        Assert.Empty(Directory.GetDirectories(Paths.rootMusicPath));
+        Assert.True(File.Exists(Path.Combine(dataPath, "ClientInfo.txt")));
+
+        Assert.True(version.Init(new VersionData { versionClient = 2 }));
+        Assert.Equal("0", File.ReadAllText(VersionBundle.flagPath));
+    }
+
+    [Fact]
+    public void SaveRoundTripKeepsEveryField()
+    {
+        Boot();
+        var user = BundlePackage.user;
+        user.UserName = "라운드";
+        user.UserSpeed = 3.5f;
+        user.SyncOffset = -7;
+        user.NoteOffset = 4;
+        user.BeatSnap = 8;
+        user.BuyItem(SKIN_ID.LILPA, true);
+        user.IsTutorial(TUTORIAL.Shop);
+        BundlePackage.userRecord.OnRecord(new Lordetra.UserRecord.ScoreBase(RANK.Pro) { noteScore = { score = 1234, rate = 90.5f } },
+            BundlePackage.allBundles[1], true, true);
+        BundlePackage.userRecord.SwitchFavority("Sample01");
+
+        var userBundle = ScriptableObject.CreateInstance<UserBundle>();
+        userBundle.Init("USER_INFO", "User.lordetra");
+        var recordBundle = ScriptableObject.CreateInstance<UserRecordBundle>();
+        recordBundle.Init("USER_RECORD", "UserRecord.lordetra");
+
+        var loaded = userBundle.value;
+        Assert.Equal((user.UserID, "라운드", 3.5f, -7, 4, 8), (loaded.UserID, loaded.UserName, loaded.UserSpeed, loaded.SyncOffset, loaded.NoteOffset, loaded.BeatSnap));
+        Assert.True(loaded.IsHaveItem(SKIN_ID.LILPA));
+        Assert.True(loaded.IsTutorial(TUTORIAL.Shop));
+        var high = recordBundle.value.GetHighScore(BundlePackage.allBundles[1], true);
+        Assert.Equal((RANK.Pro, 1234, 90.5f, 1), (high.rank, high.noteScore.score, high.noteScore.rate, high.clearCount));
+        Assert.True(recordBundle.value.IsFavority("Sample01"));
+    }
+}
