@@ -38,8 +38,58 @@ public static class GameAssets
             .Set("archiveFrames", Blanks(Enum.GetNames(typeof(Lordetra.Archive.ARCHIVE_RANK)).Take((int)Lordetra.Archive.ARCHIVE_RANK.Count).ToArray()))
             .Set("archiveSprites", Blanks(Enum.GetNames(typeof(ARCHIVEMENT)).Select(n => n.ToLower()).ToArray()))
             .Set("icons", Blanks(Enum.GetNames(typeof(ICON_ID)).Select(n => "icon_" + n.ToLower()).ToArray()))
-            .Set("gearBundles", Enumerable.Range(0, (int)SKIN_ID.MAX).Select(i => new GearBundle { gearID = (SKIN_ID)i }).ToArray());
+            .Set("gearBundles", Enumerable.Range(0, (int)SKIN_ID.MAX).Select(i => Gear((SKIN_ID)i)).ToArray());
     }
+
+    /// <summary>
+    /// A skin's gear: the GearBack prefab with its four judge lines, the GearBase prefab with its
+    /// four lane buttons, note sprites per lane and the skin's voices.
+    /// </summary>
+    static GearBundle Gear(SKIN_ID id)
+    {
+        var back = GameObject.CreatePrefab("GearBack_" + id).AddComponent<GearBack>();
+        back.Set("judgeLines", Enumerable.Range(0, 4).Select(i =>
+        {
+            var line = new GameObject("JudgeLine" + i).AddComponent<JudgeLine>();
+            line.transform.SetParent(back.transform, false);
+            line.transform.localPosition = new Vector3(GearBack.IndexToLocalX(i), 0, 0);
+            return line.Set("index", i);
+        }).ToArray());
+
+        var gearBase = GameObject.CreatePrefab("GearBase_" + id).AddComponent<GearBase>();
+        gearBase.Set("gearButtons", Enumerable.Range(0, 4).Select(i =>
+        {
+            var button = new GameObject("GearButton" + i).AddComponent<UnityEngine.UI.Toggle>();
+            button.transform.SetParent(gearBase.transform, false);
+            return button;
+        }).ToArray());
+
+        string name = id.ToString().ToLower();
+        return new GearBundle
+        {
+            gearID = id,
+            gearBasement = back,
+            gearBase = gearBase,
+            previewLine = Blank(name + "_line"),
+            previewCharacter = Blank(name + "_character"),
+            judgeBarNormal = Blank(name + "_judge"),
+            judgeBarCircle = Blank(name + "_judgeC"),
+            singleNote = Blanks(Lanes(name + "_note")),
+            longNote = Blanks(Lanes(name + "_long")),
+            singleNoteC = Blanks(Lanes(name + "_noteC")),
+            longNoteC = Blanks(Lanes(name + "_longC")),
+            audio = new GearBundle.GearAudio
+            {
+                equip = Clip(name + "_equip"),
+                fullCombo = Clip(name + "_fullcombo"),
+                gameOver = new[] { Clip(name + "_gameover") },
+            },
+        };
+    }
+
+    static string[] Lanes(string name) => Enumerable.Range(0, 4).Select(i => name + i).ToArray();
+
+    public static AudioClip Clip(string name) => AudioClip.Create(name, 44100, 1, 44100, false);
 
     public static Sprite Blank(string name)
     {

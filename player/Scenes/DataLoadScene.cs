@@ -9,12 +9,6 @@ public static partial class Game
     // the version data the scene holds: the same client version as the shipped ClientInfo.txt
     public static int serverVersion = 1;
 
-    static void RegisterScenes()
-    {
-        SceneManager.RegisterBuilder("DataLoad", BuildDataLoad);
-        SceneManager.RegisterBuilder("Title", BuildTitle);
-    }
-
     static void BuildDataLoad()
     {
         Add<BundlePackage>("BundlePackage")

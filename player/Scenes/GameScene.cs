@@ -1,0 +1,9 @@
+// Scene Game: playing a song (NoteGenerator).
+using UnityEngine;
+
+public static partial class Game
+{
+    static void BuildGame()
+    {
+    }
+}

@@ -1,0 +1,9 @@
+// Scene Timming: the timing calibration.
+using UnityEngine;
+
+public static partial class Game
+{
+    static void BuildTimming()
+    {
+    }
+}
