@@ -7,6 +7,7 @@ public static partial class Game
 {
     static void BuildTitle()
     {
+        AddPopups();
         var title = Add<TitleManager>("TitleManager");
         var menu = new GameObject("Menu").transform;
         menu.SetParent(title.transform, false);

@@ -1,0 +1,24 @@
+// The popups that each scene holds (Popup: a message with 1 to 3 options; SystemPopup: a short
+// notice). Their texts sit outside the panels that they show, so the screen prints them.
+using TMPro;
+using UnityEngine;
+
+public static partial class Game
+{
+    static void AddPopups(Transform parent = null)
+    {
+        var popup = Add<Popup>("Popup", parent);
+        var panel = new GameObject("PopupPanel");
+        panel.transform.SetParent(popup.transform, false);
+        panel.SetActive(false);
+        var buttons = new PopupButton[3];
+        for (int i = 0; i < buttons.Length; i++)
+        {
+            var text = Add<TextMeshProUGUI>("PopupButtonText" + i, popup.transform);
+            buttons[i] = Add<PopupButton>("PopupButton" + i, panel.transform).Set("texts", new TMP_Text[] { text });
+        }
+        popup.Set("popupPanel", panel).Set("buttons", buttons);
+
+        Add<SystemPopup>("SystemPopup", parent);
+    }
+}
