@@ -38,6 +38,7 @@ public static class GameAssets
             .Set("archiveFrames", Blanks(Enum.GetNames(typeof(Lordetra.Archive.ARCHIVE_RANK)).Take((int)Lordetra.Archive.ARCHIVE_RANK.Count).ToArray()))
             .Set("archiveSprites", Blanks(Enum.GetNames(typeof(ARCHIVEMENT)).Select(n => n.ToLower()).ToArray()))
             .Set("icons", Blanks(Enum.GetNames(typeof(ICON_ID)).Select(n => "icon_" + n.ToLower()).ToArray()))
+            .Set("voices", Enumerable.Range(1, 6).Select(i => Clip("a0" + i)).ToArray()) // 결과 코멘트 (등급별)
             .Set("gearBundles", Enumerable.Range(0, (int)SKIN_ID.MAX).Select(i => Gear((SKIN_ID)i)).ToArray());
     }
 

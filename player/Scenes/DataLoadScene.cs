@@ -1,5 +1,5 @@
 // Scene DataLoad: the game's first scene. BundlePackage with the save bundles, the persistent
-// Fader, AudioManager and DirectWav, the version check and the loading UI.
+// Fader, AudioManager, DirectWav and ArchivementPopup, the version check and the loading UI.
 using DALTENIA.Version;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -21,7 +21,10 @@ public static partial class Game
             .Set("_userBundle", GameAssets.user);
         Add<Fader>("Fader");
         Add<AudioManager>("AudioManager");
-        Add<DirectWav>("DirectWav");
+        Add<DirectWav>("DirectWav").Set("hitClips", new[] { GameAssets.Clip("snare"), GameAssets.Clip("clap"), GameAssets.Clip("kick") });
+        // 업적 팝업 : 이후 모든 씬에 남음, 한 번 뜨는 데 3 초
+        var archivement = Add<ArchivementPopup>("ArchivementPopup");
+        archivement.Set("anim", AddClip(archivement.gameObject, "ArchivementPopup", 3f));
 
         var version = Add<VersionBundle>("VersionBundle");
         Add<DataLoad>("DataLoad")

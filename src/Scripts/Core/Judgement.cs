@@ -301,7 +301,7 @@ public class Judgement : Singleton<Judgement>
 				{
 					hitCount--;
 					nextHitTime += longNoteOffsetTime;
-					HitNote(JUDGE.Perfect, hitCount > 0 ? (JUDGE)(-1) : hitJudge);
+					HitNote(JUDGE.Perfect, hitCount > 0 ? JUDGE.None : hitJudge);
 					line.HitEffect();
 				}
 			}
@@ -328,7 +328,7 @@ public class Judgement : Singleton<Judgement>
 				{
 					for (int i = 0; i < hitCount; i++)
 					{
-						HitNote(JUDGE.Perfect, (i == hitCount - 1) ? hitJudge : (JUDGE)(-1));
+						HitNote(JUDGE.Perfect, (i == hitCount - 1) ? hitJudge : JUDGE.None);
 					}
 
 					line.HitEffect();
