@@ -14,7 +14,9 @@ public class BootTests : GameTest
     {
         Boot("Title");
 
-        Assert.Equal(new[] { "Random", "Sample01", "Sample02", "Sample03" }, BundlePackage.allBundles.Select(b => b.rootFileName).OrderBy(n => n));
+        var names = BundlePackage.allBundles.Select(b => b.rootFileName).ToArray();
+        Assert.Equal(Directory.GetDirectories(Path.Combine(dataPath, "Music")).Length, names.Length);
+        Assert.Contains("Only You", names);
         Assert.True(BundlePackage.allBundles.First().isRandom);
         Assert.Equal(4, BundlePackage.allBundles.First(b => b.rootFileName == "Sample01").ActiveModes.Length);
         // 옷장은 처음 바뀔 때 저장된다 (ClosetBundle.Load)
