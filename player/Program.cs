@@ -15,6 +15,9 @@ public static class Program
     {
         string scene = args.Length > 0 ? args[0] : "DataLoad";
         Game.Boot(Path.Combine(AppContext.BaseDirectory, "Data"));
+        // addresses a run may point at this machine: the patch notes page, the record upload
+        Game.patchUrl = Environment.GetEnvironmentVariable("PATCH_URL");
+        GoogleSheetManager.uploadUrl = Environment.GetEnvironmentVariable("RECORD_UPLOAD_URL") ?? GoogleSheetManager.uploadUrl;
         SceneManager.LoadScene(scene);
 
         var lines = new BlockingCollection<string>();

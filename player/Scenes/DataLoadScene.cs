@@ -1,5 +1,5 @@
 // Scene DataLoad: the game's first scene. BundlePackage with the save bundles, the persistent
-// Fader, AudioManager and DirectWav, the version check and the loading UI.
+// Fader, AudioManager, DirectWav and ArchivementPopup, the version check and the loading UI.
 using DALTENIA.Version;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -8,6 +8,8 @@ public static partial class Game
 {
     // the version data the scene holds: the same client version as the shipped ClientInfo.txt
     public static int serverVersion = 1;
+    // the patch notes page that the server gives (none unless a run or a test sets one)
+    public static string patchUrl;
 
     static void BuildDataLoad()
     {
@@ -22,10 +24,13 @@ public static partial class Game
         Add<Fader>("Fader");
         Add<AudioManager>("AudioManager");
         Add<DirectWav>("DirectWav");
+        // 업적 팝업 : 이후 모든 씬에 남음, 한 번 뜨는 데 3 초
+        var archivement = Add<ArchivementPopup>("ArchivementPopup");
+        archivement.Set("anim", AddClip(archivement.gameObject, "ArchivementPopup", 3f));
 
         var version = Add<VersionBundle>("VersionBundle");
         Add<DataLoad>("DataLoad")
             .Set("versionBundle", version)
-            .Set("serverData", new VersionData { versionClient = serverVersion });
+            .Set("serverData", new VersionData { versionClient = serverVersion, patchUrl = patchUrl });
     }
 }

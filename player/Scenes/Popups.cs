@@ -21,4 +21,18 @@ public static partial class Game
 
         Add<SystemPopup>("SystemPopup", parent);
     }
+
+    /// <summary>
+    /// An Animation on the object with a blank clip of the given length, with an event at its end that
+    /// calls the named method on the object's scripts; played when the object is shown if asked.
+    /// </summary>
+    static Animation AddClip(GameObject go, string clipName, float length, string endEvent = null, bool playOnShow = false)
+    {
+        var anim = go.AddComponent<Animation>();
+        var clip = new AnimationClip(clipName, length);
+        if (endEvent != null) clip.AddEvent(new AnimationEvent { time = length, functionName = endEvent });
+        anim.AddClip(clip, clipName);
+        anim.playAutomatically = playOnShow;
+        return anim;
+    }
 }

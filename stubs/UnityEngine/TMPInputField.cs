@@ -1,4 +1,4 @@
-// Stand-in for TextMesh Pro's input field (TMPro): the text and its events; no typing surface.
+// Stand-in for TextMesh Pro's input field (TMPro): the text and its events; the focused field takes the keys typed.
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -13,6 +13,9 @@ namespace TMPro
         [SerializeField] private string m_Text = "";
         [SerializeField] private int m_CharacterLimit;
         [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
+
+        // No script focuses a field: the one shown last has the focus.
+        private static TMP_InputField focused;
 
         public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public int characterLimit { get => m_CharacterLimit; set => m_CharacterLimit = value; }
@@ -29,6 +32,26 @@ namespace TMPro
                 m_Text = v;
                 m_OnValueChanged?.Invoke(v);
             }
+        }
+
+        private void OnEnable() => focused = this;
+
+        // Letters (Shift for capitals), digits and space pressed this frame are added; Backspace deletes.
+        // The text shown is printed as it changes.
+        private void Update()
+        {
+            if (focused != this || !interactable) return;
+            var typed = m_Text;
+            if (Input.GetKeyDown(KeyCode.Backspace) && typed.Length > 0) typed = typed.Substring(0, typed.Length - 1);
+            bool shift = Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift);
+            for (var key = KeyCode.A; key <= KeyCode.Z; key++)
+                if (Input.GetKeyDown(key)) typed += (char)((shift ? 'A' : 'a') + (key - KeyCode.A));
+            for (int i = 0; i <= 9; i++)
+                if (Input.GetKeyDown(KeyCode.Alpha0 + i) || Input.GetKeyDown(KeyCode.Keypad0 + i)) typed += (char)('0' + i);
+            if (Input.GetKeyDown(KeyCode.Space)) typed += ' ';
+            if (typed == m_Text) return;
+            text = typed;
+            ScreenText.Show("[Input] " + m_Text);
         }
     }
 }

@@ -32,10 +32,13 @@ public class GoogleSheetManager : MonoBehaviour
         public string[] jsons;
     }
     const string URL = "https://script.google.com/macros/s/YOUR_DEPLOYMENT_ID/exec";
+    // 업로드 주소 : 기본은 웹 앱, 실행이나 테스트에서 바꿀 수 있음
+    public static string uploadUrl = URL;
 
 
     public static void UploadUserRecord(MonoBehaviour owner)
     {
+        owner.StartCoroutine(Upload());
     }
 
     static IEnumerator Upload()
@@ -51,7 +54,7 @@ public class GoogleSheetManager : MonoBehaviour
         WWWForm form = new WWWForm();
         form.AddField("json", JsonUtility.ToJson(webMessage));
 
-        using (var request = UnityWebRequest.Post(URL, form))
+        using (var request = UnityWebRequest.Post(uploadUrl, form))
         {
             yield return request.SendWebRequest();
         }
