@@ -92,6 +92,8 @@ public class TitleTests : GameTest
         Key("Return");
         Key("Return");
         Keys("DownArrow", 2);
+        Assert.Equal(new[] { false, false, true, false, false },
+            new[] { "EasyText", "NormalText", "HardText", "TrialsText", "HellText" }.Select(n => ShownMenu.transform.Find(n).gameObject.activeSelf));
         Key("Return", 1f);
         Assert.DoesNotContain("YES", ScreenText.Lines);
         Assert.Equal(STORY_DIFFICULT.Hard, BundlePackage.story.value.difficult);
@@ -190,6 +192,47 @@ public class TitleTests : GameTest
         Assert.False(Application.isQuitting);
         RunUntil(() => Application.isQuitting, 2f);
         Application.ResetQuit();
+    }
+
+    [Fact]
+    public void TipsRotateOnTheTitle()
+    {
+        Boot();
+        int Tips() => ScreenText.Lines.Count(l => l.Contains("키"));
+        int shown = Tips();
+        Assert.Equal(2, shown);
+        Run(10.1f);
+        Assert.Equal(shown + 4, Tips());
+    }
+
+    [Fact]
+    public void HorizontalMenuWrapsAndLockedButtonRefuses()
+    {
+        Boot();
+        var menu = new GameObject("Menu");
+        menu.SetActive(false);
+        var submitted = new System.Collections.Generic.List<int>();
+        var buttons = Enumerable.Range(0, 3).Select(i =>
+        {
+            var button = new GameObject("Button" + i).AddComponent<UIButton>();
+            button.transform.SetParent(menu.transform, false);
+            var onSubmit = new UnityEngine.Events.UnityEvent();
+            onSubmit.AddListener(() => submitted.Add(i));
+            return button.Set("onSubmit", onSubmit);
+        }).ToArray();
+        buttons[2].SwitchLock(true);
+        menu.AddComponent<MenuWindow>().Set("layout", MenuWindow.LAYOUT.Horizontal).Set("buttons", buttons);
+        menu.SetActive(true);
+        Run(0.6f); // 페이드 중에는 입력을 받지 않음
+
+        Keys("RightArrow", 3);
+        Key("Return");
+        Key("LeftArrow");
+        Key("Return");
+        Key("UpArrow");
+        Key("Return");
+        Assert.Equal(new[] { 0 }, submitted);
+        Assert.Same(buttons[2], UIButton.selectedButton);
     }
 
     [Fact]
