@@ -4,7 +4,6 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.UI;
 
 public static partial class Game
 {
@@ -35,7 +34,7 @@ public static partial class Game
         var nickName = Add<NickName>("NickName");
         var namePanel = new GameObject("NickNamePanel");
         namePanel.transform.SetParent(nickName.transform, false);
-        nickName.Set("panel", namePanel).Set("inputField", Add<TMP_InputField>("InputField", namePanel.transform).Set("m_CharacterLimit", 12));
+        nickName.Set("panel", namePanel).Set("inputField", Add<TMP_InputField>("InputField", namePanel.transform));
 
         var panel1 = Add<MenuWindow>("MenuPanel1", menu.transform);
         var panel2 = Add<MenuWindow>("MenuPanel2", menu.transform);
@@ -55,7 +54,7 @@ public static partial class Game
         var newButton = Button<UIButton>("New", panel2.transform, () => Open(panel2, panel3));
         var continueButton = Button<UIButton>("Continue", panel2.transform, title.PlayStoryContinue);
         panel2.Set("buttons", new[] { newButton, continueButton });
-        OnClose(panel2, () => Back(panel2, panel1));
+        OnClose(panel2, () => Open(panel2, panel1));
 
         // 난이도 : 고르면 그 난이도 설명만 보임
         var difficults = new UIButton[5];
@@ -66,10 +65,10 @@ public static partial class Game
             texts[i] = new GameObject(((STORY_DIFFICULT)i) + "Text");
             texts[i].transform.SetParent(panel3.transform, false);
             difficults[i] = Button<TitleButtonDifficult>(((STORY_DIFFICULT)i).ToString(), panel3.transform, () => title.PlayStoryNew(index));
-            difficults[i].Set("onSelected", Event(() => panel3.OnSelectedText(index)));
+            difficults[i].Set("onSelected", UnityCall(() => panel3.OnSelectedText(index)));
         }
         panel3.Set("buttons", difficults).Set("texts", texts);
-        OnClose(panel3, () => Back(panel3, panel2));
+        OnClose(panel3, () => Open(panel3, panel2));
 
         var develop = BuildCredits(title);
 
@@ -97,7 +96,7 @@ public static partial class Game
             var dev = Add<Developer>(name, develop.transform);
             var nameText = Add<TextMeshProUGUI>("Name", dev.transform);
             nameText.text = name;
-            dev.Set("onSubmit", Event(dev.OnSelectDeveloper)).Set("nameText", nameText);
+            dev.Set("onSubmit", UnityCall(dev.OnSelectDeveloper)).Set("nameText", nameText);
             if (i < 2)
             {
                 var voice = dev.gameObject.AddComponent<AudioSource>();
@@ -118,29 +117,23 @@ public static partial class Game
 
     static T Button<T>(string name, Transform parent, UnityAction onSubmit) where T : UIButton
     {
-        return Add<T>(name, parent).Set("onSubmit", Event(onSubmit));
+        return Add<T>(name, parent).Set("onSubmit", UnityCall(onSubmit));
     }
 
-    static UnityEvent Event(UnityAction action)
+    static UnityEvent UnityCall(UnityAction action)
     {
         var e = new UnityEvent();
         e.AddListener(action);
         return e;
     }
 
-    // 하위 메뉴 열기 : 한 번에 한 패널만 보임
+    // 다른 패널로 : 한 번에 한 패널만 보임
     static void Open(MenuWindow from, MenuWindow to)
     {
         from.gameObject.SetActive(false);
         to.gameObject.SetActive(true);
     }
 
-    static void Back(MenuWindow window, MenuWindow back)
-    {
-        window.gameObject.SetActive(false);
-        back.gameObject.SetActive(true);
-    }
-
     // Escape 로 닫기
-    static void OnClose(MenuWindow window, UnityAction close) => window.Set("onClose", Event(close));
+    static void OnClose(MenuWindow window, UnityAction close) => window.Set("onClose", UnityCall(close));
 }
