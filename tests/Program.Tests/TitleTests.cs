@@ -146,6 +146,7 @@ public class TitleTests : GameTest
 
         // 옵션 씬이 닫히며 넘겨주는 명령
         var onClose = (Action<string>)typeof(Option).GetField("onCloseOption", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        typeof(Option).GetField("isOpenOption", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         onClose("timming");
         RunUntil(() => SceneManager.GetActiveScene().name == "Timming", 2f);
         Assert.Equal("Title", TimmingGuide.beforeScene);
