@@ -147,9 +147,9 @@ namespace Lordetra.UserRecord
 
         #region [OVERRIDE] 연산자 오버라이드
         public static bool operator <(ScoreBase value, ScoreBase target) => value.noteScore.score < target.noteScore.score;
-        public static bool operator >(ScoreBase value, ScoreBase target) => !(value < target);
+        public static bool operator >(ScoreBase value, ScoreBase target) => !(value <= target);
         public static bool operator <=(ScoreBase value, ScoreBase target) => value.noteScore.score <= target.noteScore.score;
-        public static bool operator >=(ScoreBase value, ScoreBase target) => !(value <= target);
+        public static bool operator >=(ScoreBase value, ScoreBase target) => !(value < target);
         public static ScoreBase operator -(ScoreBase value, ScoreBase target)
         {
             var compare = new ScoreBase()

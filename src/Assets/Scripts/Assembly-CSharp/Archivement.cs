@@ -179,7 +179,7 @@ public class Archivement : IBundle
         {
             // 조건 다르게
             case ARCHIVEMENT.OhMyEye:
-                string noteRate = string.Format("{0}0000000", Judgement.result.noteScore.rate).Replace(".", "").Substring(0, 4);
+                string noteRate = Mathf.RoundToInt(Judgement.result.noteScore.rate * 100f).ToString();
                 if (!int.TryParse(noteRate, out int ingeter))
                 {
                     ingeter = 0;
