@@ -170,7 +170,7 @@ public class ArchiveShopTests : GameTest
         Press(KeyCode.Escape);
         Run(0.5f);
         Assert.Empty(Object.FindObjectsOfType<ShopBase>());
-        Assert.False(ShopBase.isShowShop);
+        Assert.False(ShopBase.isShowShop || Windows.isShowing);
 
         ShopBase.isShowShop = true;
         SceneManager.LoadSceneAsync("Shop", LoadSceneMode.Additive);
