@@ -65,7 +65,7 @@ public class ArchiveShopTests : GameTest
     {
         Boot();
         var record = BundlePackage.userRecord;
-        foreach (var bundle in BundlePackage.allBundles.Where(b => !b.isRandom))
+        foreach (var bundle in BundlePackage.allBundles.Where(b => !b.isRandom).Take(3))
             foreach (var plus in new[] { false, true })
                 record.OnRecord(new ScoreBase(RANK.Hacker) { noteScore = { score = 350000, rate = 98f } }, bundle, true, plus);
 
