@@ -5,5 +5,6 @@ public static partial class Game
 {
     static void BuildConverter()
     {
+        Add<Converter>("Converter");
     }
 }

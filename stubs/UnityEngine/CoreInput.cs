@@ -47,6 +47,9 @@ namespace UnityEngine
 
         public static Vector3 mousePosition => mouse;
 
+        // Characters typed this frame (what a focused input field takes in).
+        internal static string inputString { get; private set; } = "";
+
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
@@ -72,6 +75,22 @@ namespace UnityEngine
         public static void SetAxis(string axisName, float value)
         {
             lock (slots) Slot(0).Add(() => axes[axisName] = value);
+        }
+
+        // The wheel turns on the next frame only: the axis is back to 0 the frame after.
+        public static void Scroll(float delta)
+        {
+            lock (slots)
+            {
+                Slot(0).Add(() => axes["Mouse ScrollWheel"] = delta);
+                Slot(1).Add(() => axes["Mouse ScrollWheel"] = 0f);
+            }
+        }
+
+        // The text arrives in inputString on the next frame.
+        public static void TypeText(string text)
+        {
+            lock (slots) Slot(0).Add(() => inputString += text);
         }
 
         public static void SetMousePosition(Vector3 position)
@@ -105,6 +124,7 @@ namespace UnityEngine
         {
             down.Clear();
             up.Clear();
+            inputString = "";
             List<Action> now;
             lock (slots)
             {
@@ -123,6 +143,7 @@ namespace UnityEngine
             down.Clear();
             up.Clear();
             axes.Clear();
+            inputString = "";
             mouse = Vector3.zero;
             lock (slots)
             {

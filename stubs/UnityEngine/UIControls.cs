@@ -1,6 +1,8 @@
-// Stand-in for Unity UI's controls (UnityEngine.UI): Selectable, Button, Toggle, Slider; plain state and events.
+// Stand-in for Unity UI's controls (UnityEngine.UI): Selectable, Button, Toggle, Slider; plain state and events,
+// a click on a Button calls onClick.
 using System;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
@@ -11,13 +13,18 @@ namespace UnityEngine.UI
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
     }
 
-    public class Button : Selectable
+    public class Button : Selectable, IPointerClickHandler
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
 
         [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
         public ButtonClickedEvent onClick { get => m_OnClick; set => m_OnClick = value; }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable) m_OnClick.Invoke();
+        }
     }
 
     public class Toggle : Selectable

@@ -22,7 +22,7 @@ public class BundlePackage : Singleton<BundlePackage>
     [SerializeField]
     private SettingBundle _settingBundle;
     [SerializeField]
-    private UserBundle _userBundle;
+    protected UserBundle _userBundle;
 
     public static ResourceBundle resourceBundle;
     public static Closet closet;
