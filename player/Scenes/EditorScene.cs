@@ -3,13 +3,13 @@
 // EditBeatBar prefab with 16 snap lines and 4 lanes), the previews, the note prefabs, the judgement for
 // playback, and the UI: info panel with the sheet fields, menu buttons, position slider, folder/file dialog,
 // song info dialog, the event system and popups.
-// Screen coordinates (x right, y up, 1920x1080): lanes 0..3 at x 212, 337, 462, 587 (125 wide), the judge
-// line at y 100 with the chart going up from it (a beat is 320 x speed x 60 / BPM high; stopped at the
-// start, beat 0 sits a little above the line); menu buttons at y 1000: Open x 1100, New 1250, Load 1400,
-// Save 1550, Save as 1700, Info 1850, and Clear (1100, 900); sheet fields maker (1400, 900), mode (1400, 840), level (1400, 780);
-// file dialog: rows from the top of y 800..400 at x 1400, name field (1400, 350), OK (1300, 280), Cancel
-// (1500, 280); song info dialog: title, artist, bpm, beat, category at x 1400, y 700..460 by 60, OK
-// (1300, 390), Cancel (1500, 390).
+// Screen coordinates (x right, y up, 1920x1080), for the mouse: lanes 0..3 at x 212, 337, 462, 587 (125
+// wide); the judge line at y 100, the chart above it (a beat is 320 x speed x 60 / BPM high; stopped at the
+// start, beat 0 sits a little above the line). Menu buttons at y 1000: Open x 1100, New 1250, Load 1400,
+// Save 1550, Save as 1700, Info 1850; Clear at (1100, 900). Sheet fields at x 1400: maker y 900, mode 840,
+// level 780. File dialog: rows from the top of y 800..400 at x 1400, name field (1400, 350), OK (1300, 280),
+// Cancel (1500, 280). Song info dialog at x 1400: title y 700, artist 640, bpm 580, beat 520, category 460;
+// OK (1300, 390), Cancel (1500, 390).
 using System.Linq;
 using TMPro;
 using UnityEngine;

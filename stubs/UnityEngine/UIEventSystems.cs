@@ -16,12 +16,12 @@ namespace UnityEngine.EventSystems
     public class EventSystem : Behaviour
     {
         private List<GameObject> hovered = new List<GameObject>();
-        private readonly GameObject[] pressed = new GameObject[3];
+        private GameObject pressed;
         private readonly List<RaycastResult> hits = new List<RaycastResult>();
 
         // Each frame: the topmost UI object under the mouse (over every shown GraphicRaycaster) gets
-        // enter/exit with its parents; a button going down calls the first down handler up from it,
-        // going up on the same object calls its click handler.
+        // enter/exit with its parents; the left button going down calls the first down handler up from
+        // it, going up on the same object calls its click handler.
         private void Update()
         {
             var data = new PointerEventData(this) { position = Input.mousePosition };
@@ -38,21 +38,18 @@ namespace UnityEngine.EventSystems
                 Execute<IPointerEnterHandler>(go, h => h.OnPointerEnter(data));
             hovered = now;
 
-            for (int button = 0; button < pressed.Length; button++)
+            if (Input.GetMouseButtonDown(0))
             {
-                if (Input.GetMouseButtonDown(button))
-                {
-                    pressed[button] = Handler<IPointerDownHandler>(top);
-                    if (pressed[button] != null) Execute<IPointerDownHandler>(pressed[button], h => h.OnPointerDown(data));
-                    else pressed[button] = Handler<IPointerClickHandler>(top);
-                }
-                if (Input.GetMouseButtonUp(button))
-                {
-                    var press = pressed[button];
-                    pressed[button] = null;
-                    if (press != null && press == Handler<IPointerClickHandler>(top))
-                        Execute<IPointerClickHandler>(press, h => h.OnPointerClick(data));
-                }
+                pressed = Handler<IPointerDownHandler>(top);
+                if (pressed != null) Execute<IPointerDownHandler>(pressed, h => h.OnPointerDown(data));
+                else pressed = Handler<IPointerClickHandler>(top);
+            }
+            if (Input.GetMouseButtonUp(0))
+            {
+                var press = pressed;
+                pressed = null;
+                if (press != null && press == Handler<IPointerClickHandler>(top))
+                    Execute<IPointerClickHandler>(press, h => h.OnPointerClick(data));
             }
         }
 

@@ -153,6 +153,8 @@ public class EditorTests : GameTest
         Frames(2);
         var preview = Object.FindObjectsOfType<EditPreviewNote>().Single();
         Assert.Equal((1, At(1, 1, 2).x, At(1, 1, 2).y - 2), (preview.editIndex, preview.transform.position.x, preview.transform.position.y));
+        var hovered = Object.FindObjectsOfType<EditBeatBarLine>().Single(l => l.GetComponent<Image>().color == new Color(1f, 0f, 0f, 0.3f));
+        Assert.Equal(preview.transform.position.y, hovered.transform.position.y);
 
         Click(At(1, 1));
         Drag(At(2, 1), At(2, 2, 2));
