@@ -173,6 +173,9 @@ public class EditorTests : GameTest
         Keys(KeyCode.LeftControl, KeyCode.Z);
         Assert.Empty(sheet.notes);
         Keys(KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.Z);
+        Keys(KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.Z);
+        Assert.Equal(2, sheet.notes.Length);
+        Click(At(2, 2), 1); // 롱노트 몸통
         Assert.Equal(NOTE.Single, sheet.notes.Single().type);
         Assert.Equal("1", Object.FindObjectOfType<EditInfoUI>().transform.Find("noteCountText").GetComponent<TMP_Text>().text);
     }
