@@ -26,6 +26,7 @@ public class NickName : Singleton<NickName>
 
 		inputField.text = BundlePackage.user.UserName;
 		panel.SetActive(true);
+		inputField.ActivateInputField();
 		Windows.OpenWindow(gameObject);
 
 		StartCoroutine(IEUpdate());
@@ -50,6 +51,7 @@ public class NickName : Singleton<NickName>
 		var userName = inputField.text.Trim();
 		if (string.IsNullOrWhiteSpace(userName)) {
 			Singleton<SystemPopup>.Instance.Show("닉네임을 입력해주세요.");
+			inputField.ActivateInputField();
 			return false;
 		}
 
