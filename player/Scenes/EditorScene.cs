@@ -108,7 +108,9 @@ public static partial class Game
         filePanel.transform.SetParent(directory.transform, false);
         var fileParent = Place(Add<VerticalLayoutGroup>("Files", directory.transform), 1400, 600, 400, 400, 0.5f);
         var filePrefab = Add<EditFile>("File", fileParent.transform);
-        filePrefab.Set("selectedImage", filePrefab.gameObject.AddComponent<Image>());
+        var fileName = Add<Text>("FileName", filePrefab.transform);
+        fileName.raycastTarget = false;
+        filePrefab.Set("selectedImage", filePrefab.gameObject.AddComponent<Image>()).Set("fileNameText", fileName);
         directory
             .Set("panel", filePanel)
             .Set("fileParent", fileParent.transform)
