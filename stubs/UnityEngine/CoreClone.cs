@@ -111,7 +111,7 @@ namespace UnityEngine
                     foreach (var item in list) newList.Add(CopyValue(item, map, depth));
                     return newList;
                 case UnityEventBase e:
-                    return e.Copy();
+                    return e.Copy(o => map.TryGetValue(o, out var to) ? to : o);
             }
             var t = value.GetType();
             if (depth < 7 && Serialization.IsSerializableClass(t))

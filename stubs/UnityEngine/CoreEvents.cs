@@ -33,11 +33,18 @@ namespace UnityEngine.Events
             }
         }
 
-        // A copy with the same listeners (Instantiate).
-        internal UnityEventBase Copy()
+        // A copy with the same listeners (Instantiate); a listener on an object inside the copied
+        // tree calls the same method on that object's copy, as Unity's persistent calls do.
+        internal UnityEventBase Copy(Func<Object, Object> remap)
         {
             var copy = (UnityEventBase)MemberwiseClone();
-            copy.listeners = new List<Delegate>(listeners);
+            copy.listeners = new List<Delegate>();
+            foreach (var d in listeners)
+            {
+                var target = d.Target as Object;
+                var mapped = target != null ? remap(target) : null;
+                copy.listeners.Add(mapped != null && !ReferenceEquals(mapped, target) ? Delegate.CreateDelegate(d.GetType(), mapped, d.Method) : d);
+            }
             return copy;
         }
     }
