@@ -37,7 +37,8 @@ public static class GameAssets
             }).ToArray())
             .Set("archiveFrames", Blanks(Enum.GetNames(typeof(Lordetra.Archive.ARCHIVE_RANK)).Take((int)Lordetra.Archive.ARCHIVE_RANK.Count).ToArray()))
             .Set("archiveSprites", Blanks(Enum.GetNames(typeof(ARCHIVEMENT)).Select(n => n.ToLower()).ToArray()))
-            .Set("icons", Blanks(Enum.GetNames(typeof(ICON_ID)).Select(n => "icon_" + n.ToLower()).ToArray()))
+            .Set("icons", Blanks(new[] { ("icon", typeof(ICON_ID)), ("hit", typeof(HIT_ID)), ("skin", typeof(SKIN_ID)) }
+                .SelectMany(t => Enum.GetNames(t.Item2).Select(n => t.Item1 + "_" + n.ToLower())).ToArray()))
             .Set("gearBundles", Enumerable.Range(0, (int)SKIN_ID.MAX).Select(i => Gear((SKIN_ID)i)).ToArray());
     }
 

@@ -1,5 +1,5 @@
 // Scene DataLoad: the game's first scene. BundlePackage with the save bundles, the persistent
-// Fader, AudioManager and DirectWav, the version check and the loading UI.
+// Fader, AudioManager, DirectWav and ArchivementPopup, the version check and the loading UI.
 using DALTENIA.Version;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -22,6 +22,7 @@ public static partial class Game
         Add<Fader>("Fader");
         Add<AudioManager>("AudioManager");
         Add<DirectWav>("DirectWav");
+        Add<ArchivementPopup>("ArchivementPopup");
 
         var version = Add<VersionBundle>("VersionBundle");
         Add<DataLoad>("DataLoad")

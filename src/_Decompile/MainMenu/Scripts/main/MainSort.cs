@@ -77,6 +77,7 @@ public class MainSort : MenuWindow
 		if (originType != selectedType)
 		{
 			BundlePackage.setting.sortType = selectedType;
+			BundlePackage.setting.Save();
 			onEndClose(obj: true);
 			AudioManager.Instance.PlaySe(AudioManager.SE.Card);
 			anim.Play("CenterPanelClose");
