@@ -106,6 +106,23 @@ public class MainTests : GameTest
     }
 
     [Fact]
+    public void InfoPanelAndBarShowHighScoreAndRank()
+    {
+        Boot("Title");
+        var sample01 = BundlePackage.allBundles.First(b => b.rootFileName == "Sample01");
+        sample01.ChangeMode(MODE.Messi);
+        BundlePackage.userRecord.OnRecord(new Lordetra.UserRecord.ScoreBase(RANK.Pro) { noteScore = { score = 1234, rate = 90.5f } }, sample01, true, false);
+        OpenMain();
+        Press(KeyCode.DownArrow);
+
+        Assert.True(Printed("1,234"));
+        Assert.True(Printed("90.5%"));
+        var bar = Field<MainMusicBar>(typeof(MainMusicLister), lister, "selectBar");
+        var rank = Field<MainRecordRank[]>(typeof(MainMusicBar), bar, "recordRanks")[(int)MODE.Messi];
+        Assert.Equal("Pro", Field<UnityEngine.UI.Image>(typeof(MainRecordRank), rank, "rankImage").sprite.name);
+    }
+
+    [Fact]
     public void CategoryKeysSkipEmptyCategories()
     {
         OpenMain();
