@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -16,6 +17,10 @@ public class MainTests : GameTest
         // 정적 상태는 게임을 새로 켠 것처럼
         Windows.ResetWindow();
         ArchiveBase.isShowArchivement = ShopBase.isShowShop = StoryTutorial.isShowTutorial = false;
+        // 곡 목록은 샘플 세 곡과 랜덤만
+        foreach (var folder in Directory.GetDirectories(Path.Combine(dataPath, "Music")))
+            if (!Path.GetFileName(folder).StartsWith("Sample") && Path.GetFileName(folder) != "Random")
+                Directory.Delete(folder, true);
     }
 
     void OpenMain(bool tutorialSeen = true)
