@@ -8,6 +8,8 @@ public static partial class Game
 {
     // the version data the scene holds: the same client version as the shipped ClientInfo.txt
     public static int serverVersion = 1;
+    // the patch notes page that the server gives (none unless a run or a test sets one)
+    public static string patchUrl;
 
     static void BuildDataLoad()
     {
@@ -29,6 +31,6 @@ public static partial class Game
         var version = Add<VersionBundle>("VersionBundle");
         Add<DataLoad>("DataLoad")
             .Set("versionBundle", version)
-            .Set("serverData", new VersionData { versionClient = serverVersion });
+            .Set("serverData", new VersionData { versionClient = serverVersion, patchUrl = patchUrl });
     }
 }

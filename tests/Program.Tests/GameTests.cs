@@ -124,6 +124,12 @@ public class GameTests : GameTest
         Assert.True(Shown("PERFECT / PLAY"));
         Assert.Equal(RANK.Noob, Judgement.result.rank);
         Assert.Empty(BundlePackage.userRecord.highscoreList);
+
+        // 결과 화면이 끝나면 Enter 로 곡 선택
+        RunUntil(() => Shown("처음부터 차근차근 / 다시 시작해보도록 하죠~"));
+        Run(1);
+        Input.TapKey(KeyCode.Return);
+        RunUntil(() => Scene == "Main");
     }
 
     [Fact]
@@ -287,12 +293,11 @@ public class GameTests : GameTest
             Assert.True(Shown(text), text);
         Assert.Equal(2, BundlePackage.user.UserLevel);
 
+        // F2 : 원곡 영상을 볼지 묻고 예면 연다
         Input.TapKey(KeyCode.F2);
-        RunUntil(() => Shown("동영상이 존재하지 않습니다."));
+        RunUntil(() => Shown("원본 영상을 볼까요?"));
         Run(0.2f);
         Input.TapKey(KeyCode.Return);
-        Run(0.2f);
-        Input.TapKey(KeyCode.Return);
-        RunUntil(() => Scene == "Main");
+        RunUntil(() => Shown("[OpenURL] " + bundle.info.url));
     }
 }
