@@ -101,7 +101,7 @@ public class OptionDataExport : MenuWindow
 		string folderPath = Path.Combine(parentDirectory, Paths.FOLDER_SAVE_DATA);
 		ScreenCapture.CaptureScreenshot(Path.Combine(folderPath, "사용설명서.png"));
 		yield return new WaitForSeconds(1f);
-		Process.Start(folderPath);
+		Application.OpenURL(folderPath);
 		Application.Quit();
 	}
 }
