@@ -21,7 +21,7 @@ public static partial class Game
             .Set("_userBundle", GameAssets.user);
         Add<Fader>("Fader");
         Add<AudioManager>("AudioManager");
-        Add<DirectWav>("DirectWav");
+        Add<DirectWav>("DirectWav").Set("hitClips", new[] { GameAssets.Clip("snare"), GameAssets.Clip("clap"), GameAssets.Clip("kick") });
 
         var version = Add<VersionBundle>("VersionBundle");
         Add<DataLoad>("DataLoad")
