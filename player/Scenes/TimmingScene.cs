@@ -21,7 +21,7 @@ public static partial class Game
         handler.Set("onClosePause", onClosePause);
         var bgm = Add<TimmingBGM>("TimmingBGM");
 
-        // 싱크용 채보 : 120 BPM, 2초부터 반 박자마다 한 라인씩 8개
+        // 싱크용 채보 : 120 BPM, 2초부터 한 박자(0.5초)마다 한 라인씩 8개, 곡 길이 7초
         var info = new MusicInfo { title = "Timming", bpm = 120 };
         var sheet = new MusicSheet.SheetData
         {
