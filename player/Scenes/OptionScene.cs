@@ -27,7 +27,12 @@ public static partial class Game
         onClose.AddListener(() => option.OnCloseOption("continue"));
         menu.Set("onClose", onClose);
         UIButton Command(string command) => Button<UIButton>(command, menu.transform, () => option.OnCloseOption(command));
-        UIButton Opens(MenuWindow window) => Button<UIButton>(window.name, menu.transform, () => Open(menu, window));
+        // 창을 열면 메뉴는 입력을 멈춤
+        UIButton Opens(MenuWindow window) => Button<UIButton>(window.name, menu.transform, () =>
+        {
+            menu.enabled = false;
+            window.gameObject.SetActive(true);
+        });
 
         // 화면 : 디스플레이 모드, 해상도, 주사율
         var display = SubWindow<MenuWindow>("Display", root.transform, menu);
@@ -121,7 +126,11 @@ public static partial class Game
     static T SubWindow<T>(string name, Transform parent, MenuWindow menu) where T : MenuWindow
     {
         var window = Add<T>(name, parent);
-        OnClose(window, menu);
+        OnClose(window, () =>
+        {
+            window.gameObject.SetActive(false);
+            menu.enabled = true;
+        });
         return window;
     }
 

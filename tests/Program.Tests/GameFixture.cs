@@ -60,6 +60,21 @@ public abstract class GameTest : IDisposable
             PlayerLoop.RunFrame(1 / 60f);
     }
 
+    /// <summary>
+    /// Boots with a named user and opens the title's menu as a player does: the intro, then a key.
+    /// </summary>
+    protected void ToTitleMenu(bool storyData = false)
+    {
+        Boot();
+        BundlePackage.user.UserName = "Tester";
+        BundlePackage.story.value.isStoryData = storyData;
+        if (storyData) BundlePackage.story.SaveStory();
+        SceneManager.LoadScene("Title");
+        Run(1.7f);
+        Game.PressKeys("Space");
+        Run(0.2f);
+    }
+
     protected void Boot(string scene = "Title")
     {
         SceneManager.LoadScene("DataLoad");

@@ -34,7 +34,7 @@ public class TimmingTests : GameTest
     [Fact]
     public void CalibrationFromTitleOptionRunsEachGuideAndReturnsToTitle()
     {
-        Boot();
+        ToTitleMenu();
         BundlePackage.user.SyncOffset = 7;
         Run(0.6f);
         foreach (var key in new[] { "DownArrow", "DownArrow", "Return" })

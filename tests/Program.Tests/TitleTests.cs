@@ -25,7 +25,7 @@ public class TitleTests : GameTest
             Key(line);
     }
 
-    static MenuWindow ShownMenu => UnityEngine.Object.FindObjectsOfType<MenuWindow>().FirstOrDefault(m => m.enabled);
+    static MenuWindow ShownMenu => UnityEngine.Object.FindObjectsOfType<MenuWindow>().FirstOrDefault(m => m.enabled && m.GetComponentInParent<TitleManager>() != null);
 
     static string SavedUser => CryptManager.Decrypt(PlayerPrefs.GetString("USER_INFO"));
 
@@ -36,13 +36,7 @@ public class TitleTests : GameTest
     // 이름이 있는 유저로 타이틀 메뉴까지
     void ToMenu(bool storyData = false)
     {
-        Boot();
-        BundlePackage.user.UserName = "Tester";
-        BundlePackage.story.value.isStoryData = storyData;
-        if (storyData) BundlePackage.story.SaveStory();
-        SceneManager.LoadScene("Title");
-        Run(1.7f);
-        Key("Space");
+        ToTitleMenu(storyData);
         Assert.NotNull(ShownMenu);
     }
 
