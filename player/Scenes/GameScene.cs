@@ -18,29 +18,27 @@ public static partial class Game
     {
         AddPopups();
         var canvas = new GameObject("Canvas").transform;
-        var gear = Child("Gear", canvas);
+        var gear = Pivot("Gear", canvas);
         Add<B>("GearBox", canvas).Set("gearContents", new[] { (RectTransform)gear });
 
         // 씬에 놓인 기어는 Generator 가 스킨의 기어로 바꾼다
-        var backPivot = Child("GearBackPivot", gear);
-        var basePivot = Child("GearBasePivot", gear);
-        var sceneBack = Template<GearBack>("GearBack", backPivot);
-        var sceneBase = Template<GearBase>("GearBase", basePivot);
+        var backPivot = Pivot("GearBackPivot", gear);
+        var basePivot = Pivot("GearBasePivot", gear);
+        var sceneBack = Inactive<GearBack>("GearBack", backPivot);
+        var sceneBase = Inactive<GearBase>("GearBase", basePivot);
 
         // 음악 시간에 맞춰 내려가는 노트 판 : 노트와 박자선이 그 아래에
-        var sync = Child("SyncPivot", gear);
+        var sync = Pivot("SyncPivot", gear);
         var generator = Add<G>("NoteGenerator", sync);
-        var notes = Child("Notes", generator.transform);
-        var beat = Template<BeatBar>("BeatBar", canvas);
+        var notes = Pivot("Notes", generator.transform);
+        var beat = Inactive<BeatBar>("BeatBar", canvas);
         beat.Set("barLine", Add<BeatBarLine>("BarLine", beat.transform));
         var beats = generator.gameObject.AddComponent<BeatBarManager>()
-            .Set("beatParent", (RectTransform)Child("Beats", generator.transform))
+            .Set("beatParent", (RectTransform)Pivot("Beats", generator.transform))
             .Set("beatPrefab", beat);
 
         var single = Template<Note>("Note", canvas);
-        single.rectTransform = (RectTransform)single.transform;
         var longNote = Template<LongNote>("LongNote", canvas);
-        longNote.rectTransform = (RectTransform)longNote.transform;
 
         var judgement = Add<Judgement>("Judgement", canvas)
             .Set("onHitNote", Listener<JUDGE, int>(generator.OnNoteHit))
@@ -96,15 +94,8 @@ public static partial class Game
         return generator;
     }
 
-    static Transform Child(string name, Transform parent)
-    {
-        var child = new GameObject(name).transform;
-        child.SetParent(parent, false);
-        return child;
-    }
-
-    // 씬에 꺼둔 채로 놓인 복제용 원본
-    static T Template<T>(string name, Transform parent) where T : Component
+    // 씬에 꺼둔 채로 놓인 것 (복제용 원본, 바뀔 자리의 기어)
+    static T Inactive<T>(string name, Transform parent) where T : Component
     {
         var template = Add<T>(name, parent);
         template.gameObject.SetActive(false);

@@ -50,7 +50,7 @@ public static partial class Game
             .Set("rank", rank)
             .Set("commant", commant)
             .Set("hotKeyGroup", hotKeys)
-            .Set("hotKeyRetry", Child("HotKeyRetry", hotKeys.transform).gameObject)
+            .Set("hotKeyRetry", Pivot("HotKeyRetry", hotKeys.transform).gameObject)
             .Set("scores", scores);
     }
 

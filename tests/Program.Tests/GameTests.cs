@@ -195,26 +195,19 @@ public class GameTests : GameTest
         Assert.Contains("\"userSpeed\": 1.9", CryptManager.Decrypt(PlayerPrefs.GetString("USER_INFO")));
     }
 
-    // Option 씬이 닫힐 때 하는 일 : 명령을 OptionHandler 에 넘긴다
-    void CloseOption(string command)
-    {
-        var option = UnityEngine.Object.FindObjectOfType<Option>();
-        if (option != null)
-        {
-            option.OnCloseOption(command);
-            RunUntil(() => option == null);
-            return;
-        }
-        const BindingFlags flags = BindingFlags.Static | BindingFlags.NonPublic;
-        SceneManager.UnloadSceneAsync("Option");
-        typeof(Option).GetField("isOpenOption", flags).SetValue(null, false);
-        ((Action<string>)typeof(Option).GetField("onCloseOption", flags).GetValue(null))(command);
-    }
-
-    void Pause()
+    // Escape : Option 씬이 열리고 게임이 멈춤
+    Option Pause()
     {
         Input.TapKey(KeyCode.Escape);
-        RunUntil(() => Generator.isPauseGame, 2);
+        RunUntil(() => Generator.isPauseGame && UnityEngine.Object.FindObjectOfType<Option>() != null, 2);
+        return UnityEngine.Object.FindObjectOfType<Option>();
+    }
+
+    // Option 의 버튼이 하듯 닫으면 명령이 NoteGenerator 로
+    void Close(Option option, string command)
+    {
+        option.OnCloseOption(command);
+        RunUntil(() => option == null);
     }
 
     [Fact]
@@ -224,27 +217,25 @@ public class GameTests : GameTest
         LoadGame();
         Until(1500);
 
-        Pause();
+        var option = Pause();
         var time = Generator.deltaCurrentMilliSec;
         Assert.False(Music.Instance.isPlaying);
         Run(1);
         Assert.Equal(time, Generator.deltaCurrentMilliSec, 1);
 
         // 계속 : 3 초 세고 다시 재생
-        CloseOption("continue");
+        Close(option, "continue");
         Run(2.9f);
         Assert.True(Generator.isPauseGame);
         RunUntil(() => !Generator.isPauseGame, 0.5f);
         Assert.True(Music.Instance.isPlaying);
 
         Run(0.6f);
-        Pause();
-        CloseOption("retry");
+        Close(Pause(), "retry");
         RunUntil(() => ScreenText.Lines.Count(l => l == "[Scene] Game") == 2);
 
         Run(1);
-        Pause();
-        CloseOption("goSelect");
+        Close(Pause(), "goSelect");
         RunUntil(() => Scene == "Main");
     }
 
