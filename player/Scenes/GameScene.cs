@@ -3,8 +3,6 @@
 // its menu, the option handler, the card activator and card sounds, the note templates.
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.UI;
-using TMPro;
 
 public static partial class Game
 {
@@ -14,7 +12,7 @@ public static partial class Game
     /// The play scene: G is the scene's generator, O its game over, B its gear box; the game over
     /// menu's buttons send the given close commands to the generator.
     /// </summary>
-    public static G BuildPlay<G, O, B>(params string[] overMenu) where G : NoteGenerator where O : GameOver where B : GearBox
+    static G BuildPlay<G, O, B>(params string[] overMenu) where G : NoteGenerator where O : GameOver where B : GearBox
     {
         AddPopups();
         var canvas = new GameObject("Canvas").transform;
@@ -41,9 +39,9 @@ public static partial class Game
         var longNote = Template<LongNote>("LongNote", canvas);
 
         var judgement = Add<Judgement>("Judgement", canvas)
-            .Set("onHitNote", Listener<JUDGE, int>(generator.OnNoteHit))
-            .Set("onMissNote", Listener(generator.OnNoteMiss))
-            .Set("onEndJudge", Listener(generator.OnEndJudgement));
+            .Set("onHitNote", UnityCall<JUDGE, int>(generator.OnNoteHit))
+            .Set("onMissNote", UnityCall(generator.OnNoteMiss))
+            .Set("onEndJudge", UnityCall(generator.OnEndJudgement));
         Add<ComboUI>("ComboUI", canvas);
         Add<JudgeUI>("JudgeUI", canvas).Set("judgeColors", new JudgeUI.JudgeColor[(int)JUDGE.None]);
         Add<GameTimer>("GameTimer", canvas);
@@ -68,8 +66,8 @@ public static partial class Game
 
         Add<OptionHandler>("OptionHandler", canvas)
             .Set("optionType", Option.SCENE.Game)
-            .Set("onOpenPause", Listener(generator.OnOpenOption))
-            .Set("onClosePause", Listener<string>(generator.OnCloseOption));
+            .Set("onOpenPause", UnityCall(generator.OnOpenOption))
+            .Set("onClosePause", UnityCall<string>(generator.OnCloseOption));
 
         var seEffect = GameObject.CreatePrefab("CardSeEffect").AddComponent<CardSeEffect>();
         var cardSe = Add<CardSe>("CardSe", canvas)
@@ -102,21 +100,15 @@ public static partial class Game
         return template;
     }
 
-    static UnityEvent Listener(UnityAction call)
-    {
-        var e = new UnityEvent();
-        e.AddListener(call);
-        return e;
-    }
-
-    static UnityEvent<T> Listener<T>(UnityAction<T> call)
+    // UnityCall (TitleScene) 의 인자 있는 이벤트
+    static UnityEvent<T> UnityCall<T>(UnityAction<T> call)
     {
         var e = new UnityEvent<T>();
         e.AddListener(call);
         return e;
     }
 
-    static UnityEvent<T0, T1> Listener<T0, T1>(UnityAction<T0, T1> call)
+    static UnityEvent<T0, T1> UnityCall<T0, T1>(UnityAction<T0, T1> call)
     {
         var e = new UnityEvent<T0, T1>();
         e.AddListener(call);

@@ -4,7 +4,6 @@
 using System.Linq;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 using UnityEngine.Video;
 
 public static partial class Game
@@ -20,8 +19,8 @@ public static partial class Game
         bgm.playOnAwake = false;
 
         // 모드 패널 : 메시 천사 왁굳 민수, 플러스는 4 칸 뒤
-        var info = Add<ResultMusicInfo>("MusicInfo", canvas)
-            .Set("modePanels", Enumerable.Range(0, 2 * (int)MODE.None).Select(i => new GameObject("ModePanel" + i)).ToArray());
+        var info = Add<ResultMusicInfo>("MusicInfo", canvas);
+        info.Set("modePanels", Enumerable.Range(0, 2 * (int)MODE.None).Select(i => Pivot("ModePanel" + i, info.transform).gameObject).ToArray());
 
         // 등급 : 나타나는 클립이 끝나면 OnEndAppear 가 반복 클립을 튼다
         var rank = Add<ResultRank>("Rank", canvas);

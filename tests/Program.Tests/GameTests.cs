@@ -33,13 +33,6 @@ public class GameTests : GameTest
         RunUntil(() => Scene == "Game");
     }
 
-    // Sample01 (메시) 에 짧은 채보를 얹어서
-    void PlayChart(GAMEMODE gameMode, params NoteData[] notes)
-    {
-        Select("Sample01", MODE.Messi, gameMode).sheet.notes = notes;
-        LoadGame();
-    }
-
     static NoteData Single(int lane, double ms) => new NoteData { type = NOTE.Single, index = lane, headMilliSec = ms, tailMilliSec = ms };
     static NoteData Long(int lane, double head, double tail) => new NoteData { type = NOTE.Long, index = lane, headMilliSec = head, tailMilliSec = tail };
 
@@ -79,6 +72,14 @@ public class GameTests : GameTest
         BundlePackage.closet.pattern = PATTERN.MIRROR;
         LoadGame();
 
+        // 음악과 영상은 1 초 + 시작 지연 2.2 초 뒤에
+        var music = Music.Instance;
+        float wait = 0;
+        for (; !music.isPlaying; wait += 1 / 60f)
+            Run(1 / 60f);
+        Assert.InRange(wait, 3.2f, 3.3f);
+        Assert.True(music.video.isPlaying);
+
         for (int i = 0; i < offsets.Length; i++)
             Tap(3 - i % 4, notes[i].headMilliSec + offsets[i]);
 
@@ -91,7 +92,8 @@ public class GameTests : GameTest
     [Fact]
     public void LongNoteHeldTicksComboAndOneReleasedEarlyMisses()
     {
-        PlayChart(GAMEMODE.OFF, Long(0, 2000, 3000), Long(1, 4000, 5000));
+        Select("Sample01", MODE.Messi).sheet.notes = new[] { Long(0, 2000, 3000), Long(1, 4000, 5000) };
+        LoadGame();
 
         Until(2000);
         Input.PressKey(KeyCode.D);
