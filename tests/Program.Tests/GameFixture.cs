@@ -17,6 +17,8 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         PlayerLoop.Reset();
+        Application.ResetQuit();
+        Application.openedUrls.Clear();
         Windows.ResetWindow();
         var root = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
         dataPath = Path.Combine(root, "Data");
