@@ -2,6 +2,7 @@
 // Unity keeps an asset loaded across scenes. Art is blank: sprites are 1x1 placeholders named as
 // the game looks them up.
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 
@@ -25,9 +26,16 @@ public static class GameAssets
         story = ScriptableObject.CreateInstance<StoryBundle>();
         user = ScriptableObject.CreateInstance<UserBundle>();
 
+        // 스토리 CSV (intro 와 멤버별), 멤버 그림과 목소리 (<key>01, <key>09)
+        story.storys = Directory.GetFiles(Path.Combine(Application.dataPath, "Story"), "*.csv")
+            .Select(f => new TextAsset(File.ReadAllText(f)) { name = Path.GetFileNameWithoutExtension(f) }).ToArray();
+        var members = Enumerable.Range(0, (int)STORY_CATEGORY.WAKGOOD + 1).Select(i => ((STORY_CATEGORY)i).ToKey()).ToArray();
+
         string[] cards = { "break", "tree", "noobpro", "trueeye", "falseeye", "penchi", "snail", "tool", "bmw", "wakcho", "subscribe", "water", "gomem", "pop", "thief", "drops" };
         resource
             .Set("backgrounds", Blanks("b00", "b01", "b02"))
+            .Set("characters", Blanks(members.Select(k => k + "01").ToArray()))
+            .Set("voices", members.Select(k => Clip(k + "09")).ToArray())
             .Set("cardSprites", Blanks(cards))
             .Set("cardFrames", Blanks(Enum.GetNames(typeof(CARD_TYPE))))
             .Set("cardTypeColors", Enum.GetNames(typeof(CARD_TYPE)).Select(_ => Color.white).ToArray())
