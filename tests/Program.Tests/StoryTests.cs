@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -6,6 +7,34 @@ using Xunit;
 public class StoryTests : GameTest
 {
     static StoryBundle Story => BundlePackage.story;
+    static StorySaveData Save => BundlePackage.story.value;
+    static string Scene => SceneManager.GetActiveScene().name;
+
+    static bool Shown(string text)
+    {
+        lock (ScreenText.Lines) return ScreenText.Lines.Contains(text);
+    }
+
+    // 새 스토리를 만들어 StoryMain 으로 (setup 으로 진행 상태를 바꿈)
+    void StartStory(STORY_DIFFICULT difficult, Action<StorySaveData> setup = null)
+    {
+        Boot();
+        Story.NewSaveFile(difficult);
+        setup?.Invoke(Save);
+        BundlePackage.user.isStoryMode = true;
+        SceneManager.LoadScene("StoryMain");
+    }
+
+    // 0.25 초마다 key 를 누르며 (대화 넘기기, 튜토리얼, 팝업) 조건까지
+    void PressUntil(KeyCode key, Func<bool> condition, float seconds = 40)
+    {
+        RunUntil(() =>
+        {
+            if (Time.frameCount % 15 == 0)
+                Input.TapKey(key);
+            return condition();
+        }, seconds);
+    }
 
     [Theory]
     [InlineData(STORY_DIFFICULT.Easy, 350)]
@@ -17,23 +46,48 @@ public class StoryTests : GameTest
         Boot();
         Story.NewSaveFile(difficult);
 
-        var save = Story.value;
-        Assert.Equal((-1, hp, hp, true), (save.storyLevel, save.hp, save.maxHp, save.isStoryData));
-        Assert.Equal(difficult == STORY_DIFFICULT.Easy ? new[] { CARD.Tree, CARD.Snail } : new CARD[0], save.haveCards.Select(c => c.id));
-        Assert.Equal(4, save.stages.Take(4).Select(s => s.category).Distinct().Count(s => s < STORY_CATEGORY.ISEDOL));
-        Assert.Equal((STORY_CATEGORY.ISEDOL, STORY_CATEGORY.WAKGOOD), (save.stages[4].category, save.stages[5].category));
+        Assert.Equal((-1, hp, hp, true), (Save.storyLevel, Save.hp, Save.maxHp, Save.isStoryData));
+        Assert.Equal(difficult == STORY_DIFFICULT.Easy ? new[] { CARD.Tree, CARD.Snail } : new CARD[0], Save.haveCards.Select(c => c.id));
+        Assert.Equal(4, Save.stages.Take(4).Select(s => s.category).Distinct().Count(s => s < STORY_CATEGORY.ISEDOL));
+        Assert.Equal((STORY_CATEGORY.ISEDOL, STORY_CATEGORY.WAKGOOD), (Save.stages[4].category, Save.stages[5].category));
         if (difficult >= STORY_DIFFICULT.Trials)
-            Assert.Equal("Rewind", save.stages[4].readyList[0]);
+            Assert.Equal("Rewind", Save.stages[4].readyList[0]);
         if (difficult == STORY_DIFFICULT.Hell)
-            Assert.Equal("Only You", save.stages[5].readyList[0]);
+            Assert.Equal("Only You", Save.stages[5].readyList[0]);
 
         // 레벨마다 그 곡에 그 모드의 채보가 있다 (13, 14 는 건너뜀)
         var modes = Story.GetModes(difficult);
         foreach (int level in Enumerable.Range(0, 13).Append(15))
         {
-            var name = save.stages[level / 3].readyList[level % 3];
+            var name = Save.stages[level / 3].readyList[level % 3];
             var bundle = BundlePackage.allBundles.Single(b => b.rootFileName == name);
             Assert.True(bundle.IsContains(modes[level].Item1), $"{name} {modes[level].Item1}");
         }
+    }
+
+    [Fact]
+    public void NewStoryFromTitlePlaysIntroAndInviteThenBriefingTabAndReturnPlay()
+    {
+        Boot();
+        UnityEngine.Object.FindObjectOfType<TitleManager>().PlayStoryNew((int)STORY_DIFFICULT.Easy);
+        RunUntil(() => Scene == "StoryMain");
+
+        var member = MemberConvert.ToKorea(Save.stages[0].category);
+        PressUntil(KeyCode.Space, () => Shown($"Level 1 - {member} (쉬움)"));
+        Assert.True(Shown("멤버들을 다시 찾아오자.") && Shown($"{member} 차례다.") && Shown("NEXT STAGE") && Shown("350/350"));
+        Assert.Equal((0, true, MUSIC_STATE.Challenge), (Save.storyLevel, Save.isReadStory, Save.musicState));
+
+        // 튜토리얼 두 장을 넘기고, Tab 으로 카드 목록, Return 으로 시작
+        for (int i = 0; i < 2; i++) { Run(2); Input.TapKey(KeyCode.Return); }
+        Run(1);
+        Input.PressKey(KeyCode.Tab);
+        Run(0.2f);
+        Input.ReleaseKey(KeyCode.Tab);
+        Assert.True(Shown("참나무") && Shown("깜찍이"));
+        Input.TapKey(KeyCode.Return);
+        RunUntil(() => Scene == "StoryGame");
+        Assert.Equal(Save.stages[0].readyList[0], BundlePackage.user.selectedBundle.rootFileName);
+        Assert.Equal(MODE.Messi, BundlePackage.user.selectedBundle.sheet.mode);
+        Assert.True(BundlePackage.user.IsTutorial(TUTORIAL.Story_Entry));
     }
 }

@@ -27,10 +27,10 @@ public class CardPanel : MonoBehaviour
             return;
 
         isShowing = isOn;
+        panel.SetActive(isOn);
+
         if (isOn)
             UpdateCardPanel();
-
-        panel.SetActive(isOn);
     }
 
     public virtual void UpdateCardPanel()

@@ -126,6 +126,7 @@ public class StoryMain : MusicSelectRoot
                 BundlePackage.story.value.isStoryData = false;
                 BundlePackage.story.SaveStory();
                 SceneManager.LoadScene("FinalEnd");
+                yield break;
             }
 
             yield return StartCoroutine(CheckIntro());
