@@ -21,6 +21,7 @@ public abstract class GameTest : IDisposable
         dataPath = Path.Combine(root, "Data");
         Copy(Path.Combine(AppContext.BaseDirectory, "Data"), dataPath);
         BundlePackage.allBundles = null;
+        Windows.ResetWindow();
         Game.Boot(dataPath);
     }
 

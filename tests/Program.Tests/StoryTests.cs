@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using Random = UnityEngine.Random;
 
 public class StoryTests : GameTest
 {
@@ -30,9 +31,11 @@ public class StoryTests : GameTest
     {
         RunUntil(() =>
         {
+            if (condition())
+                return true;
             if (Time.frameCount % 15 == 0)
                 Input.TapKey(key);
-            return condition();
+            return false;
         }, seconds);
     }
 
@@ -78,8 +81,9 @@ public class StoryTests : GameTest
         Assert.Equal((0, true, MUSIC_STATE.Challenge), (Save.storyLevel, Save.isReadStory, Save.musicState));
 
         // 튜토리얼 두 장을 넘기고, Tab 으로 카드 목록, Return 으로 시작
-        for (int i = 0; i < 2; i++) { Run(2); Input.TapKey(KeyCode.Return); }
-        Run(1);
+        RunUntil(() => UnityEngine.Object.FindObjectOfType<StoryTutorial>() != null);
+        PressUntil(KeyCode.Return, () => UnityEngine.Object.FindObjectOfType<StoryTutorial>() == null);
+        Run(0.5f);
         Input.PressKey(KeyCode.Tab);
         Run(0.2f);
         Input.ReleaseKey(KeyCode.Tab);
@@ -89,5 +93,94 @@ public class StoryTests : GameTest
         Assert.Equal(Save.stages[0].readyList[0], BundlePackage.user.selectedBundle.rootFileName);
         Assert.Equal(MODE.Messi, BundlePackage.user.selectedBundle.sheet.mode);
         Assert.True(BundlePackage.user.IsTutorial(TUTORIAL.Story_Entry));
+    }
+
+    [Fact]
+    public void WinAtABossClearsTheMemberAndInvitesTheNextStage()
+    {
+        StartStory(STORY_DIFFICULT.Easy, save => (save.storyLevel, save.isReadStory, save.musicState) = (2, true, MUSIC_STATE.Clear));
+
+        var next = MemberConvert.ToKorea(Save.stages[1].category);
+        PressUntil(KeyCode.Space, () => Shown($"Level 4 - {next} (쉬움)"));
+        Assert.True(Shown("졌다... 같이 가자.") && Shown($"{next} 차례다."));
+        Assert.Equal((3, true, MUSIC_STATE.Challenge), (Save.storyLevel, Save.isReadStory, Save.musicState));
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void AfterADefeatTheStageComesBackAtTheFailHpWithTheOfferToLowerTheMode(bool accept)
+    {
+        StartStory(STORY_DIFFICULT.Normal, save =>
+            (save.storyLevel, save.isReadStory, save.isBeforeFail, save.musicState, save.hp, save.failHp) = (1, true, true, MUSIC_STATE.Fail, 10, 200));
+
+        PressUntil(KeyCode.Space, () => Shown("알잘딱 / 난이도를 한 단계 내릴까요?"));
+        Assert.Equal((1, 200, 200), (Save.storyLevel, Save.hp, Save.failHp));
+        Run(0.5f);
+        Input.TapKey(accept ? KeyCode.Return : KeyCode.Escape);
+        Run(0.5f);
+
+        var bundle = BundlePackage.allBundles.Single(b => b.rootFileName == Save.stages[0].readyList[1]);
+        Assert.Equal(accept ? (1, MODE.Messi) : (0, MODE.Angel), (Save.downLevelCount, bundle.sheet.mode));
+        Assert.Equal(accept, Shown("난이도가 한 단계 내려갔습니다."));
+    }
+
+    [Fact]
+    public void HellSkipsToEachMembersBoss()
+    {
+        StartStory(STORY_DIFFICULT.Hell);
+
+        var member = MemberConvert.ToKorea(Save.stages[0].category);
+        PressUntil(KeyCode.Space, () => Shown($"BOSS 1 - {member} (악몽)"));
+        Assert.Equal(2, Save.storyLevel);
+        RunUntil(() => Shown("악몽의 보스!"));
+    }
+
+    [Fact]
+    public void FinalWinRollsCreditsToTheHiddenStageWhoseWinEndsTheStory()
+    {
+        StartStory(STORY_DIFFICULT.Easy, save => (save.storyLevel, save.isReadStory, save.musicState, save.hp) = (12, true, MUSIC_STATE.Clear, 1));
+
+        PressUntil(KeyCode.Return, () => Shown("NEXT STAGE?"));
+        Assert.Equal((15, 350, 1), (Save.storyLevel, Save.hp, BundlePackage.userRecord.storyClearCount[(int)STORY_DIFFICULT.Easy]));
+        PressUntil(KeyCode.Space, () => Shown("Level ??? (쉬움)"));
+        Assert.True(Shown("마지막 상대는 나다."));
+
+        // 히든 스테이지 승리
+        Save.musicState = MUSIC_STATE.Clear;
+        SceneManager.LoadScene("StoryMain");
+        PressUntil(KeyCode.Space, () => Scene == "FinalEnd");
+        Assert.True(Shown("모두 돌아왔다."));
+        Assert.False(Save.isStoryData);
+        RunUntil(() => Scene == "Title");
+    }
+
+    [Fact]
+    public void CardPickAddsTheCardSavesAndUnloads()
+    {
+        Boot();
+        Story.NewSaveFile(STORY_DIFFICULT.Normal);
+        Save.storyLevel = 0;
+        // 처음 보이는 카드가 가질 수 있는 카드인 씨앗
+        int seed = Enumerable.Range(0, 100).First(s =>
+        {
+            Random.InitState(s);
+            return BundlePackage.resourceBundle.GetCardGacha()[0].type == CARD_TYPE.Passive1;
+        });
+        Random.InitState(seed);
+        var card = BundlePackage.resourceBundle.GetCardGacha()[0];
+        Random.InitState(seed);
+
+        bool isEnd = false;
+        CardSelector.onEndSelect += () => isEnd = true;
+        SceneManager.LoadSceneAsync("SelectCard", LoadSceneMode.Additive);
+        PressUntil(KeyCode.Return, () => isEnd);
+        Run(0.1f);
+
+        Assert.True(Shown(card.name));
+        Assert.Equal(card.id, Save.haveCards.Single().id);
+        Assert.Contains(card.name, CryptManager.Decrypt(PlayerPrefs.GetString("USER_STORY")));
+        Assert.Null(UnityEngine.Object.FindObjectOfType<CardSelector>());
+        Assert.Equal("Title", Scene);
     }
 }
