@@ -126,9 +126,14 @@ public class StoryTests : GameTest
     }
 
     [Fact]
-    public void HellSkipsToEachMembersBoss()
+    public void HellSkipsToEachMembersBossAndHeldEscapeSkipsTheIntro()
     {
         StartStory(STORY_DIFFICULT.Hell);
+        RunUntil(() => Shown("이세계 아이돌이 사라졌다!"));
+        Input.PressKey(KeyCode.Escape);
+        RunUntil(() => Save.storyLevel == 0, 3);
+        Input.ReleaseKey(KeyCode.Escape);
+        Assert.False(Shown("멤버들을 다시 찾아오자."));
 
         var member = MemberConvert.ToKorea(Save.stages[0].category);
         PressUntil(KeyCode.Space, () => Shown($"BOSS 1 - {member} (악몽)"));
