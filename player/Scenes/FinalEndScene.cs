@@ -5,8 +5,6 @@ public static partial class Game
 {
     static void BuildFinalEnd()
     {
-        var anim = Add<FinalEnd>("FinalEnd").gameObject.AddComponent<Animation>();
-        anim.AddClip(Clip("FinalEnd", 5f, "OnGoTitle"), "FinalEnd");
-        anim.playAutomatically = true;
+        AddClip(Add<FinalEnd>("FinalEnd").gameObject, "FinalEnd", 5f, "OnGoTitle", true);
     }
 }

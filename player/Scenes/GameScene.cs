@@ -8,13 +8,13 @@ using TMPro;
 
 public static partial class Game
 {
-    static void BuildGame() => BuildPlay<NoteGenerator, GameOver, GearBox>("retry", "goSelect", "goTitle");
+    static void BuildGame() => BuildPlay<NoteGenerator, GameOver, GearBox, CardSe>("retry", "goSelect", "goTitle");
 
     /// <summary>
-    /// The play scene: G is the scene's generator, O its game over, B its gear box; the game over
+    /// The play scene: G is the scene's generator, O its game over, B its gear box, S its card sounds; the game over
     /// menu's buttons send the given close commands to the generator.
     /// </summary>
-    public static G BuildPlay<G, O, B>(params string[] overMenu) where G : NoteGenerator where O : GameOver where B : GearBox
+    public static G BuildPlay<G, O, B, S>(params string[] overMenu) where G : NoteGenerator where O : GameOver where B : GearBox where S : CardSe
     {
         AddPopups();
         var canvas = new GameObject("Canvas").transform;
@@ -74,7 +74,7 @@ public static partial class Game
             .Set("onClosePause", Listener<string>(generator.OnCloseOption));
 
         var seEffect = GameObject.CreatePrefab("CardSeEffect").AddComponent<CardSeEffect>();
-        var cardSe = Add<CardSe>("CardSe", canvas)
+        var cardSe = Add<S>("CardSe", canvas)
             .Set("seEffect", seEffect)
             .Set("clips", new[] { GameAssets.Clip("ActiveCard"), GameAssets.Clip("Recovery"), GameAssets.Clip("ShieldActive") });
 

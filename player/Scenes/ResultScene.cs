@@ -44,7 +44,8 @@ public static partial class Game
             scores[i] = Add<ResultScore>("Score" + i, canvas);
 
         var hotKeys = Add<CanvasGroup>("HotKeys", canvas);
-        manager.Set("userInfo", Add<UserInfo>("UserInfo", canvas))
+        manager.Set("talkerPrefab", StoryTalkerPrefab())
+            .Set("userInfo", Add<UserInfo>("UserInfo", canvas))
             .Set("levelPanel", Add<LevelPanel>("LevelPanel", canvas))
             .Set("resultMusicInfo", info)
             .Set("rank", rank)

@@ -14,11 +14,8 @@ public static partial class Game
         var main = Add<StoryMain>("StoryMain");
 
         // 여는 애니메이션이 끝나면 입력을 받음, 화면 가림 애니메이션 끝에 로딩 시작
-        var open = main.gameObject.AddComponent<Animation>();
-        open.AddClip(Clip("StoryMainOpen", 1f, "OnEndFadeIn"), "StoryMainOpen");
-        open.playAutomatically = true;
-        var screenMask = main.gameObject.AddComponent<Animation>();
-        screenMask.AddClip(Clip("ScreenMask", 0.5f, "OnLoading"), "ScreenMask");
+        AddClip(main.gameObject, "StoryMainOpen", 1f, "OnEndFadeIn", true);
+        var screenMask = AddClip(main.gameObject, "ScreenMask", 0.5f, "OnLoading");
 
         var option = Add<OptionHandler>("OptionHandler").Set("optionType", Option.SCENE.Story);
         var onClose = new UnityEvent<string>();
@@ -51,16 +48,6 @@ public static partial class Game
             .Set("plusTutorial", Tutorial("PlusTutorial", 1))
             .Set("hellTutorial", Tutorial("HellTutorial", 1))
             .Set("waveImages", Enumerable.Range(0, 6).Select(i => new GameObject("Wave" + i)).ToArray());
-    }
-
-    /// <summary>
-    /// A blank clip of the given length that calls the named method at its end.
-    /// </summary>
-    static AnimationClip Clip(string name, float length, string endEvent)
-    {
-        var clip = new AnimationClip(name, length);
-        clip.AddEvent(new AnimationEvent { time = length, functionName = endEvent });
-        return clip;
     }
 
     static LoadingPanel LoadingPanel(string name) => Add<LoadingPanel>(name).Set("levelPanel", Add<LevelPanel>("LevelPanel"));

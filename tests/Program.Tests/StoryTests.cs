@@ -188,4 +188,78 @@ public class StoryTests : GameTest
         Assert.Null(UnityEngine.Object.FindObjectOfType<CardSelector>());
         Assert.Equal("Title", Scene);
     }
+
+    // 한 판 : stage 0 을 member 로 바꿔 level 의 곡 (메시) 을, 누르지 않는 노트 (ms) 로
+    void PlayStage(STORY_DIFFICULT difficult, STORY_CATEGORY member, int level, int hp, params int[] notes)
+    {
+        Boot();
+        Story.NewSaveFile(difficult);
+        Save.stages[0] = new Stage(member, "INE_1", "INE_2", "INE_3");
+        (Save.storyLevel, Save.isReadStory, Save.hp, Save.failHp) = (level, true, hp, hp);
+        BundlePackage.user.isStoryMode = true;
+        var bundle = BundlePackage.allBundles.First(b => b.rootFileName == Save.stages[0].readyList[level % 3]);
+        bundle.ChangeMode(MODE.Messi);
+        BundlePackage.user.selectedBundle = bundle;
+        bool loaded = false;
+        bundle.UpdateMusic(() => loaded = true);
+        RunUntil(() => loaded);
+        bundle.sheet.notes = notes.Select(ms => new NoteData { type = NOTE.Single, index = 0, headMilliSec = ms, tailMilliSec = ms }).ToArray();
+        SceneManager.LoadScene("StoryGame");
+    }
+
+    [Fact]
+    public void BossStageWinKeepsHpUsesItemsAndGoesThroughResultAndCardPickToTheNextStage()
+    {
+        PlayStage(STORY_DIFFICULT.Easy, STORY_CATEGORY.INE, 2, 300, 4000, 4500, 6000);
+        Save.haveCards.Add(new HaveCard(BundlePackage.resourceBundle.GetCard(CARD.Subscribe, 1)));
+
+        // 아이네 : 체력 절반, 참나무 : 5 초 동안 피해를 막음
+        RunUntil(() => Scene == "Result", 30);
+        Assert.True(Shown("현재 체력 절반 감소!!") && Shown("참나무"));
+        Assert.Equal(150, Save.hp);
+        Assert.Equal(new[] { CARD.Tree, CARD.Snail }, Save.haveCards.Select(c => c.id));
+
+        PressUntil(KeyCode.Return, () => Scene == "StoryMain");
+        Assert.True(Shown("3번째 승리!") && Shown("[Scene+] SelectCard") && Shown("[Scene-] SelectCard"));
+        PressUntil(KeyCode.Space, () => Shown("NEXT STAGE"));
+        Assert.Equal(3, Save.storyLevel);
+    }
+
+    [Theory]
+    [InlineData(STORY_CATEGORY.JINGBURGER, "모든 스킬 효과 제거!!", 270)]
+    [InlineData(STORY_CATEGORY.GOSEGU, "노트의 속도가 줄어든다!!", 300)]
+    [InlineData(STORY_CATEGORY.VIICHAN, "노트 판정 범위 30% 감소!!", 300)]
+    [InlineData(STORY_CATEGORY.LILPA, null, 300)]
+    public void BossSkillsAtTheThirdSong(STORY_CATEGORY boss, string popup, int hp)
+    {
+        PlayStage(STORY_DIFFICULT.Easy, boss, 2, 300, 4000, 4500, 6000);
+        float speed = BundlePackage.user.UserSpeed;
+        bool slowed = false, muted = false;
+        RunUntil(() =>
+        {
+            slowed |= BundlePackage.user.UserSpeed != speed;
+            muted |= DirectWav.isMute;
+            return Scene == "Result";
+        }, 30);
+
+        // 징버거는 카드를 막아 참나무 없이 세 번 맞음, 고세구의 배속은 끝나면 돌아옴, 릴파는 소리를 끔
+        Assert.True(popup == null || Shown(popup));
+        Assert.Equal(hp, Save.hp);
+        Assert.Equal((boss == STORY_CATEGORY.GOSEGU, boss == STORY_CATEGORY.LILPA), (slowed, muted));
+        Assert.Equal(speed, BundlePackage.user.UserSpeed);
+    }
+
+    [Theory]
+    [InlineData(STORY_DIFFICULT.Normal, "StoryMain")]
+    [InlineData(STORY_DIFFICULT.Hell, "Title")]
+    public void DefeatSavesTheFailThenStoryMainOrAHellRunEnds(STORY_DIFFICULT difficult, string next)
+    {
+        PlayStage(difficult, STORY_CATEGORY.INE, 0, 10, 3000);
+
+        RunUntil(() => Shown("1번째 패배..."), 30);
+        Assert.Equal((true, MUSIC_STATE.Fail, 0), (Save.isBeforeFail, Save.musicState, Save.hp));
+        Assert.Equal(difficult == STORY_DIFFICULT.Hell ? (10, false) : (11, true), (Save.failHp, Save.isStoryData));
+        PressUntil(KeyCode.Return, () => Scene == next);
+        Assert.Equal(difficult == STORY_DIFFICULT.Hell, Shown("아아아아아아아아아아아!!!"));
+    }
 }
