@@ -96,14 +96,19 @@ public class StoryTests : GameTest
     }
 
     [Fact]
-    public void WinAtABossClearsTheMemberAndInvitesTheNextStage()
+    public void WinAtABossClearsTheMemberAndInvitesTheNextStageOneModeLowerWithSubscribe()
     {
-        StartStory(STORY_DIFFICULT.Easy, save => (save.storyLevel, save.isReadStory, save.musicState) = (2, true, MUSIC_STATE.Clear));
+        StartStory(STORY_DIFFICULT.Normal, save =>
+        {
+            (save.storyLevel, save.isReadStory, save.musicState) = (2, true, MUSIC_STATE.Clear);
+            save.haveCards.Add(new HaveCard(BundlePackage.resourceBundle.GetCard(CARD.Subscribe, 1)));
+        });
 
         var next = MemberConvert.ToKorea(Save.stages[1].category);
-        PressUntil(KeyCode.Space, () => Shown($"Level 4 - {next} (쉬움)"));
+        PressUntil(KeyCode.Space, () => Shown($"Level 4 - {next} (보통)"));
         Assert.True(Shown("졌다... 같이 가자.") && Shown($"{next} 차례다."));
         Assert.Equal((3, true, MUSIC_STATE.Challenge), (Save.storyLevel, Save.isReadStory, Save.musicState));
+        Assert.Equal(MODE.Messi, BundlePackage.allBundles.Single(b => b.rootFileName == Save.stages[1].readyList[0]).sheet.mode);
     }
 
     [Theory]
