@@ -35,7 +35,6 @@ public static class GameAssets
         resource
             .Set("backgrounds", Blanks("b00", "b01", "b02"))
             .Set("characters", Blanks(members.Select(k => k + "01").ToArray()))
-            .Set("voices", members.Select(k => Clip(k + "09")).ToArray())
             .Set("cardSprites", Blanks(cards))
             .Set("cardFrames", Blanks(Enum.GetNames(typeof(CARD_TYPE))))
             .Set("cardTypeColors", Enum.GetNames(typeof(CARD_TYPE)).Select(_ => Color.white).ToArray())
@@ -46,7 +45,7 @@ public static class GameAssets
             .Set("archiveFrames", Blanks(Enum.GetNames(typeof(Lordetra.Archive.ARCHIVE_RANK)).Take((int)Lordetra.Archive.ARCHIVE_RANK.Count).ToArray()))
             .Set("archiveSprites", Blanks(Enum.GetNames(typeof(ARCHIVEMENT)).Select(n => n.ToLower()).ToArray()))
             .Set("icons", Blanks(Enum.GetNames(typeof(ICON_ID)).Select(n => "icon_" + n.ToLower()).ToArray()))
-            .Set("voices", Enumerable.Range(1, 6).Select(i => Clip("a0" + i)).ToArray()) // 결과 코멘트 (등급별)
+            .Set("voices", Enumerable.Range(1, 6).Select(i => Clip("a0" + i)).Concat(members.Select(k => Clip(k + "09"))).ToArray()) // 결과 코멘트 (등급별), 멤버
             .Set("gearBundles", Enumerable.Range(0, (int)SKIN_ID.MAX).Select(i => Gear((SKIN_ID)i)).ToArray());
     }
 

@@ -17,11 +17,11 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         PlayerLoop.Reset();
+        Windows.ResetWindow();
         var root = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
         dataPath = Path.Combine(root, "Data");
         Copy(Path.Combine(AppContext.BaseDirectory, "Data"), dataPath);
         BundlePackage.allBundles = null;
-        Windows.ResetWindow();
         Game.Boot(dataPath);
     }
 
