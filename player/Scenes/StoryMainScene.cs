@@ -3,7 +3,6 @@
 // handler, the loading panels and the screen mask whose clip starts the loading.
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 public static partial class Game
@@ -17,10 +16,7 @@ public static partial class Game
         AddClip(main.gameObject, "StoryMainOpen", 1f, "OnEndFadeIn", true);
         var screenMask = AddClip(main.gameObject, "ScreenMask", 0.5f, "OnLoading");
 
-        var option = Add<OptionHandler>("OptionHandler").Set("optionType", Option.SCENE.Story);
-        var onClose = new UnityEvent<string>();
-        onClose.AddListener(main.OnCloseOption);
-        option.Set("onClosePause", onClose);
+        Add<OptionHandler>("OptionHandler").Set("optionType", Option.SCENE.Story).Set("onClosePause", Listener<string>(main.OnCloseOption));
 
         Add<MainLoading>("MainLoading").Set("panel", LoadingPanel("MainLoadingPanel"));
         Add<LoadingFader>("LoadingFader").Set("panel", LoadingPanel("LoadingFaderPanel"));
