@@ -2,6 +2,7 @@
 // Unity keeps an asset loaded across scenes. Art is blank: sprites are 1x1 placeholders named as
 // the game looks them up.
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 
@@ -25,9 +26,15 @@ public static class GameAssets
         story = ScriptableObject.CreateInstance<StoryBundle>();
         user = ScriptableObject.CreateInstance<UserBundle>();
 
+        // 스토리 CSV (intro 와 멤버별), 멤버 그림과 목소리 (<key>01, <key>09)
+        story.storys = Directory.GetFiles(Path.Combine(Application.dataPath, "Story"), "*.csv")
+            .Select(f => new TextAsset(File.ReadAllText(f)) { name = Path.GetFileNameWithoutExtension(f) }).ToArray();
+        var members = Enumerable.Range(0, (int)STORY_CATEGORY.WAKGOOD + 1).Select(i => ((STORY_CATEGORY)i).ToKey()).ToArray();
+
         string[] cards = { "break", "tree", "noobpro", "trueeye", "falseeye", "penchi", "snail", "tool", "bmw", "wakcho", "subscribe", "water", "gomem", "pop", "thief", "drops" };
         resource
             .Set("backgrounds", Blanks("b00", "b01", "b02"))
+            .Set("characters", Blanks(members.Select(k => k + "01").ToArray()))
             .Set("cardSprites", Blanks(cards))
             .Set("cardFrames", Blanks(Enum.GetNames(typeof(CARD_TYPE))))
             .Set("cardTypeColors", Enum.GetNames(typeof(CARD_TYPE)).Select(_ => Color.white).ToArray())
@@ -39,7 +46,7 @@ public static class GameAssets
             .Set("archiveSprites", Blanks(Enum.GetNames(typeof(ARCHIVEMENT)).Select(n => n.ToLower()).ToArray()))
             .Set("icons", Blanks(new[] { ("icon", typeof(ICON_ID)), ("hit", typeof(HIT_ID)), ("skin", typeof(SKIN_ID)) }
                 .SelectMany(t => Enum.GetNames(t.Item2).Select(n => t.Item1 + "_" + n.ToLower())).ToArray()))
-            .Set("voices", Enumerable.Range(1, 6).Select(i => Clip("a0" + i)).ToArray()) // 결과 코멘트 (등급별)
+            .Set("voices", Enumerable.Range(1, 6).Select(i => Clip("a0" + i)).Concat(members.Select(k => Clip(k + "09"))).ToArray()) // 결과 코멘트 (등급별), 멤버
             .Set("gearBundles", Enumerable.Range(0, (int)SKIN_ID.MAX).Select(i => Gear((SKIN_ID)i)).ToArray());
     }
 

@@ -94,10 +94,10 @@ public static partial class Game
         random.Set("levelToggles", MainToggles("RandomLevel", 25, random.transform))
             .Set("buttons", new UIButton[]
             {
-                Add<MainRandomButton>("Min", random.transform).Set("onSubmit", MainEvent(random.ClosePanel)),
-                Add<MainRandomButton>("Max", random.transform).Set("type", maxType).Set("onSubmit", MainEvent(random.ClosePanel)),
+                Add<MainRandomButton>("Min", random.transform).Set("onSubmit", UnityCall(random.ClosePanel)),
+                Add<MainRandomButton>("Max", random.transform).Set("type", maxType).Set("onSubmit", UnityCall(random.ClosePanel)),
             })
-            .Set("onClose", MainEvent(() => random.gameObject.SetActive(false)));
+            .Set("onClose", UnityCall(() => random.gameObject.SetActive(false)));
         random.gameObject.SetActive(false);
         return random;
     }
@@ -121,7 +121,7 @@ public static partial class Game
 
         closet.Set("gearPreveiw", preview)
             .Set("buttons", new[] { Row(ICON_TYPE.HIT), Row(ICON_TYPE.SKIN) })
-            .Set("onClose", MainEvent(closet.OnCloseCloset));
+            .Set("onClose", UnityCall(closet.OnCloseCloset));
         closet.gameObject.SetActive(false);
         return closet;
     }
@@ -137,13 +137,13 @@ public static partial class Game
         var modes = Enumerable.Range(0, (int)MODE.None).Select(i =>
         {
             var button = Add<EquipModeButton>("EquipMode" + (MODE)i, equip.transform);
-            return button.Set("onSubmit", MainEvent(() => equip.OnSubmitMode(i)));
+            return button.Set("onSubmit", UnityCall(() => equip.OnSubmitMode(i)));
         }).ToArray();
         var cards = Enumerable.Range(0, 8).Select(i =>
         {
             var button = Add<UIButtonSelected>("EquipCard" + i, equip.transform)
-                .Set("onSubmit", MainEvent(() => equip.OnEquipCard(i)))
-                .Set("onSelected", MainEvent(() => equip.OnSelectedCard(i)));
+                .Set("onSubmit", UnityCall(() => equip.OnEquipCard(i)))
+                .Set("onSelected", UnityCall(() => equip.OnSelectedCard(i)));
             return button;
         }).ToArray();
 
@@ -154,7 +154,7 @@ public static partial class Game
             .Set("buttons", modes.Concat<UIButton>(cards).ToArray())
             .Set("layout", MenuWindow.LAYOUT.Grid)
             .Set("layoutColumn", 4)
-            .Set("onClose", MainEvent(equip.OnCloseEquip));
+            .Set("onClose", UnityCall(equip.OnCloseEquip));
         equip.gameObject.SetActive(false);
         return equip;
     }
@@ -171,7 +171,7 @@ public static partial class Game
                 var button = Add<MainSortButton>("Sort" + i, sort.transform);
                 return (UIButton)button.Set("titleTexts", new TMP_Text[] { Add<TextMeshProUGUI>("Title", button.transform) });
             }).ToArray())
-            .Set("onClose", MainEvent(sort.Close));
+            .Set("onClose", UnityCall(sort.Close));
         sort.gameObject.SetActive(false);
         return sort;
     }
@@ -184,12 +184,12 @@ public static partial class Game
         MainClip(anim, "CenterPanelClose", 0.2f, "OnEndCloseAnim");
 
         var item = GameObject.CreatePrefab("IconItem").AddComponent<IconItem>();
-        item.Set("onSubmit", MainEvent(item.OnEquipIcon));
+        item.Set("onSubmit", UnityCall(item.OnEquipIcon));
         icons.Set("itemParent", MainRect("IconItems", icons.transform))
             .Set("itemPrefab", item)
             .Set("layout", MenuWindow.LAYOUT.Grid)
             .Set("layoutColumn", 4)
-            .Set("onClose", MainEvent(icons.Close));
+            .Set("onClose", UnityCall(icons.Close));
         icons.gameObject.SetActive(false);
         return icons;
     }
@@ -220,13 +220,6 @@ public static partial class Game
         var pivot = MainRect(name, parent);
         MainRect("Placeholder", pivot);
         return pivot;
-    }
-
-    static UnityEvent MainEvent(UnityAction action)
-    {
-        var e = new UnityEvent();
-        e.AddListener(action);
-        return e;
     }
 
     static void MainClip(Animation anim, string name, float length, string functionName)

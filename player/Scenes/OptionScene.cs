@@ -47,13 +47,13 @@ public static partial class Game
         var gear = SubWindow<OptionGear>("GameSetting", root.transform, menu);
         var video = Texts(Add<OptionGameSetting>("VideoShow", gear.transform).Set("type", OptionGameSetting.GAME_SETTING.Video), "settingTexts");
         var position = Texts(Add<OptionGameSetting>("GearPosition", gear.transform).Set("type", OptionGameSetting.GAME_SETTING.GearPosition), "settingTexts");
-        video.Set("onChangeSettings", Event(gear.OnUpdateVideoShow));
-        position.Set("onChangeSettings", Event(gear.OnUpdateGearPosition));
+        video.Set("onChangeSettings", UnityCall(gear.OnUpdateVideoShow));
+        position.Set("onChangeSettings", UnityCall(gear.OnUpdateGearPosition));
         gear.Set("buttons", new UIButton[]
         {
             video, position,
-            Volumn("VideoBrightness", OptionVolumn.VOLUMN.VideoBrightness, gear.transform).Set("onChangeVolumn", Event(gear.OnUpdateVideoBrightness)),
-            Volumn("GearBrightness", OptionVolumn.VOLUMN.GearBrightness, gear.transform).Set("onChangeVolumn", Event(gear.OnUpdateGearBrightness)),
+            Volumn("VideoBrightness", OptionVolumn.VOLUMN.VideoBrightness, gear.transform).Set("onChangeVolumn", UnityCall(gear.OnUpdateVideoBrightness)),
+            Volumn("GearBrightness", OptionVolumn.VOLUMN.GearBrightness, gear.transform).Set("onChangeVolumn", UnityCall(gear.OnUpdateGearBrightness)),
         });
         var preview = Add<GearPreview>("GearPreview", gear.transform);
         var pivots = new[] { "PivotBasement", "PivotBase" }.Select(name =>
@@ -143,12 +143,5 @@ public static partial class Game
     {
         var volumn = Add<OptionVolumn>(name, parent).Set("type", type);
         return volumn.Set("volumnToggles", Enumerable.Range(0, 10).Select(i => Add<Toggle>("Bar" + i, volumn.transform)).ToArray());
-    }
-
-    static UnityEvent Event(UnityAction action)
-    {
-        var e = new UnityEvent();
-        e.AddListener(action);
-        return e;
     }
 }

@@ -48,7 +48,7 @@ public static partial class Game
                 .Set("hotKeys", Enumerable.Range(0, 4).Select(i => (TMP_Text)Add<TextMeshProUGUI>("HotKey" + i, root.transform)).ToArray());
             var onHitOffset = new UnityEvent<JUDGE, double, double>();
             onHitOffset.AddListener(guide.OnHitMilliText);
-            judgement.Set("onHitOffset", onHitOffset).Set("onEndJudge", Event(guide.OnEndJudgement));
+            judgement.Set("onHitOffset", onHitOffset).Set("onEndJudge", UnityCall(guide.OnEndJudgement));
             onClosePause.AddListener(_ => judgement.OnCloseOption());
 
             var tutorial = Add<StoryTutorial>("Tutorial", root.transform);
