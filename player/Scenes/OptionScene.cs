@@ -107,7 +107,7 @@ public static partial class Game
             (Option.SCENE.Title, $"continue {settings} System Data timming"),
             (Option.SCENE.Main, $"continue {settings} System Data timming goTitle exitGame"),
             (Option.SCENE.Game, $"continue retry goSelect {settings} goTitle"),
-            (Option.SCENE.Story, $"continue retry goStory {settings} goTitle"),
+            (Option.SCENE.Story, $"continue goStory {settings} goTitle"),
             (Option.SCENE.Editor, $"continue {settings}"),
             (Option.SCENE.Timming, $"continue {settings}"),
         };
