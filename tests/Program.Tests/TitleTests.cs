@@ -77,8 +77,7 @@ public class TitleTests : GameTest
         Assert.Equal(1, JsonUtility.FromJson<User>(SavedUser).TitleIndex);
     }
 
-    // 새 스토리 : 고른 난이도로 StoryBundle.NewSaveFile. 그 뒤 StoryMain 은 스토리 곡 목록이 있어야 함
-    // (멤버마다 세 곡 이상, 이세돌, 왁굳 곡), 기본 데이터의 세 곡으로는 NewSaveFile 에서 멈춤
+    // 새 스토리 : 고른 난이도로 StoryBundle.NewSaveFile, 그 뒤 StoryMain
     [Fact]
     public void NewStoryWithoutSaveStartsWithTheDifficulty()
     {
@@ -91,6 +90,8 @@ public class TitleTests : GameTest
         Key("Return", 1f);
         Assert.DoesNotContain("YES", ScreenText.Lines);
         Assert.Equal(STORY_DIFFICULT.Hard, BundlePackage.story.value.difficult);
+        Assert.Equal("StoryMain", SceneManager.GetActiveScene().name);
+        Assert.True(BundlePackage.user.isStoryMode);
     }
 
     [Fact]
