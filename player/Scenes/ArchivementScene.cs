@@ -27,9 +27,7 @@ public static partial class Game
         open.AddEvent(new AnimationEvent { time = 0.5f, functionName = "OnEndShow" });
         anim.AddClip(open, open.name);
 
-        var close = new AnimationClip(closeName, 0.4f);
-        close.AddEvent(new AnimationEvent { time = 0.4f, functionName = onEndClose });
-        anim.AddClip(close, closeName);
+        Clip(anim, closeName, 0.4f, onEndClose);
         anim.playAutomatically = true;
         return anim;
     }

@@ -43,22 +43,17 @@ public static partial class Game
         Add<EditGearBox>("GearBox", canvas).Set("gearContents", new[] { gear });
 
         // 기어는 스킨 프리팹으로 바뀜
-        var gearBackPivot = new GameObject("GearBackPivot").transform;
-        gearBackPivot.SetParent(gear, false);
-        var gearBasePivot = new GameObject("GearBasePivot").transform;
-        gearBasePivot.SetParent(gear, false);
+        var gearBackPivot = Pivot("GearBackPivot", gear);
+        var gearBasePivot = Pivot("GearBasePivot", gear);
         var gearBack = Add<GearBack>("GearBack", gearBackPivot);
         var gearBase = Add<GearBase>("GearBase", gearBasePivot);
 
         // 움직이는 채보 : 싱크 피벗 아래에 비트 라인(레이캐스트 대상), 노트, 롱노트 시작점
         var generator = Add<EditGenerator>("Generator", gear);
-        var syncPivot = new GameObject("SyncPivot").transform;
-        syncPivot.SetParent(generator.transform, false);
+        var syncPivot = Pivot("SyncPivot", generator.transform);
         var beatParent = Add<GraphicRaycaster>("BeatParent", syncPivot);
-        var notes = new GameObject("Notes").transform;
-        notes.SetParent(syncPivot, false);
-        var startLine = new GameObject("StartLine").transform;
-        startLine.SetParent(syncPivot, false);
+        var notes = Pivot("Notes", syncPivot);
+        var startLine = Pivot("StartLine", syncPivot);
         var beatManager = generator.gameObject.AddComponent<EditBeatBarManager>()
             .Set("beatParent", beatParent.transform)
             .Set("beatPrefab", BeatBarPrefab());
@@ -104,8 +99,7 @@ public static partial class Game
 
         // 파일 창 : 제목과 목록은 패널 밖 (화면에 출력)
         var directory = Add<EditDirectory>("EditDirectory", ui);
-        var filePanel = new GameObject("FilePanel");
-        filePanel.transform.SetParent(directory.transform, false);
+        var filePanel = Pivot("FilePanel", directory.transform).gameObject;
         var fileParent = Place(Add<VerticalLayoutGroup>("Files", directory.transform), 1400, 600, 400, 400, 0.5f);
         var filePrefab = Add<EditFile>("File", fileParent.transform);
         var fileName = Add<Text>("FileName", filePrefab.transform);
@@ -122,8 +116,7 @@ public static partial class Game
 
         // 노래 정보 창
         var musicInfo = Add<EditMusicInfo>("EditMusicInfo", ui);
-        var infoPanel = new GameObject("InfoPanel");
-        infoPanel.transform.SetParent(musicInfo.transform, false);
+        var infoPanel = Pivot("InfoPanel", musicInfo.transform).gameObject;
         musicInfo
             .Set("panel", infoPanel)
             .Set("titleField", Field("Title", infoPanel.transform, 1400, 700))

@@ -32,7 +32,7 @@ public static partial class Game
         var beat = Inactive<BeatBar>("BeatBar", canvas);
         beat.Set("barLine", Add<BeatBarLine>("BarLine", beat.transform));
         var beats = generator.gameObject.AddComponent<BeatBarManager>()
-            .Set("beatParent", (RectTransform)Pivot("Beats", generator.transform))
+            .Set("beatParent", Pivot("Beats", generator.transform))
             .Set("beatPrefab", beat);
 
         var single = Template<Note>("Note", canvas);

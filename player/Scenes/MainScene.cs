@@ -22,15 +22,15 @@ public static partial class Game
 
         // 재생 시 화면 가림 (OnLoading), 씬 시작 페이드인이 끝나면 입력을 연다 (OnEndFadeIn)
         var mask = lister.gameObject.AddComponent<Animation>();
-        MainClip(mask, "ScreenMask", 0.5f, "OnLoading");
+        Clip(mask, "ScreenMask", 0.5f, "OnLoading");
         var intro = lister.gameObject.AddComponent<Animation>();
-        MainClip(intro, "MainFadeIn", 1f, "OnEndFadeIn");
+        Clip(intro, "MainFadeIn", 1f, "OnEndFadeIn");
         intro.playAutomatically = true;
 
         // 곡 막대 : 선택은 위에서 다섯 번째, 보이는 칸은 막대 수만큼
-        var view = MainRect("MusicView", root);
+        var view = Pivot("MusicView", root);
         view.sizeDelta = new Vector2(800f, MAIN_BAR_OFFSET * (MAIN_BARS - 1) + 40f);
-        var barRect = MainRect("MusicBars", view);
+        var barRect = Pivot("MusicBars", view);
         var bars = new MainMusicBar[MAIN_BARS];
         for (int i = 0; i < bars.Length; i++)
         {
@@ -54,7 +54,7 @@ public static partial class Game
         se.AddComponent<AudioSource>();
         var tutorial = Add<StoryTutorial>("NormalTutorial", root);
         tutorial.Set("seEffectPrefab", se.AddComponent<SeEffect>())
-            .Set("panels", Enumerable.Range(0, 8).Select(i => MainRect("TutorialPanel" + i, tutorial.transform).gameObject).ToArray())
+            .Set("panels", Enumerable.Range(0, 8).Select(i => Pivot("TutorialPanel" + i, tutorial.transform).gameObject).ToArray())
             .Set("tutorialEvent", tutorialEvent);
         tutorial.gameObject.SetActive(false);
 
@@ -107,8 +107,8 @@ public static partial class Game
     {
         var closet = Add<ClosetManager>("Closet", root);
         var anim = closet.GetComponent<Animation>();
-        MainClip(anim, "OpenCloset", 0.3f, null);
-        MainClip(anim, "CloseCloset", 0.3f, "OnEndClose");
+        Clip(anim, "OpenCloset", 0.3f);
+        Clip(anim, "CloseCloset", 0.3f, "OnEndClose");
 
         var preview = Add<GearPreview>("GearPreview", closet.transform);
         preview.Set("pivotBasement", MainPivot("PivotBasement", preview.transform))
@@ -131,8 +131,8 @@ public static partial class Game
     {
         var equip = Add<EquipManager>("Equip", root);
         var anim = equip.GetComponent<Animation>();
-        MainClip(anim, "OpenEquip", 0.3f, null);
-        MainClip(anim, "CloseEquip", 0.3f, "OnEndClose");
+        Clip(anim, "OpenEquip", 0.3f);
+        Clip(anim, "CloseEquip", 0.3f, "OnEndClose");
 
         var modes = Enumerable.Range(0, (int)MODE.None).Select(i =>
         {
@@ -164,7 +164,7 @@ public static partial class Game
     {
         var sort = Add<MainSort>("Sort", root);
         var anim = sort.gameObject.AddComponent<Animation>();
-        MainClip(anim, "CenterPanelClose", 0.2f, "OnEndCloseAnim");
+        Clip(anim, "CenterPanelClose", 0.2f, "OnEndCloseAnim");
         sort.Set("anim", anim)
             .Set("buttons", Enumerable.Range(0, 8).Select(i =>
             {
@@ -181,11 +181,11 @@ public static partial class Game
     {
         var icons = Add<IconManager>("Icons", root);
         var anim = icons.gameObject.AddComponent<Animation>();
-        MainClip(anim, "CenterPanelClose", 0.2f, "OnEndCloseAnim");
+        Clip(anim, "CenterPanelClose", 0.2f, "OnEndCloseAnim");
 
         var item = GameObject.CreatePrefab("IconItem").AddComponent<IconItem>();
         item.Set("onSubmit", UnityCall(item.OnEquipIcon));
-        icons.Set("itemParent", MainRect("IconItems", icons.transform))
+        icons.Set("itemParent", Pivot("IconItems", icons.transform))
             .Set("itemPrefab", item)
             .Set("layout", MenuWindow.LAYOUT.Grid)
             .Set("layoutColumn", 4)
@@ -199,7 +199,7 @@ public static partial class Game
     {
         var panel = Add<LoadingPanel>("LoadingPanel", parent);
         return panel.Set("levelPanel", Add<LevelPanel>("LevelPanel", panel.transform))
-            .Set("modePanels", Enumerable.Range(0, 8).Select(i => MainRect("ModePanel" + i, panel.transform).gameObject).ToArray());
+            .Set("modePanels", Enumerable.Range(0, 8).Select(i => Pivot("ModePanel" + i, panel.transform).gameObject).ToArray());
     }
 
     static Sprite[] RankSprites() => Enumerable.Range(0, (int)RANK.Mark).Select(i => GameAssets.Blank(((RANK)i).ToString())).ToArray();
@@ -207,26 +207,11 @@ public static partial class Game
     static Toggle[] MainToggles(string name, int count, Transform parent) =>
         Enumerable.Range(0, count).Select(i => Add<Toggle>(name + i, parent)).ToArray();
 
-    static RectTransform MainRect(string name, Transform parent)
-    {
-        var go = new GameObject(name);
-        if (parent != null) go.transform.SetParent(parent, false);
-        return (RectTransform)go.transform;
-    }
-
     // 미리보기 기어가 들어갈 자리 : 첫 자식은 GearPreview 가 지운다
     static RectTransform MainPivot(string name, Transform parent)
     {
-        var pivot = MainRect(name, parent);
-        MainRect("Placeholder", pivot);
+        var pivot = Pivot(name, parent);
+        Pivot("Placeholder", pivot);
         return pivot;
-    }
-
-    static void MainClip(Animation anim, string name, float length, string functionName)
-    {
-        var clip = new AnimationClip(name, length);
-        if (functionName != null)
-            clip.AddEvent(new AnimationEvent { time = length, functionName = functionName });
-        anim.AddClip(clip, name);
     }
 }

@@ -14,11 +14,7 @@ public static partial class Game
     static void BuildOption()
     {
         var root = new GameObject("Option");
-        var anim = root.AddComponent<Animation>();
-        anim.AddClip(new AnimationClip("Option_Show", 0.3f), "Option_Show");
-        var closeClip = new AnimationClip("Option_Close", 0.3f);
-        closeClip.AddEvent(new AnimationEvent { time = 0.3f, functionName = "OnClose" });
-        anim.AddClip(closeClip, "Option_Close");
+        Clip(AddClip(root, "Option_Show", 0.3f), "Option_Close", 0.3f, "OnClose");
         var option = root.AddComponent<Option>();
         AddPopups(root.transform);
 
@@ -58,9 +54,8 @@ public static partial class Game
         var preview = Add<GearPreview>("GearPreview", gear.transform);
         var pivots = new[] { "PivotBasement", "PivotBase" }.Select(name =>
         {
-            var pivot = new GameObject(name).transform;
-            pivot.SetParent(preview.transform, false);
-            new GameObject("Gear").transform.SetParent(pivot, false);
+            var pivot = Pivot(name, preview.transform);
+            Pivot("Gear", pivot);
             return pivot;
         }).ToArray();
         preview.Set("pivotBasement", pivots[0]).Set("pivotBase", pivots[1])
@@ -74,9 +69,7 @@ public static partial class Game
 
         // 키 : 네 라인, 누르면 다음 키 입력으로 변경
         var keys = SubWindow<OptionKeyManager>("KeySetting", root.transform, menu).Set("layout", MenuWindow.LAYOUT.Horizontal);
-        var keyPopup = Add<Animation>("KeyPopup", keys.transform);
-        keyPopup.AddClip(new AnimationClip("PopupSideOpen", 0.2f), "PopupSideOpen");
-        keyPopup.AddClip(new AnimationClip("PopupSideClose", 0.2f), "PopupSideClose");
+        var keyPopup = Clip(Clip(Add<Animation>("KeyPopup", keys.transform), "PopupSideOpen", 0.2f), "PopupSideClose", 0.2f);
         var keyButtons = Enumerable.Range(0, 4).Select(i => Button<OptionKey>("Key" + i, keys.transform, () => keys.OnChangeKey(i))).ToArray();
         keys.Set("popupAnim", keyPopup).Set("keys", keyButtons).Set("buttons", keyButtons.Cast<UIButton>().ToArray());
 

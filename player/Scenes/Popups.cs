@@ -8,8 +8,7 @@ public static partial class Game
     static void AddPopups(Transform parent = null)
     {
         var popup = Add<Popup>("Popup", parent);
-        var panel = new GameObject("PopupPanel");
-        panel.transform.SetParent(popup.transform, false);
+        var panel = Pivot("PopupPanel", popup.transform).gameObject;
         panel.SetActive(false);
         var buttons = new PopupButton[3];
         for (int i = 0; i < buttons.Length; i++)
@@ -28,11 +27,17 @@ public static partial class Game
     /// </summary>
     static Animation AddClip(GameObject go, string clipName, float length, string endEvent = null, bool playOnShow = false)
     {
-        var anim = go.AddComponent<Animation>();
+        var anim = Clip(go.AddComponent<Animation>(), clipName, length, endEvent);
+        anim.playAutomatically = playOnShow;
+        return anim;
+    }
+
+    // 애니메이션에 빈 클립 하나 더, 끝에 이벤트가 있으면 그 함수를 부름
+    static Animation Clip(Animation anim, string clipName, float length, string endEvent = null)
+    {
         var clip = new AnimationClip(clipName, length);
         if (endEvent != null) clip.AddEvent(new AnimationEvent { time = length, functionName = endEvent });
         anim.AddClip(clip, clipName);
-        anim.playAutomatically = playOnShow;
         return anim;
     }
 }

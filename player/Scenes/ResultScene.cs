@@ -25,7 +25,7 @@ public static partial class Game
         // 등급 : 나타나는 클립이 끝나면 OnEndAppear 가 반복 클립을 튼다
         var rank = Add<ResultRank>("Rank", canvas);
         var rankAnim = AddClip(rank.gameObject, "Rank_Appear", 1f, "OnEndAppear");
-        rankAnim.AddClip(new AnimationClip("Rank_Loop", 1f), "Rank_Loop");
+        Clip(rankAnim, "Rank_Loop", 1f);
         rank.Set("anim", rankAnim).Set("rankImages", RankImages());
 
         // 코멘트 : 나타나는 클립의 PlayCommant 가 글자를 찍는다

@@ -34,8 +34,7 @@ public static partial class Game
 
         // 처음 방문하면 안내 한 장, 넘길 때 효과음
         var tutorial = Add<StoryTutorial>("Tutorial", shop.transform);
-        var page = new GameObject("TutorialPage");
-        page.transform.SetParent(tutorial.transform, false);
+        var page = Pivot("TutorialPage", tutorial.transform).gameObject;
         var se = GameObject.CreatePrefab("TutorialSE");
         se.AddComponent<AudioSource>();
         tutorial.Set("panels", new[] { page }).Set("seEffectPrefab", se.AddComponent<SeEffect>());

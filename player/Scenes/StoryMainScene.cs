@@ -26,8 +26,7 @@ public static partial class Game
             .Set("rankSprites", Enumerable.Range(0, (int)RANK.Mark + 1).Select(i => GameAssets.Blank(((RANK)i).ToString())).ToArray());
 
         var cardPanel = Add<CardPanel>("CardPanel", main.transform);
-        var cards = new GameObject("Cards");
-        cards.transform.SetParent(cardPanel.transform, false);
+        var cards = Pivot("Cards", cardPanel.transform).gameObject;
         cardPanel.Set("panel", cards).Set("cardParent", cards.transform).Set("cardPrefab", CardPrefab());
 
         main.Set("musicInfo", info)
@@ -91,10 +90,7 @@ public static partial class Game
         StageFlowPanel Panel(string name)
         {
             var panel = Add<StageFlowPanel>(name, flower.transform);
-            var anim = panel.gameObject.AddComponent<Animation>();
-            anim.AddClip(new AnimationClip("StageClear", 1f), "StageClear");
-            anim.AddClip(new AnimationClip("StageStart", 1f), "StageStart");
-            return panel.Set("anim", anim);
+            return panel.Set("anim", Clip(AddClip(panel.gameObject, "StageClear", 1f), "StageStart", 1f));
         }
         var keys = Enumerable.Range(0, (int)STORY_CATEGORY.WAKGOOD + 1).Select(i => ((STORY_CATEGORY)i).ToKey());
         return flower.Set("bundle", GameAssets.story)

@@ -37,8 +37,7 @@ public static partial class Game
         {
             var root = new GameObject("Guide" + type);
             root.SetActive(false);
-            var syncPivot = new GameObject("SyncPivot").transform;
-            syncPivot.SetParent(root.transform, false);
+            var syncPivot = Pivot("SyncPivot", root.transform);
             var guide = Add<TimmingGuide>("TimmingGuide", syncPivot);
             var beat = Add<BeatBar>("BeatBar", guide.transform);
             beat.Set("barLine", Add<BeatBarLine>("BarLine", beat.transform)).gameObject.SetActive(false);
@@ -78,19 +77,11 @@ public static partial class Game
         bgm.Set("guidPanels", guides.Select(g => g.transform.root.gameObject).ToArray());
     }
 
-    static Transform Pivot(string name, Transform parent)
-    {
-        var pivot = new GameObject(name).transform;
-        pivot.SetParent(parent, false);
-        return pivot;
-    }
-
     // 노트 원본 : 꺼둔 채로 씬에 둠
     static T Template<T>(string name, Transform parent) where T : Note
     {
-        var note = Add<T>(name, parent);
+        var note = Inactive<T>(name, parent);
         note.rectTransform = (RectTransform)note.transform;
-        note.gameObject.SetActive(false);
         return note;
     }
 }

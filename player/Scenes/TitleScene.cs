@@ -22,10 +22,8 @@ public static partial class Game
         var title = Add<TitleManager>("TitleManager");
         // 인트로 애니메이션 끝에서 OnStartTitle : 이름이 없으면 닉네임 창, 그 뒤 아무 키나 누르면 메뉴
         AddClip(title.gameObject, "TitleIntro", 1f, nameof(TitleManager.OnStartTitle), true);
-        var press = new GameObject("PressAnyKey");
-        press.transform.SetParent(title.transform, false);
-        var menu = new GameObject("Menu");
-        menu.transform.SetParent(title.transform, false);
+        var press = Pivot("PressAnyKey", title.transform).gameObject;
+        var menu = Pivot("Menu", title.transform).gameObject;
 
         var back = Add<RandomBack>("RandomBack", title.transform);
         back.Set("sprites", new[] { GameAssets.Blank("title_back0"), GameAssets.Blank("title_back1"), GameAssets.Blank("title_back2") })
