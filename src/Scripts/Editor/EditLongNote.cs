@@ -7,11 +7,8 @@ public class EditLongNote : LongNote
 {
     private void Update()
     {
-        if (Input.GetMouseButtonDown(1) && !Music.Instance.isPlaying && !Windows.isShowing &&
-            RectTransformUtility.RectangleContainsScreenPoint(rectTransform, Input.mousePosition))
-        {
+        if (EditNote.IsRemoveClicked(this))
             OnRemoveNote(false);
-        }
     }
 
     /// <param name="isRevert">되돌리기로 지우는 경우 (작업 기록을 남기지 않음)</param>

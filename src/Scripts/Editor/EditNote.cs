@@ -7,12 +7,14 @@ public class EditNote : Note
 {
     private void Update()
     {
-        if (Input.GetMouseButtonDown(1) && !Music.Instance.isPlaying && !Windows.isShowing &&
-            RectTransformUtility.RectangleContainsScreenPoint(rectTransform, Input.mousePosition))
-        {
+        if (IsRemoveClicked(this))
             OnRemoveNote(false);
-        }
     }
+
+    // 정지 중, 창이 없을 때 노트 위에서 우클릭 (롱노트도 같음)
+    public static bool IsRemoveClicked(Note note) =>
+        Input.GetMouseButtonDown(1) && !Music.Instance.isPlaying && !Windows.isShowing &&
+        RectTransformUtility.RectangleContainsScreenPoint(note.rectTransform, Input.mousePosition);
 
     /// <param name="isRevert">되돌리기로 지우는 경우 (작업 기록을 남기지 않음)</param>
     public void OnRemoveNote(bool isRevert)
