@@ -28,9 +28,10 @@ public static partial class Game
         var archivement = Add<ArchivementPopup>("ArchivementPopup");
         archivement.Set("anim", AddClip(archivement.gameObject, "ArchivementPopup", 3f));
 
+        // 서버 데이터의 패치 목록 : 실린 곡들(version 1)이 나온 패치 하나, 신규 분류가 이것을 보인다
         var version = Add<VersionBundle>("VersionBundle");
         Add<DataLoad>("DataLoad")
             .Set("versionBundle", version)
-            .Set("serverData", new VersionData { versionClient = serverVersion, patchUrl = patchUrl });
+            .Set("serverData", new VersionData { versionClient = serverVersion, patchUrl = patchUrl, patchList = { new Patch { applyVersion = 1 } } });
     }
 }

@@ -65,7 +65,7 @@ public static partial class Game
             .Set("categorys", categorys)
             .Set("normalTutorial", tutorial)
             .Set("randomLevel", MainRandom(root))
-            .Set("closetManager", MainCloset(root))
+            .Set("closetManager", MainCloset(lister))
             .Set("equipManager", MainEquip(root))
             .Set("sortManager", MainSortPanel(root))
             .Set("iconManager", MainIcons(root))
@@ -102,10 +102,11 @@ public static partial class Game
         return random;
     }
 
-    // 옷장 : 타격음 줄과 스킨 줄, 스킨 미리보기 (여덟 스킨의 기어)
-    static ClosetManager MainCloset(Transform root)
+    // 옷장 : 플레이 옵션 줄 다섯 개, 타격음 줄과 스킨 줄, 스킨 미리보기 (여덟 스킨의 기어)
+    // 닫으면 저장하고 곡 정보가 바뀐 모드를 보인다
+    static ClosetManager MainCloset(MainMusicLister lister)
     {
-        var closet = Add<ClosetManager>("Closet", root);
+        var closet = Add<ClosetManager>("Closet", lister.transform);
         var anim = closet.GetComponent<Animation>();
         Clip(anim, "OpenCloset", 0.3f);
         Clip(anim, "CloseCloset", 0.3f, "OnEndClose");
@@ -118,10 +119,14 @@ public static partial class Game
         var item = GameObject.CreatePrefab("IconItemCloset").AddComponent<IconItemCloset>();
         UIButton Row(ICON_TYPE type) => Add<ClosetIconManager>(type + "Row", closet.transform)
             .Set("type", type).Set("itemPrefab", item).Set("preview", preview);
+        var options = new[] { CLOSET_OPTION.MODE, CLOSET_OPTION.PATTERN, CLOSET_OPTION.RATE, CLOSET_OPTION.CIRCLE_NOTE, CLOSET_OPTION.CHARACTER }
+            .Select(type => (UIButton)Add<ClosetOptionManager>(type + "Row", closet.transform).Set("type", type).Set("preview", preview)).ToArray();
 
+        var onClose = UnityCall(closet.OnCloseCloset);
+        onClose.AddListener(lister.OnUpdateModeSetting);
         closet.Set("gearPreveiw", preview)
-            .Set("buttons", new[] { Row(ICON_TYPE.HIT), Row(ICON_TYPE.SKIN) })
-            .Set("onClose", UnityCall(closet.OnCloseCloset));
+            .Set("buttons", options.Concat(new[] { Row(ICON_TYPE.HIT), Row(ICON_TYPE.SKIN) }).ToArray())
+            .Set("onClose", onClose);
         closet.gameObject.SetActive(false);
         return closet;
     }

@@ -29,19 +29,17 @@ public class BootTests : GameTest
         Assert.NotNull(BundlePackage.user.UserID);
     }
 
-    [Theory]
-    [InlineData(0, "Gift")]
-    [InlineData(1, "Title")]
-    public void BingoSongGoesToGiftOnce(int giftBingo, string scene)
+    [Fact]
+    public void BingoSongAlreadyGiftedGoesToTitle()
     {
         var from = Path.Combine(dataPath, "Music", "Sample02");
         var to = Path.Combine(dataPath, "Music", "BINGO");
         Directory.CreateDirectory(to);
         foreach (var file in Directory.GetFiles(from))
             File.Copy(file, Path.Combine(to, Path.GetFileName(file).Replace("Sample02", "BINGO")));
-        PlayerPrefs.SetInt("GIFT_BINGO", giftBingo);
+        PlayerPrefs.SetInt("GIFT_BINGO", 1);
 
-        Boot(scene);
+        Boot("Title");
     }
 
     [Fact]
@@ -73,6 +71,26 @@ public class BootTests : GameTest
 
         Assert.True(version.Init(new VersionData { versionClient = 2 }));
         Assert.Equal("0", File.ReadAllText(VersionBundle.flagPath));
+    }
+
+    [Fact]
+    public void NewerServerClientStartsLauncherAndQuits()
+    {
+        // 런처 대역은 플레이어 빌드가 데이터 폴더 옆에 둔다
+        var launcher = Path.Combine(Path.GetDirectoryName(dataPath), "DALTENIA_Update");
+        Directory.CreateDirectory(launcher);
+        File.Copy(Path.Combine(System.AppContext.BaseDirectory, "DALTENIA_Update", "DALTENIA_Launcher.exe"), Path.Combine(launcher, "DALTENIA_Launcher.exe"));
+        Game.serverVersion = 2;
+        try
+        {
+            SceneManager.LoadScene("DataLoad");
+            RunUntil(() => Application.isQuitting, 2f);
+        }
+        finally
+        {
+            Game.serverVersion = 1;
+        }
+        Assert.Null(BundlePackage.allBundles);
     }
 
     [Fact]

@@ -138,6 +138,10 @@ public class MainTests : GameTest
         Press(KeyCode.RightBracket);
         Assert.Equal(NORMAL_CATEGORY.Remix, Field<NORMAL_CATEGORY>(typeof(MainMusicLister), lister, "currentCategory"));
         Assert.Equal(new[] { "Sample03" }, List);
+        // 신규 : 서버의 마지막 패치 버전(1)의 곡들
+        Press(KeyCode.RightBracket);
+        Assert.Equal(NORMAL_CATEGORY.New, Field<NORMAL_CATEGORY>(typeof(MainMusicLister), lister, "currentCategory"));
+        Assert.Equal(new[] { "Sample01", "Sample02", "Sample03" }, List.OrderBy(n => n));
     }
 
     [Fact]
@@ -267,10 +271,10 @@ public class MainTests : GameTest
         BundlePackage.user.BuyItem(SKIN_ID.LILPA, true);
         OpenMain();
 
-        // 스킨 줄 : 랜덤, 기본, 아이네(미보유), 징버거(미보유), 릴파
+        // 스킨 줄 (마지막 줄, 첫 줄에서 위로) : 랜덤, 기본, 아이네(미보유), 징버거(미보유), 릴파
         Press(KeyCode.LeftControl);
         Run(0.3f);
-        Press(KeyCode.DownArrow, KeyCode.RightArrow, KeyCode.Return);
+        Press(KeyCode.UpArrow, KeyCode.RightArrow, KeyCode.Return);
         Assert.Equal(SKIN_ID.DEFAULT, BundlePackage.closet.skinID);
         Press(KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.Return);
         Assert.Equal(SKIN_ID.LILPA, BundlePackage.closet.skinID);
@@ -280,6 +284,28 @@ public class MainTests : GameTest
         Run(0.5f);
         Assert.Contains("\"skinID\": " + (int)SKIN_ID.LILPA, Saved("USER_CLOSET"));
         Assert.False(Windows.isShowing);
+    }
+
+    [Fact]
+    public void ClosetOptionRowStepsSavedValueAndStopsAtTheEnd()
+    {
+        OpenMain();
+        Press(KeyCode.LeftControl);
+        Run(0.3f);
+        var closet = Field<ClosetManager>(typeof(MainMusicLister), lister, "closetManager");
+        var row = Field<UIButton[]>(typeof(MenuWindow), closet, "buttons")[1];
+        string Text() => Field<TMPro.TMP_Text>(typeof(ClosetOptionManager), row, "optionText").text;
+        bool RightArrow() => Field<UnityEngine.UI.Image>(typeof(ClosetOptionManager), row, "rightArrow").enabled;
+
+        // 둘째 줄은 패턴 : OFF, 미러, 랜덤
+        Press(KeyCode.DownArrow, KeyCode.RightArrow);
+        Assert.Equal((PATTERN.MIRROR, "미러", true), (BundlePackage.closet.pattern, Text(), RightArrow()));
+        Press(KeyCode.RightArrow, KeyCode.RightArrow);
+        Assert.Equal((PATTERN.RANDOM, "랜덤", false), (BundlePackage.closet.pattern, Text(), RightArrow()));
+
+        Press(KeyCode.LeftControl);
+        Run(0.5f);
+        Assert.Contains("\"pattern\": " + (int)PATTERN.RANDOM, Saved("USER_CLOSET"));
     }
 
     [Fact]

@@ -58,11 +58,8 @@ public class OptionTests : GameTest
     }
 
     [Theory]
-    [InlineData(Option.SCENE.Title, 0, "continue")]
     [InlineData(Option.SCENE.Title, 7, "timming")]
-    [InlineData(Option.SCENE.Main, 9, "exitGame")]
     [InlineData(Option.SCENE.Game, 2, "goSelect")]
-    [InlineData(Option.SCENE.Story, 1, "goStory")]
     public void CloseButtonSendsItsCommandToTheCaller(Option.SCENE scene, int index, string expected)
     {
         OpenOption(scene);

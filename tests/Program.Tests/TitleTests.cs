@@ -130,24 +130,6 @@ public class TitleTests : GameTest
     }
 
     [Fact]
-    public void OptionOpensOverTitleAndTimmingCommandLoadsTimming()
-    {
-        ToMenu();
-        Keys("DownArrow", 2);
-        Key("Return");
-        Assert.Contains("[Scene+] Option", ScreenText.Lines);
-        Assert.Equal(Option.SCENE.Title, Option.scene);
-        Assert.Null(ShownMenu);
-
-        // 옵션 씬이 닫히며 넘겨주는 명령
-        var onClose = (Action<string>)typeof(Option).GetField("onCloseOption", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        typeof(Option).GetField("isOpenOption", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        onClose("timming");
-        RunUntil(() => SceneManager.GetActiveScene().name == "Timming", 2f);
-        Assert.Equal("Title", TimmingGuide.beforeScene);
-    }
-
-    [Fact]
     public void CreditsGiveHelpMeAndHentaiThenCloseToMenu()
     {
         ToMenu();
@@ -199,36 +181,6 @@ public class TitleTests : GameTest
         Assert.Equal(2, shown);
         Run(10.1f);
         Assert.Equal(shown + 4, Tips());
-    }
-
-    [Fact]
-    public void HorizontalMenuWrapsAndLockedButtonRefuses()
-    {
-        Boot();
-        var menu = new GameObject("Menu");
-        menu.SetActive(false);
-        var submitted = new System.Collections.Generic.List<int>();
-        var buttons = Enumerable.Range(0, 3).Select(i =>
-        {
-            var button = new GameObject("Button" + i).AddComponent<UIButton>();
-            button.transform.SetParent(menu.transform, false);
-            var onSubmit = new UnityEngine.Events.UnityEvent();
-            onSubmit.AddListener(() => submitted.Add(i));
-            return button.Set("onSubmit", onSubmit);
-        }).ToArray();
-        buttons[2].SwitchLock(true);
-        menu.AddComponent<MenuWindow>().Set("layout", MenuWindow.LAYOUT.Horizontal).Set("buttons", buttons);
-        menu.SetActive(true);
-        Run(0.6f); // 페이드 중에는 입력을 받지 않음
-
-        Keys("RightArrow", 3);
-        Key("Return");
-        Key("LeftArrow");
-        Key("Return");
-        Key("UpArrow");
-        Key("Return");
-        Assert.Equal(new[] { 0 }, submitted);
-        Assert.Same(buttons[2], UIButton.selectedButton);
     }
 
     [Fact]

@@ -116,7 +116,7 @@ public class Archivement : IBundle
                     break;
 
                 case ARCHIVEMENT.PointRich:
-                    tmpData.Init(false, "포인트 부자", "총 획득 점수 {0}0만점", new Condition(50, 100), new Condition(200, 200), new Condition(500, 300));
+                    tmpData.Init(false, "포인트 부자", "총 획득 점수 {0}만점", new Condition(50, 100), new Condition(200, 200), new Condition(500, 300));
                     break;
 
                 case ARCHIVEMENT.WJStreamer:

@@ -11,7 +11,7 @@ public class User : IBundle
     public static readonly int LEVEL_EXP = 1000000;
 
     public static readonly float MIN_USER_SPEED = 1.0f;
-    public static readonly float MAX_USER_SPEED = 9.9f;
+    public static readonly float MAX_USER_SPEED = 8.0f;
 
     // 싱크 1칸 = 10밀리초
     public static readonly int MIN_SYNC_OFFSET = -50;
