@@ -1,10 +1,11 @@
-// The assets (ScriptableObjects) that the game's scenes point at: one instance each per run, as
-// Unity keeps an asset loaded across scenes. Art is blank: sprites are 1x1 placeholders named as
-// the game looks them up.
+// The assets (ScriptableObjects) that the game's scenes point at, and the audio mixer that it loads
+// from Resources: one instance each per run, as Unity keeps an asset loaded across scenes. Art is
+// blank: sprites are 1x1 placeholders named as the game looks them up.
 using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Audio;
 
 public static class GameAssets
 {
@@ -25,6 +26,9 @@ public static class GameAssets
         userRecord = ScriptableObject.CreateInstance<UserRecordBundle>();
         story = ScriptableObject.CreateInstance<StoryBundle>();
         user = ScriptableObject.CreateInstance<UserBundle>();
+
+        // Resources/Mixer: its exposed parameters are the volumes that Setting sets
+        Resources.Register("Mixer", new AudioMixer(new[] { "Master", "BGM", "HIT", "SE", "Voice" }) { name = "Mixer" });
 
         // 스토리 CSV (intro 와 멤버별), 멤버 그림과 목소리 (<key>01, <key>09)
         story.storys = Directory.GetFiles(Path.Combine(Application.dataPath, "Story"), "*.csv")

@@ -20,8 +20,6 @@ namespace UnityEngine
     {
         private readonly List<AnimationEvent> eventList = new List<AnimationEvent>();
 
-        public AnimationClip() { }
-
         // Stand-in only: a blank clip of the given length.
         public AnimationClip(string name, float length)
         {
@@ -58,13 +56,6 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
         public float time { get; set; }
         public float length => clip.length;
-        public bool enabled { get => playing; set => playing = value; }
-
-        public float normalizedTime
-        {
-            get => length > 0f ? time / length : 0f;
-            set => time = value * length;
-        }
     }
 
     public sealed class Animation : Behaviour
@@ -100,8 +91,6 @@ namespace UnityEngine
 
         public bool isPlaying => states.Any(s => s.playing);
 
-        public bool IsPlaying(string name) => GetState(name)?.playing ?? false;
-
         public bool Play()
         {
             if (clip == null) return false;
@@ -129,12 +118,6 @@ namespace UnityEngine
         public void Stop()
         {
             foreach (var s in states) { s.playing = false; s.time = 0f; }
-        }
-
-        public void Stop(string name)
-        {
-            var s = GetState(name);
-            if (s != null) { s.playing = false; s.time = 0f; }
         }
 
         // A clone gets its own states for the same clips, stopped.

@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     internal static class Cloner
     {
-        internal static Object Clone(Object original, Transform parent, bool worldPositionStays, (Vector3 position, Quaternion rotation)? placement)
+        internal static Object Clone(Object original, Transform parent)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             var source = original as GameObject ?? (original as Component)?.gameObject;
@@ -29,14 +29,8 @@ namespace UnityEngine
             if (parent != null)
             {
                 root.transform.SetParent(parent, false);
-                if (worldPositionStays) root.transform.position = source.transform.position;
             }
             else root.transform.localPosition = source.transform.position;
-            if (placement != null)
-            {
-                root.transform.position = placement.Value.position;
-                root.transform.rotation = placement.Value.rotation;
-            }
 
             if (SceneManagement.SceneManager.building == null) Life.WakeAll(created);
             return original is GameObject ? root : map[original];

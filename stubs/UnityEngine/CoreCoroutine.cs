@@ -19,37 +19,15 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         private bool done;
-        private float progressValue;
-        private Action<AsyncOperation> completedHandlers;
 
         public virtual bool isDone => done;
-        public virtual float progress => done ? 1f : progressValue;
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
 
-        // Added after the operation is done, a handler runs at once.
-        public event Action<AsyncOperation> completed
-        {
-            add { if (done) value?.Invoke(this); else completedHandlers += value; }
-            remove { completedHandlers -= value; }
-        }
-
-        protected internal void SetProgress(float value) => progressValue = value;
-
-        // Marks the operation done and runs the completed handlers (each one guarded).
+        // Marks the operation done.
         protected internal void Complete()
         {
             if (done) return;
             done = true;
-            progressValue = 1f;
-            var handlers = completedHandlers;
-            completedHandlers = null;
-            if (handlers == null) return;
-            foreach (Action<AsyncOperation> h in handlers.GetInvocationList())
-            {
-                try { h(this); }
-                catch (Exception e) { Debug.LogException(e); }
-            }
         }
     }
 
@@ -58,7 +36,6 @@ namespace UnityEngine
         internal enum Wait { None, NextFrame, Seconds, EndOfFrame, Async, Routine }
 
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator root;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal readonly List<Coroutine> waiters = new List<Coroutine>();
         internal bool done;
@@ -71,7 +48,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator root)
         {
             this.owner = owner;
-            this.root = root;
             stack.Push(root);
         }
     }
@@ -182,12 +158,6 @@ namespace UnityEngine
 
         internal static void Stop(Coroutine co)
         {
-            if (co != null) Finish(co);
-        }
-
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            var co = running.FirstOrDefault(c => c.owner == (object)owner && c.root == routine);
             if (co != null) Finish(co);
         }
 

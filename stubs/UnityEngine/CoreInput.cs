@@ -72,11 +72,6 @@ namespace UnityEngine
         public static void PressMouse(int button) => PressKey(KeyCode.Mouse0 + button);
         public static void ReleaseMouse(int button) => ReleaseKey(KeyCode.Mouse0 + button);
 
-        public static void SetAxis(string axisName, float value)
-        {
-            lock (slots) Slot(0).Add(() => axes[axisName] = value);
-        }
-
         // The wheel turns on the next frame only: the axis is back to 0 the frame after.
         public static void Scroll(float delta)
         {

@@ -24,15 +24,12 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
 
         internal static void BeginFrame(float dt)
         {
             frameCount++;
-            unscaledDeltaTime = dt;
             unscaledTime += dt;
             deltaTime = dt * timeScale;
             time += deltaTime;
@@ -40,7 +37,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = 0f;
+            time = deltaTime = unscaledTime = 0f;
             timeScale = 1f;
             frameCount = 0;
         }
@@ -88,8 +85,6 @@ namespace UnityEngine
         // Raised at the start of each frame with its deltaTime (media stand-ins advance their clocks here).
         public static event Action<float> frameStarted;
 
-        public static int frameCount => Time.frameCount;
-
         // Runs one frame: input and scene loads, Start, Update, Invoke, coroutines, async continuations,
         // animations, LateUpdate, WaitForEndOfFrame, then the pending Destroys.
         public static void RunFrame(float deltaTime)
@@ -134,12 +129,6 @@ namespace UnityEngine
             if (SynchronizationContext.Current == context) return;
             context.threadId = Thread.CurrentThread.ManagedThreadId;
             SynchronizationContext.SetSynchronizationContext(context);
-        }
-
-        public static void SendApplicationFocus(bool focus)
-        {
-            foreach (var c in Life.components.ToArray())
-                if (!c.destroyed && c.awoken && c.owner.activeInHierarchy) Messages.Send(c, "OnApplicationFocus", focus);
         }
 
         // The player's end: OnApplicationQuit on every active script, then every scene object is destroyed

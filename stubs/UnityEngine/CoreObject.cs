@@ -19,8 +19,6 @@ namespace UnityEngine
             set => objectName = value;
         }
 
-        public int GetInstanceID() => instanceId;
-
         public override string ToString() => destroyed ? "null" : name + " (" + GetType().FullName + ")";
 
         private static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
@@ -46,11 +44,8 @@ namespace UnityEngine
 
         // ---- Instantiate ----
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent, worldPositionStays, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, false, (position, rotation));
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, (position, rotation));
+        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent);
 
         // ---- Destroy ----
 
@@ -60,12 +55,6 @@ namespace UnityEngine
         {
             if (IsNull(obj)) return;
             Life.QueueDestroy(obj, t);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (IsNull(obj)) return;
-            Life.DestroyNow(obj);
         }
 
         public static void DontDestroyOnLoad(Object target)
@@ -82,8 +71,6 @@ namespace UnityEngine
         public static Object FindObjectOfType(Type type) => Life.FindLive(type).FirstOrDefault();
 
         public static T[] FindObjectsOfType<T>() where T : Object => Life.FindLive(typeof(T)).Cast<T>().ToArray();
-
-        public static Object[] FindObjectsOfType(Type type) => Life.FindLive(type).ToArray();
     }
 
     public class ScriptableObject : Object

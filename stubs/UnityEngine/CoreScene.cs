@@ -11,7 +11,6 @@ namespace UnityEngine.SceneManagement
     {
         internal string name;
         internal int handle;
-        internal bool loaded;
     }
 
     // The scene whose builder is running and the components created meanwhile (woken after it returns).
@@ -28,12 +27,8 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { this.data = data; }
 
         public string name => data?.name;
-        public bool isLoaded => data != null && data.loaded;
         public int handle => data?.handle ?? 0;
-        public bool IsValid() => data != null;
 
-        public static bool operator ==(Scene a, Scene b) => a.data == b.data;
-        public static bool operator !=(Scene a, Scene b) => a.data != b.data;
         public bool Equals(Scene other) => data == other.data;
         public override bool Equals(object obj) => obj is Scene s && Equals(s);
         public override int GetHashCode() => handle;
@@ -52,7 +47,7 @@ namespace UnityEngine.SceneManagement
         private static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
         private static readonly List<Request> queue = new List<Request>();
         private static readonly List<SceneData> loadedScenes = new List<SceneData>();
-        private static readonly SceneData dontDestroyScene = new SceneData { name = "DontDestroyOnLoad", handle = -1, loaded = true };
+        private static readonly SceneData dontDestroyScene = new SceneData { name = "DontDestroyOnLoad", handle = -1 };
         private static int handles;
         private static SceneData active = NewInitialScene();
         internal static BuildContext building;
@@ -83,7 +78,7 @@ namespace UnityEngine.SceneManagement
 
         private static SceneData NewInitialScene()
         {
-            var s = new SceneData { name = "", handle = ++handles, loaded = true };
+            var s = new SceneData { name = "", handle = ++handles };
             loadedScenes.Add(s);
             return s;
         }
@@ -93,14 +88,13 @@ namespace UnityEngine.SceneManagement
         internal static void MoveToDontDestroy(GameObject root) => root.sceneData = dontDestroyScene;
 
         // At the start of a frame: carries out the loads and unloads asked for before it, in order.
-        // An async load whose allowSceneActivation is false holds at progress 0.9 (and holds those behind it).
+        // An async load whose allowSceneActivation is false holds (and holds those behind it).
         internal static void ProcessQueue()
         {
             foreach (var r in queue.ToList())
             {
                 if (!r.unload && !r.op.allowSceneActivation)
                 {
-                    r.op.SetProgress(0.9f);
                     return;
                 }
                 queue.Remove(r);
@@ -117,7 +111,6 @@ namespace UnityEngine.SceneManagement
             if (r.mode == LoadSceneMode.Single)
             {
                 Life.DestroyRoots(g => !g.isPrefab && g.sceneData != dontDestroyScene);
-                foreach (var s in loadedScenes) s.loaded = false;
                 loadedScenes.Clear();
                 active = scene;
                 ScreenText.Show("[Scene] " + r.name);
@@ -147,7 +140,6 @@ namespace UnityEngine.SceneManagement
             {
                 building = null;
             }
-            scene.loaded = true;
             Life.WakeAll(context.created);
 
             var handlers = sceneLoaded;
@@ -171,7 +163,6 @@ namespace UnityEngine.SceneManagement
             }
             Life.DestroyRoots(g => !g.isPrefab && g.sceneData == scene);
             loadedScenes.Remove(scene);
-            scene.loaded = false;
             if (active == scene) active = loadedScenes.FirstOrDefault() ?? NewInitialScene();
             ScreenText.Show("[Scene-] " + r.name);
             r.op.Complete();
@@ -180,7 +171,6 @@ namespace UnityEngine.SceneManagement
         internal static void ResetState()
         {
             queue.Clear();
-            foreach (var s in loadedScenes) s.loaded = false;
             loadedScenes.Clear();
             building = null;
             sceneLoaded = null;

@@ -1,41 +1,11 @@
-// Stand-in for Unity's Transform, RectTransform, RectTransformUtility, Quaternion and Space (positions are plain translations).
+// Stand-in for Unity's Transform, RectTransform, RectTransformUtility and Space (positions are plain translations).
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
-
-    [Serializable]
-    public struct Quaternion
-    {
-        public float x, y, z, w;
-        // Kept beside the components so that a rotation made with Euler reads back exactly.
-        private Vector3 euler;
-
-        public static Quaternion identity => new Quaternion { w = 1f };
-
-        public static Quaternion Euler(float x, float y, float z) => Euler(new Vector3(x, y, z));
-
-        public static Quaternion Euler(Vector3 angles)
-        {
-            float d = MathF.PI / 360f;
-            float sx = MathF.Sin(angles.x * d), cx = MathF.Cos(angles.x * d);
-            float sy = MathF.Sin(angles.y * d), cy = MathF.Cos(angles.y * d);
-            float sz = MathF.Sin(angles.z * d), cz = MathF.Cos(angles.z * d);
-            return new Quaternion
-            {
-                x = cy * sx * cz + sy * cx * sz,
-                y = sy * cx * cz - cy * sx * sz,
-                z = cy * cx * sz - sy * sx * cz,
-                w = cy * cx * cz + sy * sx * sz,
-                euler = angles,
-            };
-        }
-
-        public Vector3 eulerAngles => euler;
-    }
+    public enum Space { World }
 
     public class Transform : Component, IEnumerable
     {
@@ -50,24 +20,6 @@ namespace UnityEngine
         {
             get => parentTransform == null ? localPosition : parentTransform.position + localPosition;
             set => localPosition = parentTransform == null ? value : value - parentTransform.position;
-        }
-
-        public Vector3 eulerAngles
-        {
-            get => parentTransform == null ? localEulerAngles : parentTransform.eulerAngles + localEulerAngles;
-            set => localEulerAngles = parentTransform == null ? value : value - parentTransform.eulerAngles;
-        }
-
-        public Quaternion localRotation
-        {
-            get => Quaternion.Euler(localEulerAngles);
-            set => localEulerAngles = value.eulerAngles;
-        }
-
-        public Quaternion rotation
-        {
-            get => Quaternion.Euler(eulerAngles);
-            set => eulerAngles = value.eulerAngles;
         }
 
         public void Rotate(Vector3 eulers) => localEulerAngles += eulers;
@@ -89,8 +41,6 @@ namespace UnityEngine
                 return t;
             }
         }
-
-        public void SetParent(Transform p) => SetParent(p, true);
 
         public void SetParent(Transform p, bool worldPositionStays)
         {
@@ -116,8 +66,6 @@ namespace UnityEngine
             p.children.Add(this);
         }
 
-        public int childCount => children.Count;
-
         public Transform GetChild(int index) => children[index];
 
         public int GetSiblingIndex() => parentTransform == null ? Life.RootIndex(gameObject) : parentTransform.children.IndexOf(this);
@@ -129,8 +77,6 @@ namespace UnityEngine
             list.Remove(this);
             list.Insert(Math.Clamp(index, 0, list.Count), this);
         }
-
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
 
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
@@ -149,15 +95,6 @@ namespace UnityEngine
             return cur;
         }
 
-        public bool IsChildOf(Transform p)
-        {
-            for (var t = this; t != null; t = t.parentTransform)
-                if (t == p) return true;
-            return false;
-        }
-
-        public Vector3 TransformPoint(Vector3 p) => position + p;
-
         public Vector3 InverseTransformPoint(Vector3 p) => p - position;
 
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
@@ -169,12 +106,6 @@ namespace UnityEngine
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-
-        public Vector2 anchoredPosition
-        {
-            get => new Vector2(localPosition.x, localPosition.y);
-            set => localPosition = new Vector3(value.x, value.y, localPosition.z);
-        }
 
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
 

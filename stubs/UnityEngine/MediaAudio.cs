@@ -9,33 +9,19 @@ namespace UnityEngine
 {
     public enum AudioType
     {
-        UNKNOWN = 0, ACC = 1, AIFF = 2, IT = 10, MOD = 12, MPEG = 13, OGGVORBIS = 14,
-        S3M = 17, WAV = 20, XM = 21, XMA = 22, VAG = 23, AUDIOQUEUE = 24,
+        UNKNOWN = 0, MPEG = 13, OGGVORBIS = 14, WAV = 20,
     }
 
     public class AudioClip : Object
     {
         public int samples { get; private set; }
         public int frequency { get; private set; } = 44100;
-        public int channels { get; private set; } = 2;
         public float length => frequency > 0 ? samples / (float)frequency : 0f;
 
         public AudioClip() { }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-            => new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
-
-        // Reads a real file: .ogg through NVorbis, .wav by its header. An .mp3 is not decoded: length 0.
-        public static AudioClip FromFile(string path)
-        {
-            var type = TypeFromExtension(path);
-            using (var stream = File.OpenRead(path))
-            {
-                var clip = FromStream(stream, type);
-                clip.name = Path.GetFileNameWithoutExtension(path);
-                return clip;
-            }
-        }
+            => new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
 
         public static AudioClip FromBytes(byte[] data, AudioType type, string name = "")
         {
@@ -53,7 +39,6 @@ namespace UnityEngine
             {
                 case ".ogg": return AudioType.OGGVORBIS;
                 case ".wav": return AudioType.WAV;
-                case ".mp3": return AudioType.MPEG;
                 default: return AudioType.UNKNOWN;
             }
         }
@@ -66,7 +51,6 @@ namespace UnityEngine
             {
                 case AudioType.OGGVORBIS: return ReadOgg(stream);
                 case AudioType.WAV: return ReadWav(stream);
-                case AudioType.MPEG: return new AudioClip { samples = 0, frequency = 44100, channels = 2 };
                 default: throw new InvalidDataException("Unsupported audio type " + type);
             }
         }
@@ -80,7 +64,6 @@ namespace UnityEngine
             var tag = n == 4 ? Encoding.ASCII.GetString(head) : "";
             if (tag == "OggS") return AudioType.OGGVORBIS;
             if (tag == "RIFF") return AudioType.WAV;
-            if (tag.StartsWith("ID3") || (n >= 2 && head[0] == 0xFF && (head[1] & 0xE0) == 0xE0)) return AudioType.MPEG;
             return AudioType.UNKNOWN;
         }
 
@@ -94,7 +77,6 @@ namespace UnityEngine
                     {
                         samples = (int)Math.Min(int.MaxValue, reader.TotalSamples),
                         frequency = reader.SampleRate,
-                        channels = reader.Channels,
                     };
                 }
             }
@@ -111,7 +93,7 @@ namespace UnityEngine
                 if (new string(r.ReadChars(4)) != "RIFF") throw new InvalidDataException("Not a RIFF file");
                 r.ReadUInt32();
                 if (new string(r.ReadChars(4)) != "WAVE") throw new InvalidDataException("Not a WAVE file");
-                int channels = 0, rate = 0, blockAlign = 0;
+                int rate = 0, blockAlign = 0;
                 while (stream.Position + 8 <= stream.Length)
                 {
                     var id = new string(r.ReadChars(4));
@@ -120,7 +102,7 @@ namespace UnityEngine
                     if (id == "fmt ")
                     {
                         r.ReadUInt16();
-                        channels = r.ReadUInt16();
+                        r.ReadUInt16();
                         rate = (int)r.ReadUInt32();
                         r.ReadUInt32();
                         blockAlign = r.ReadUInt16();
@@ -129,7 +111,7 @@ namespace UnityEngine
                     {
                         if (blockAlign <= 0 || rate <= 0) throw new InvalidDataException("WAVE data before its format");
                         var bytes = Math.Min(size, stream.Length - stream.Position);
-                        return new AudioClip { samples = (int)(bytes / blockAlign), frequency = rate, channels = channels };
+                        return new AudioClip { samples = (int)(bytes / blockAlign), frequency = rate };
                     }
                     stream.Position = next;
                 }
@@ -145,7 +127,6 @@ namespace UnityEngine
         [SerializeField] private float m_Volume = 1f;
         [SerializeField] private float m_Pitch = 1f;
         [SerializeField] private bool m_Loop;
-        [SerializeField] private bool m_Mute;
         [SerializeField] private bool m_PlayOnAwake = true;
 
         private bool playing;
@@ -172,8 +153,6 @@ namespace UnityEngine
         }
 
         public float volume { get => m_Volume; set => m_Volume = Mathf.Clamp01(value); }
-        public bool loop { get => m_Loop; set => m_Loop = value; }
-        public bool mute { get => m_Mute; set => m_Mute = value; }
         public bool playOnAwake { get => m_PlayOnAwake; set => m_PlayOnAwake = value; }
 
         public float pitch

@@ -7,14 +7,10 @@ namespace UnityEngine.Audio
     {
         private readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
 
-        public AudioMixer() { }
-
         public AudioMixer(IEnumerable<string> exposedParameters, float initialValue = 0f)
         {
             foreach (var p in exposedParameters) parameters[p] = initialValue;
         }
-
-        public void ExposeParameter(string name, float value = 0f) => parameters[name] = value;
 
         // False, and nothing stored, for a name that is not exposed (as Unity does).
         public bool SetFloat(string name, float value)

@@ -11,18 +11,14 @@ namespace UnityEngine.Video
         public event EventHandler prepareCompleted;
 
         [SerializeField] private string m_Url = "";
-        [SerializeField] private bool m_Looping;
         [SerializeField] private float m_PlaybackSpeed = 1f;
         private bool playing;
         private bool preparing;
         private double startClock;
         private double startPosition;
 
-        public bool isLooping { get => m_Looping; set => m_Looping = value; }
-        public float playbackSpeed { get => m_PlaybackSpeed; set => m_PlaybackSpeed = value; }
         public bool isPrepared { get; private set; }
         public bool isPlaying => playing;
-        public bool isPaused => !playing && isPrepared;
 
         private static double Now => Time.unscaledTime;
 
@@ -79,13 +75,6 @@ namespace UnityEngine.Video
             if (!playing) return;
             startPosition = time;
             playing = false;
-        }
-
-        public void Stop()
-        {
-            playing = false;
-            isPrepared = false;
-            startPosition = 0;
         }
     }
 }

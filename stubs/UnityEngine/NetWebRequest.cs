@@ -20,9 +20,6 @@ namespace UnityEngine.Networking
 
         private static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
-        // Every request that went out over HTTP (to this machine), for tests.
-        public static readonly List<string> sentHttpRequests = new List<string>();
-
         private byte[] body;
         private string bodyContentType;
         private UnityWebRequestAsyncOperation operation;
@@ -35,8 +32,6 @@ namespace UnityEngine.Networking
         public string method { get; set; } = kHttpVerbGET;
         public DownloadHandler downloadHandler { get; set; }
         public Result result { get; private set; } = Result.InProgress;
-        public string error { get; private set; }
-        public long responseCode { get; private set; }
         public bool isDone { get; private set; }
 
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler)
@@ -61,7 +56,7 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             if (operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent; its field cannot be altered");
-            operation = new UnityWebRequestAsyncOperation(this);
+            operation = new UnityWebRequestAsyncOperation();
             if (downloadHandler == null) downloadHandler = new DownloadHandlerBuffer();
 
             (long code, byte[] data, string error) settled = default;
@@ -91,7 +86,7 @@ namespace UnityEngine.Networking
                     if (!pending.IsCompleted) return;
                     settled = pending.IsCompletedSuccessfully ? pending.Result : (0L, null, "Request aborted");
                 }
-                Finish(settled.code, settled.data, settled.error);
+                Finish(settled.data, settled.error);
             };
             PlayerLoop.frameStarted += frameHook;
             return operation;
@@ -132,7 +127,6 @@ namespace UnityEngine.Networking
                         if (!string.IsNullOrEmpty(bodyContentType))
                             message.Content.Headers.TryAddWithoutValidation("Content-Type", bodyContentType);
                     }
-                    lock (sentHttpRequests) sentHttpRequests.Add((method ?? kHttpVerbGET) + " " + url);
                     using (var response = await http.SendAsync(message, token).ConfigureAwait(false))
                     {
                         var data = await response.Content.ReadAsByteArrayAsync(token).ConfigureAwait(false);
@@ -148,15 +142,13 @@ namespace UnityEngine.Networking
             }
         }
 
-        private void Finish(long code, byte[] data, string err)
+        private void Finish(byte[] data, string err)
         {
             PlayerLoop.frameStarted -= frameHook;
             frameHook = null;
-            responseCode = code;
             if (data == null)
             {
                 result = Result.ConnectionError;
-                error = err;
             }
             else
             {
@@ -164,12 +156,10 @@ namespace UnityEngine.Networking
                 if (err != null)
                 {
                     result = Result.ProtocolError;
-                    error = err;
                 }
                 else if (processError != null)
                 {
                     result = Result.DataProcessingError;
-                    error = processError;
                 }
                 else
                 {
@@ -187,7 +177,6 @@ namespace UnityEngine.Networking
             if (frameHook != null) PlayerLoop.frameStarted -= frameHook;
             frameHook = null;
             result = Result.ConnectionError;
-            error = "Request aborted";
             isDone = true;
             operation.MarkDone();
         }
@@ -204,8 +193,6 @@ namespace UnityEngine.Networking
     public class DownloadHandler : IDisposable
     {
         public byte[] data { get; protected set; }
-        public bool isDone { get; protected set; }
-        public string error { get; protected set; }
 
         public string text => data == null ? null : Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
 
@@ -213,9 +200,7 @@ namespace UnityEngine.Networking
         internal string Receive(byte[] bytes, string url)
         {
             data = bytes;
-            error = Process(bytes, url);
-            isDone = true;
-            return error;
+            return Process(bytes, url);
         }
 
         protected virtual string Process(byte[] bytes, string url) => null;

@@ -23,7 +23,6 @@ namespace TMPro
 
         public void ActivateInputField() => focused = this;
 
-        public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
 
         // The field focused before ends its edit.
@@ -39,9 +38,8 @@ namespace TMPro
             focused = null;
             m_OnEndEdit.Invoke(m_Text);
         }
-        public int characterLimit { get => m_CharacterLimit; set => m_CharacterLimit = value; }
 
-        // Cut to characterLimit (when above 0); a change raises onValueChanged.
+        // Cut to m_CharacterLimit (when above 0); a change raises m_OnValueChanged.
         public string text
         {
             get => m_Text;

@@ -8,27 +8,15 @@ namespace TMPro
     [Serializable]
     public struct VertexGradient
     {
-        public Color topLeft;
-        public Color topRight;
-        public Color bottomLeft;
-        public Color bottomRight;
+        public VertexGradient(Color color) { }
 
-        public VertexGradient(Color color) { topLeft = topRight = bottomLeft = bottomRight = color; }
-
-        public VertexGradient(Color color0, Color color1, Color color2, Color color3)
-        {
-            topLeft = color0;
-            topRight = color1;
-            bottomLeft = color2;
-            bottomRight = color3;
-        }
+        public VertexGradient(Color color0, Color color1, Color color2, Color color3) { }
     }
 
     public abstract class TMP_Text : MaskableGraphic
     {
         [SerializeField] private string m_text = "";
         [SerializeField] private VertexGradient m_fontColorGradient = new VertexGradient(Color.white);
-        [SerializeField] private bool m_enableVertexGradient;
         [SerializeField] private float m_fontSize = 36f;
 
         // Setting a new, non-empty text on a shown object prints it (the renderer stand-in).
@@ -44,8 +32,6 @@ namespace TMPro
         }
 
         public VertexGradient colorGradient { get => m_fontColorGradient; set => m_fontColorGradient = value; }
-        public bool enableVertexGradient { get => m_enableVertexGradient; set => m_enableVertexGradient = value; }
-        public float fontSize { get => m_fontSize; set => m_fontSize = value; }
 
         // No font metrics: half the font size per character.
         public float preferredWidth => m_text.Length * m_fontSize * 0.5f;

@@ -60,11 +60,7 @@ namespace UnityEngine.UI
 
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
-        public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, false); } }
-        public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, false); } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, false); } }
-
-        // Kept within minValue..maxValue (rounded with wholeNumbers); a change raises onValueChanged.
+        // Kept within m_MinValue..m_MaxValue (rounded with m_WholeNumbers); a change raises onValueChanged.
         public float value { get => m_Value; set => Set(value, true); }
 
         private void Set(float input, bool notify)

@@ -42,12 +42,7 @@ namespace UnityEngine.UI
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
     }
 
-    public class RawImage : MaskableGraphic
-    {
-        [SerializeField] private Texture m_Texture;
-
-        public Texture texture { get => m_Texture; set => m_Texture = value; }
-    }
+    public class RawImage : MaskableGraphic { }
 
     public class Text : MaskableGraphic
     {
