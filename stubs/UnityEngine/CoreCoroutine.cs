@@ -184,8 +184,7 @@ namespace UnityEngine
         internal static void Add(MonoBehaviour owner, string method, float delay) =>
             pending.Add(new Pending { owner = owner, method = method, time = Time.time + delay, frame = Time.frameCount });
 
-        internal static void Cancel(MonoBehaviour owner, string method) =>
-            pending.RemoveAll(p => p.owner == (object)owner && (method == null || p.method == method));
+        internal static void Cancel(MonoBehaviour owner) => pending.RemoveAll(p => p.owner == (object)owner);
 
         internal static void RunDue()
         {

@@ -126,7 +126,6 @@ namespace UnityEngine
         [SerializeField] private AudioClip m_audioClip;
         [SerializeField] private float m_Volume = 1f;
         [SerializeField] private float m_Pitch = 1f;
-        [SerializeField] private bool m_Loop;
         [SerializeField] private bool m_PlayOnAwake = true;
 
         private bool playing;
@@ -168,14 +167,13 @@ namespace UnityEngine
 
         private double ClipLength => m_audioClip == null ? 0 : m_audioClip.length;
 
-        // Brings the position up to the frame clock; ends a non-looping play at the clip's end.
+        // Brings the position up to the frame clock; ends the play at the clip's end.
         private double Position()
         {
             if (!playing) return startPosition;
             var pos = startPosition + (Now - startClock) * m_Pitch;
             var len = ClipLength;
             if (pos < 0) pos = 0;
-            if (m_Loop && len > 0) return pos % len;
             if (pos >= len)
             {
                 playing = false;

@@ -11,7 +11,6 @@ namespace UnityEngine.Video
         public event EventHandler prepareCompleted;
 
         [SerializeField] private string m_Url = "";
-        [SerializeField] private float m_PlaybackSpeed = 1f;
         private bool playing;
         private bool preparing;
         private double startClock;
@@ -38,7 +37,7 @@ namespace UnityEngine.Video
 
         public double time
         {
-            get => playing ? startPosition + (Now - startClock) * m_PlaybackSpeed : startPosition;
+            get => playing ? startPosition + (Now - startClock) : startPosition;
             set
             {
                 startPosition = Math.Max(0.0, value);

@@ -23,7 +23,7 @@ namespace UnityEngine.Networking
         private byte[] body;
         private string bodyContentType;
         private UnityWebRequestAsyncOperation operation;
-        private Task<(long code, byte[] data, string error)> pending;
+        private Task<(byte[] data, string error)> pending;
         private CancellationTokenSource cancel;
         private Action<float> frameHook;
         private bool disposed;
@@ -59,15 +59,15 @@ namespace UnityEngine.Networking
             operation = new UnityWebRequestAsyncOperation();
             if (downloadHandler == null) downloadHandler = new DownloadHandlerBuffer();
 
-            (long code, byte[] data, string error) settled = default;
+            (byte[] data, string error) settled = default;
             var target = Classify(url, out var localPath);
             switch (target)
             {
                 case Target.File:
-                    try { settled = (200L, File.ReadAllBytes(localPath), null); }
+                    try { settled = (File.ReadAllBytes(localPath), null); }
                     catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException || e is NotSupportedException)
                     {
-                        settled = (0L, null, "Cannot connect to destination host");
+                        settled = (null, "Cannot connect to destination host");
                     }
                     break;
                 case Target.ThisMachine:
@@ -75,7 +75,7 @@ namespace UnityEngine.Networking
                     pending = SendHttp(cancel.Token);
                     break;
                 default:
-                    settled = (0L, null, "Cannot connect to destination host");
+                    settled = (null, "Cannot connect to destination host");
                     break;
             }
 
@@ -84,7 +84,7 @@ namespace UnityEngine.Networking
                 if (pending != null)
                 {
                     if (!pending.IsCompleted) return;
-                    settled = pending.IsCompletedSuccessfully ? pending.Result : (0L, null, "Request aborted");
+                    settled = pending.IsCompletedSuccessfully ? pending.Result : (null, "Request aborted");
                 }
                 Finish(settled.data, settled.error);
             };
@@ -115,7 +115,7 @@ namespace UnityEngine.Networking
             return Target.File;
         }
 
-        private async Task<(long, byte[], string)> SendHttp(CancellationToken token)
+        private async Task<(byte[], string)> SendHttp(CancellationToken token)
         {
             try
             {
@@ -130,15 +130,14 @@ namespace UnityEngine.Networking
                     using (var response = await http.SendAsync(message, token).ConfigureAwait(false))
                     {
                         var data = await response.Content.ReadAsByteArrayAsync(token).ConfigureAwait(false);
-                        var code = (long)(int)response.StatusCode;
-                        var err = response.IsSuccessStatusCode ? null : $"HTTP/1.1 {code} {response.ReasonPhrase}";
-                        return (code, data, err);
+                        var err = response.IsSuccessStatusCode ? null : $"HTTP/1.1 {(int)response.StatusCode} {response.ReasonPhrase}";
+                        return (data, err);
                     }
                 }
             }
             catch (Exception)
             {
-                return (0L, null, "Cannot connect to destination host");
+                return (null, "Cannot connect to destination host");
             }
         }
 

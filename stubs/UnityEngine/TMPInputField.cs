@@ -10,12 +10,9 @@ namespace TMPro
 {
     public class TMP_InputField : Selectable, IPointerDownHandler
     {
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
 
         [SerializeField] private string m_Text = "";
-        [SerializeField] private int m_CharacterLimit;
-        [SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
 
         // The field that takes the keys: clicked or activated by a script.
@@ -39,18 +36,10 @@ namespace TMPro
             m_OnEndEdit.Invoke(m_Text);
         }
 
-        // Cut to m_CharacterLimit (when above 0); a change raises m_OnValueChanged.
         public string text
         {
             get => m_Text;
-            set
-            {
-                var v = value ?? "";
-                if (m_CharacterLimit > 0 && v.Length > m_CharacterLimit) v = v.Substring(0, m_CharacterLimit);
-                if (v == m_Text) return;
-                m_Text = v;
-                m_OnValueChanged?.Invoke(v);
-            }
+            set => m_Text = value ?? "";
         }
 
         // Letters (Shift for capitals), digits and space pressed this frame and the text typed are added;

@@ -17,7 +17,7 @@ namespace TMPro
     {
         [SerializeField] private string m_text = "";
         [SerializeField] private VertexGradient m_fontColorGradient = new VertexGradient(Color.white);
-        [SerializeField] private float m_fontSize = 36f;
+        private const float fontSize = 36f;
 
         // Setting a new, non-empty text on a shown object prints it (the renderer stand-in).
         public virtual string text
@@ -34,7 +34,7 @@ namespace TMPro
         public VertexGradient colorGradient { get => m_fontColorGradient; set => m_fontColorGradient = value; }
 
         // No font metrics: half the font size per character.
-        public float preferredWidth => m_text.Length * m_fontSize * 0.5f;
+        public float preferredWidth => m_text.Length * fontSize * 0.5f;
     }
 
     public class TextMeshProUGUI : TMP_Text { }

@@ -52,21 +52,17 @@ namespace UnityEngine.UI
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
-        [SerializeField] private float m_MinValue;
-        [SerializeField] private float m_MaxValue = 1f;
-        [SerializeField] private bool m_WholeNumbers;
         [SerializeField] private float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
-        // Kept within m_MinValue..m_MaxValue (rounded with m_WholeNumbers); a change raises onValueChanged.
+        // Kept within 0..1; a change raises onValueChanged.
         public float value { get => m_Value; set => Set(value, true); }
 
         private void Set(float input, bool notify)
         {
-            var v = Mathf.Clamp(input, Math.Min(m_MinValue, m_MaxValue), Math.Max(m_MinValue, m_MaxValue));
-            if (m_WholeNumbers) v = Mathf.Round(v);
+            var v = Mathf.Clamp01(input);
             if (v == m_Value) return;
             m_Value = v;
             if (notify) m_OnValueChanged?.Invoke(v);
