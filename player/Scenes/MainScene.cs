@@ -119,13 +119,14 @@ public static partial class Game
         var item = GameObject.CreatePrefab("IconItemCloset").AddComponent<IconItemCloset>();
         UIButton Row(ICON_TYPE type) => Add<ClosetIconManager>(type + "Row", closet.transform)
             .Set("type", type).Set("itemPrefab", item).Set("preview", preview);
-        var options = new[] { CLOSET_OPTION.MODE, CLOSET_OPTION.PATTERN, CLOSET_OPTION.RATE, CLOSET_OPTION.CIRCLE_NOTE, CLOSET_OPTION.CHARACTER }
-            .Select(type => (UIButton)Add<ClosetOptionManager>(type + "Row", closet.transform).Set("type", type).Set("preview", preview)).ToArray();
+        UIButton OptionRow(CLOSET_OPTION type) => Add<ClosetOptionManager>(type + "Row", closet.transform)
+            .Set("type", type).Set("preview", preview);
 
         var onClose = UnityCall(closet.OnCloseCloset);
         onClose.AddListener(lister.OnUpdateModeSetting);
         closet.Set("gearPreveiw", preview)
-            .Set("buttons", options.Concat(new[] { Row(ICON_TYPE.HIT), Row(ICON_TYPE.SKIN) }).ToArray())
+            .Set("buttons", new[] { OptionRow(CLOSET_OPTION.MODE), OptionRow(CLOSET_OPTION.PATTERN), OptionRow(CLOSET_OPTION.RATE),
+                OptionRow(CLOSET_OPTION.CIRCLE_NOTE), OptionRow(CLOSET_OPTION.CHARACTER), Row(ICON_TYPE.HIT), Row(ICON_TYPE.SKIN) })
             .Set("onClose", onClose);
         closet.gameObject.SetActive(false);
         return closet;
