@@ -57,13 +57,13 @@ namespace DB.Handler
 
             foreach (string extention in GetExtention())
             {
-                files = files.Where(file => file.extention.Equals(extention));
-                if (files.Count() > 0)
+                var matched = files.Where(file => file.extention.Equals(extention));
+                if (matched.Count() > 0)
                 {
                     var results = new List<object>();
                     this.extention = extention;
 
-                    foreach(var file in files)
+                    foreach(var file in matched)
                     {
                         this.path = file.path;
                         using (var request = GetWebRequest())
@@ -77,6 +77,7 @@ namespace DB.Handler
                     }
                     onEndedLoad?.Invoke(results.ToArray());
                     m = true;
+                    break;
                 }
             }
             if (!m) onEndedLoad?.Invoke(null);

@@ -12,7 +12,13 @@ public class BootTests : GameTest
     [Fact]
     public void BootLoadsLibraryAndSavesThenTitle()
     {
+        // 히든 곡 파일 : 대문자, 2번부터
+        var sample = Path.Combine(dataPath, "Music", "Sample01");
+        File.Copy(Path.Combine(sample, "Sample01.ogg"), Path.Combine(sample, "Sample01_Hidden2.ogg"));
         Boot("Title");
+        var hidden = BundlePackage.allBundles.First(b => b.rootFileName == "Sample01").hidden;
+        Assert.Equal(2, hidden.Length);
+        Assert.EndsWith("Sample01_Hidden2.ogg", hidden[1].audioUrl);
 
         var names = BundlePackage.allBundles.Select(b => b.rootFileName).ToArray();
         Assert.Equal(Directory.GetDirectories(Path.Combine(dataPath, "Music")).Length, names.Length);
@@ -69,6 +75,16 @@ public class BootTests : GameTest
         Assert.Empty(Directory.GetDirectories(Paths.rootMusicPath));
         Assert.True(File.Exists(Path.Combine(dataPath, "ClientInfo.txt")));
 
+        // 예전 버전 파일이 있으면 음악과 함께 받은 번들 기록도 초기화 : 다시 받음
+        var server = new VersionData { versionClient = 0, patchList = { new Patch { bundleName = "Music1", bundleVersion = 1 } } };
+        version.Init(server);
+        Assert.Single(version.GetPatchList());
+        version.ApplyUpdate();
+        Assert.Empty(version.GetPatchList());
+        File.WriteAllText(Path.Combine(dataPath, "ClientVersion.txt"), "1");
+        version.Init(server);
+        Assert.Single(version.GetPatchList());
+
         Assert.True(version.Init(new VersionData { versionClient = 2 }));
         Assert.Equal("0", File.ReadAllText(VersionBundle.flagPath));
     }
@@ -121,5 +137,10 @@ public class BootTests : GameTest
         var high = recordBundle.value.GetHighScore(BundlePackage.allBundles[1], true);
         Assert.Equal((RANK.Pro, 1234, 90.5f, 1), (high.rank, high.noteScore.score, high.noteScore.rate, high.clearCount));
         Assert.True(recordBundle.value.IsFavority("Sample01"));
+
+        // 읽지 못하는 저장은 기본값으로 덮이기 전에 따로 보관
+        PlayerPrefs.SetString("USER_INFO", "깨진 저장");
+        userBundle.Init("USER_INFO", "User.lordetra");
+        Assert.Equal("깨진 저장", PlayerPrefs.GetString("USER_INFO_BACKUP"));
     }
 }

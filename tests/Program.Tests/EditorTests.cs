@@ -292,6 +292,13 @@ public class EditorTests : GameTest
         Assert.Equal(("tester", MODE.Messi, 7), (sheet.Maker, sheet.mode, sheet.level));
         Assert.Equal(notes.Select(n => (n.type, n.index, n.headMilliSec, n.tailMilliSec)), sheet.notes.Select(n => (n.type, n.index, n.headMilliSec, n.tailMilliSec)));
 
+        // 열 수 없는 파일 (다른 프로그램이 잠금) : 실패 알림, 시트는 그대로
+        Press("Load");
+        using (File.Open(Path.Combine(dataPath, "Music", "Sample03", "Sample03 Messi.txt"), FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            Type("FileName", "Sample03 Messi");
+        Assert.Contains(ScreenText.Lines, l => l.StartsWith("시트 일기 실패!"));
+        Assert.Equal(7, sheet.level);
+
         Boot();
         var song = BundlePackage.allBundles.Single(b => b.rootFileName == "Sample03");
         Assert.Equal(new[] { MODE.Messi, MODE.Angel, MODE.Minsu }, song.ActiveModes);

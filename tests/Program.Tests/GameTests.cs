@@ -112,6 +112,8 @@ public class GameTests : GameTest
         var result = Judged(2).noteScore;
         // 두 번째는 머리와 4 틱 뒤 떼서 미스 : 정확도는 끝 판정만 (레게노, 미스)
         Assert.Equal((14, 1, 14), (result.perfect, result.miss, result.highCombo));
+        Run(0.1f);
+        Assert.False(Field<TMPro.TMP_Text>(Singleton<ComboUI>.Instance, "comboText").enabled); // 끊긴 콤보는 숨김
         Assert.Equal((50f, 175000), (result.rate, result.score));
         Assert.False(Judgement.result.isFullCombo);
     }
@@ -232,6 +234,11 @@ public class GameTests : GameTest
         RunUntil(() => !Generator.isPauseGame, 0.5f);
         Assert.True(Music.Instance.isPlaying);
 
+        // 음악이 0.3 초 앞서 나가면 다음 프레임에 채보가 음악을 따라감
+        Music.Instance.audio.time += 0.3f;
+        Run(1 / 60f);
+        Assert.Equal(Music.Instance.currentSample / 44100d, Generator.deltaCurrentSec, 2);
+
         Run(0.6f);
         Close(Pause(), "retry");
         RunUntil(() => ScreenText.Lines.Count(l => l == "[Scene] Game") == 2);
@@ -258,6 +265,23 @@ public class GameTests : GameTest
         // 그 뒤 미스는 데미지 20 - 15%
         Until(9300);
         Assert.Equal(383 / 400f, Hp(), 4);
+    }
+
+    [Fact]
+    public void NoobProLeavesAPressOutsideEveryWindowAlone()
+    {
+        Select("Sample01", MODE.Messi).sheet.notes = new[] { Single(0, 2000), Single(1, 3000) };
+        BundlePackage.closet.EquipCard(BundlePackage.resourceBundle.GetCardEquip(CARD.Noobpro2));
+        BundlePackage.closet.SwitchApplyMode((int)MODE.Messi);
+        LoadGame();
+        Judgement.Instance.AddNoobProCard(CARD.Noobpro2, 100); // 늘 발동
+
+        // 1 초 일찍 누름 : 판정 없음, 첫 노트는 그대로 미스
+        Tap(0, 1000);
+        Tap(1, 3000);
+        var result = Judged(2).noteScore;
+        Assert.Equal((1, 1), (result.perfect, result.miss));
+        Assert.False(Shown("눕프로해커J"));
     }
 
     [Fact]
@@ -292,5 +316,9 @@ public class GameTests : GameTest
         Run(0.2f);
         Input.TapKey(KeyCode.Return);
         RunUntil(() => Shown("[OpenURL] " + bundle.info.url));
+        // 영상을 연 뒤에도 Enter 로 곡 선택으로
+        Run(0.2f);
+        Input.TapKey(KeyCode.Return);
+        RunUntil(() => Scene == "Main");
     }
 }

@@ -71,6 +71,9 @@ public class StoryTests : GameTest
     [Fact]
     public void NewStoryFromTitlePlaysIntroAndInviteThenBriefingTabAndReturnPlay()
     {
+        // 내보낸 CSV 의 빈 줄은 건너뜀
+        GameAssets.story.storys = GameAssets.story.storys
+            .Select(t => t.name == "intro" ? new TextAsset(t.text.Replace("\n,", "\n\n,")) { name = t.name } : t).ToArray();
         Boot();
         UnityEngine.Object.FindObjectOfType<TitleManager>().PlayStoryNew((int)STORY_DIFFICULT.Easy);
         RunUntil(() => Scene == "StoryMain");

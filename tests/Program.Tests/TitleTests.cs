@@ -202,6 +202,7 @@ public class TitleTests : GameTest
         BundlePackage.user.UserName = "Tester";
         int chosen = -1;
         Popup.Instance.Show("셋 중 하나", "A", "B", "C", i => chosen = i);
+        Popup.Instance.Show("끼어든 팝업", "X", "Y", i => chosen = 10 + i); // 떠 있는 팝업이 그대로
         Run(0.2f);
         Keys("RightArrow", 3);
         Key("Return");

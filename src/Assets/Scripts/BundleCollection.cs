@@ -539,7 +539,7 @@ public class MusicDB : MonoBehaviour
             string option = "hidden";
             foreach (var path in videoFileCollection)
             {
-                int startIndex = path.IndexOf(option) + option.Length;
+                int startIndex = path.LastIndexOf(option, StringComparison.OrdinalIgnoreCase) + option.Length;
                 int finalIndex = path.IndexOf(".mp4");
                 int index = 0; // 원본은 무조건 0번째이니
                 if (startIndex < finalIndex)
@@ -547,11 +547,14 @@ public class MusicDB : MonoBehaviour
                     var substr = path.Substring(startIndex, finalIndex - startIndex);
                     index = int.Parse(substr) - 1;
                 }
-                musicPacks[index].videoUrl = path;
+                // 번호가 비거나 건너뛰면 그 자리까지 원곡 팩으로 채움
+                if (index >= musicPacks.Length)
+                    musicPacks = musicPacks.Concat(Enumerable.Range(0, index + 1 - musicPacks.Length).Select(_ => new MusicBundle.MusicPack(videoUrl, audioPath))).ToArray();
+                musicPacks[Mathf.Max(index, 0)].videoUrl = path;
             }
             foreach (var path in audioFileCollection)
             {
-                int startIndex = path.IndexOf(option) + option.Length;
+                int startIndex = path.LastIndexOf(option, StringComparison.OrdinalIgnoreCase) + option.Length;
                 int finalIndex = path.IndexOf(".ogg");
                 int index = 0; // 원본은 무조건 0번째이니
                 if (startIndex < finalIndex)
@@ -559,7 +562,9 @@ public class MusicDB : MonoBehaviour
                     var substr = path.Substring(startIndex, finalIndex - startIndex);
                     index = int.Parse(substr) - 1;
                 }
-                musicPacks[index].audioUrl = path;
+                if (index >= musicPacks.Length)
+                    musicPacks = musicPacks.Concat(Enumerable.Range(0, index + 1 - musicPacks.Length).Select(_ => new MusicBundle.MusicPack(videoUrl, audioPath))).ToArray();
+                musicPacks[Mathf.Max(index, 0)].audioUrl = path;
             }
             if (musicPacks.Length == 0)
             {
@@ -622,7 +627,7 @@ public class MusicDB : MonoBehaviour
     private async static Task<AudioClip> LoadAudioHandler(string path)
     {
         AudioClip audioClip = null;
-        UnityWebRequest request = UnityWebRequestMultimedia.GetAudioClip(path, AudioType.OGGVORBIS);
+        using UnityWebRequest request = UnityWebRequestMultimedia.GetAudioClip(path, AudioType.OGGVORBIS);
         request.SendWebRequest();
         while (!request.isDone)
         {

@@ -116,12 +116,12 @@ public class MusicSheet
     }
     public void Save(string folder)
     {
-        IsChange = false;
         using (StreamWriter writer = new StreamWriter(Paths.GetMusicFilePath(folder, this.data.fileName, "txt"), false))
         {
             var json = JsonUtility.ToJson(this.data, true);
             json = CryptManager.Encrypt(json);
             writer.Write(json);
+            IsChange = false;
             return;
         }
     }
@@ -137,9 +137,9 @@ public class MusicSheet
         var file = Paths.GetMusicFilePath(folder, fileName, "txt");
         
         var data = this.data;
-        using (StreamReader reader = new StreamReader(file))
+        try
         {
-            try
+            using (StreamReader reader = new StreamReader(file))
             {
                 var json = reader.ReadToEnd().Trim();
                 json = CryptManager.Decrypt(json);
@@ -147,14 +147,14 @@ public class MusicSheet
                 this.data.fileName = fileName;
                 this.IsChange = false;
             }
-            catch
-            {
-                Singleton<SystemPopup>.Instance.Show($"시트 일기 실패!\n 경로가 잘못되었습니다. {file}");
-                this.data = data;
-                return false;
-            }
-            return true;
         }
+        catch
+        {
+            Singleton<SystemPopup>.Instance.Show($"시트 일기 실패!\n 경로가 잘못되었습니다. {file}");
+            this.data = data;
+            return false;
+        }
+        return true;
     }
     public void OnEndLoad()
     {

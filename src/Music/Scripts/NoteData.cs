@@ -51,10 +51,10 @@ public struct NoteData
     }
     public override bool Equals(object obj)
     {
-        return base.Equals(obj);
+        return obj is NoteData note && this == note;
     }
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return HashCode.Combine(type, index, (int)headMilliSec, (int)tailMilliSec);
     }
 }

@@ -179,7 +179,7 @@ public abstract class Generator : MonoBehaviour
 		var musicSec = music.currentSample / 44100d;
 		float gapSec = Mathf.Abs((float)(deltaCurrentSec - musicSec));
 
-		float minGapSec = Time.deltaTime * 1000;
+		float minGapSec = Time.deltaTime;
 		if (gapSec >= minGapSec)
 		{
 			SetPositionForce();

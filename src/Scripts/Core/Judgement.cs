@@ -261,7 +261,7 @@ public class Judgement : Singleton<Judgement>
 			}
 		}
 
-		if (judge >= cutJudge && noobProPersent > 0 && Random.value * 100 < noobProPersent)
+		if (judge >= cutJudge && judge != JUDGE.None && noobProPersent > 0 && Random.value * 100 < noobProPersent)
 		{
 			judge = JUDGE.Perfect;
 			NoteGenerator.Instance.ActiveCard(noobProCard);

@@ -51,6 +51,7 @@ public class MainMusicLister : MusicSelectRoot
     float moveSpeed = 0f;
 
     Coroutine coFadeOutBGM;
+    float originVolumn;
 
     bool isChangedMusic;
     Vector3 beforeLocal;
@@ -595,7 +596,9 @@ public class MainMusicLister : MusicSelectRoot
 
     IEnumerator FadeOutBGM()
     {
-        float originVolumn = previewAudio.volume;
+        // 되돌아오는 도중에 다시 시작하면 (멈춘 코루틴이 남아 있음) 처음 볼륨을 그대로 씀
+        if (coFadeOutBGM == null)
+            originVolumn = previewAudio.volume;
         while (previewAudio.volume > 0)
         {
             previewAudio.volume = Mathf.Clamp(previewAudio.volume - (Time.deltaTime * 1.2f), 0, originVolumn);
@@ -862,7 +865,8 @@ public class MainMusicLister : MusicSelectRoot
             }
             catch
             {
-                bundle = new MainMusicBundle(BundlePackage.allBundles[UnityEngine.Random.Range(0, BundlePackage.allBundles.Length)]);
+                var songs = BundlePackage.allBundles.Where(b => !b.isRandom).ToArray();
+                bundle = new MainMusicBundle(songs[UnityEngine.Random.Range(0, songs.Length)]);
                 bundle.ChangeMode(selectBar.bundle.mode);
             }
 

@@ -203,7 +203,7 @@ public class Music : ScriptableObject
 
     public void CalculateSize()
     {
-        SCREEN_RATIO = Screen.height / 1080;
+        SCREEN_RATIO = Screen.height / 1080f;
         BEAT_HEIGHT = (float)(FIXED_BAR_HEIGHT * (60d / bpm * BundlePackage.user.UserSpeed) / 4);
         BAR_HEIGHT = BEAT_HEIGHT * beatMeter;
     }

@@ -479,9 +479,9 @@ public class NoteGenerator : Generator
                 videoImage.gameObject.SetActive(false);
             }
 
-            endWaitTime = Mathf.Clamp(endWaitTime - Time.deltaTime, 0, 10);
             if (!isPauseGame)
             {
+                endWaitTime = Mathf.Clamp(endWaitTime - Time.deltaTime, 0, 10);
                 if(endWaitTime <= 0)
                 {
                     break;

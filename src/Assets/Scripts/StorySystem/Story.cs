@@ -53,6 +53,9 @@ public class Story
 
         for(int index = 1; index < source.Length; index++)
         {
+            if (string.IsNullOrWhiteSpace(source[index]))
+                continue;
+
             string[] storyValue = source[index].Split(',');
             
             //열거형이 있으면 딕셔너리 추가

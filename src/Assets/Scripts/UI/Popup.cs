@@ -60,6 +60,9 @@ public class Popup : Singleton<Popup>
 
     public void Show(string content, string option1, string option2, System.Action<int> callback)
     {
+        if (isUsePopup)
+            return;
+
         Show(content, option1);
         this.callback = callback;
         buttons[1].SetText(option2);
@@ -68,6 +71,9 @@ public class Popup : Singleton<Popup>
 
     public void Show(string content, string option1, string option2, string option3, System.Action<int> callback)
     {
+        if (isUsePopup)
+            return;
+
         Show(content, option1, option2, callback);
         buttons[2].SetText(option3);
         maxIndex = 2;

@@ -100,7 +100,8 @@ namespace DALTENIA.Version
 			patchUrl = server.patchUrl;
 
 			// 클라이언트 버전 파일이 존재하거나 새버전 파일이 없다면 클라 초기화
-			if (File.Exists(oldClientFilePath) || !File.Exists(clientFilePath)) {
+			bool isReset = File.Exists(oldClientFilePath) || !File.Exists(clientFilePath);
+			if (isReset) {
 				if (File.Exists(oldClientFilePath))
 					File.Delete(oldClientFilePath);
 				if (Directory.Exists(Paths.rootMusicPath))
@@ -117,6 +118,10 @@ namespace DALTENIA.Version
 				string encodeStr = sr.ReadToEnd().Trim();
 				string json = CryptManager.Decrypt(encodeStr);
 				client = JsonUtility.FromJson<VersionData>(json);
+			}
+			if (isReset) {
+				client.patchList.Clear();
+				Save();
 			}
 			musicVersion = server.patchList.Count() <= 0 ? -1 : server.patchList.Last().applyVersion;
 

@@ -51,7 +51,7 @@ public class ComboUI : Singleton<ComboUI>
         comboText.text = combo.ToString();
         anim.Stop();
         anim.Play();
-        showTime = 1.5f;
+        showTime = combo > 0 ? 1.5f : 0;
     }
 
     public void OnRate(float rate)

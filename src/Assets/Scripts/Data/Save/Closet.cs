@@ -126,6 +126,7 @@ public class Closet : IBundle
         gameMode = GAMEMODE.OFF;
         pattern = PATTERN.OFF;
         isShowRate = true;
+        isCircleNote = false;
         isShowCharacterImage = true;
         hitID = HIT_ID.SNARE;
         skinID = SKIN_ID.DEFAULT;

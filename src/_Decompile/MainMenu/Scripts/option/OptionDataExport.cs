@@ -75,6 +75,7 @@ public class OptionDataExport : MenuWindow
 			if (index == 0)
 			{
 				PlayerPrefs.DeleteAll();
+                BundlePackage.setting.Init(isForce: true);
 				Singleton<Fader>.Instance.FadeOut(delegate
 				{
 					InitializeGame();

@@ -128,6 +128,7 @@ public class StoryTalker : Singleton<StoryTalker>
             }
         }
 
+        isTalking = false;
         if (isSkiped == false)
         {
             onEndTalk?.Invoke();

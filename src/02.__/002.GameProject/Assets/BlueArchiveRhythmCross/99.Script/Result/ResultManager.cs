@@ -267,7 +267,6 @@ public class ResultManager : Singleton<ResultManager>
                         {
                             if(index == 0)
                             {
-                                isRun = false;
                                 Application.OpenURL(url);
                             }
                         });
