@@ -89,9 +89,9 @@ public class EditMusicInfo : Singleton<EditMusicInfo>
             return;
         }
 
-        if (!int.TryParse(beatMeterField.text, out int beatMeter) || !Enum.IsDefined(typeof(BEAT_METER), beatMeter - 3))
+        if (!int.TryParse(beatMeterField.text, out int beatMeter) || beatMeter <= 0)
         {
-            Singleton<SystemPopup>.Instance.Show($"{beatMeterField.text}은(는) 없는 박자입니다.");
+            Singleton<SystemPopup>.Instance.Show("박자는 0보다 커야 합니다.");
             return;
         }
 
