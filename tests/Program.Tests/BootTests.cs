@@ -138,7 +138,8 @@ public class BootTests : GameTest
         Assert.Equal((RANK.Pro, 1234, 90.5f, 1), (high.rank, high.noteScore.score, high.noteScore.rate, high.clearCount));
         Assert.True(recordBundle.value.IsFavority("Sample01"));
 
-        // 읽지 못하는 저장은 기본값으로 덮이기 전에 따로 보관
+        // 읽지 못하는 저장은 기본값으로 덮이기 전에 따로 보관 (처음 시작에는 보관할 것이 없음)
+        Assert.False(PlayerPrefs.HasKey("USER_CLOSET_BACKUP"));
         PlayerPrefs.SetString("USER_INFO", "깨진 저장");
         userBundle.Init("USER_INFO", "User.lordetra");
         Assert.Equal("깨진 저장", PlayerPrefs.GetString("USER_INFO_BACKUP"));

@@ -75,6 +75,17 @@ public class TimmingTests : GameTest
     public void DemoClampsOffsetsShowsHitOffsetLoopsAndF5ResetsTutorial()
     {
         Boot();
+        // 곡의 시작 대기 중에 나온 뒤에 와도 채보가 음악에 맞는다
+        BundlePackage.user.selectedBundle = BundlePackage.allBundles.First(b => b.rootFileName == "Sample01");
+        var loaded = false;
+        BundlePackage.user.selectedBundle.UpdateMusic(() => loaded = true);
+        RunUntil(() => loaded);
+        SceneManager.LoadScene("Game");
+        Run(1.5f);
+        Press("Escape", 0.5f);
+        Object.FindObjectOfType<Option>().OnCloseOption("goSelect");
+        RunUntil(() => SceneManager.GetActiveScene().name == "Main");
+
         BundlePackage.user.IsTutorial(TUTORIAL.TimmingStart);
         BundlePackage.user.IsTutorial(TUTORIAL.TimmingEnd);
         BundlePackage.user.SyncOffset = User.MAX_SYNC_OFFSET;

@@ -123,9 +123,12 @@ public abstract class SaveBundle<T> : ScriptableObject where T : class, IBundle,
         }
         catch (Exception e)
         {
-            // 읽지 못한 저장은 다음 저장에 덮이지 않게 따로 둠
-            Debug.LogError($"{key} 불러오기 실패, {key}_BACKUP 에 보관 : {e.Message}");
-            PlayerPrefs.SetString(key + "_BACKUP", PlayerPrefs.GetString(key));
+            // 읽지 못한 저장은 다음 저장에 덮이지 않게 따로 둠 (아직 저장이 없으면 둘 것도 없음)
+            if (PlayerPrefs.HasKey(key))
+            {
+                Debug.LogError($"{key} 불러오기 실패, {key}_BACKUP 에 보관 : {e.Message}");
+                PlayerPrefs.SetString(key + "_BACKUP", PlayerPrefs.GetString(key));
+            }
             return new TType();
         }
     }

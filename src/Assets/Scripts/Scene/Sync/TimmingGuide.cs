@@ -216,6 +216,7 @@ public class TimmingGuide : Generator
 
 	protected override void StartGenerator()
     {
+        music.startDelayTime = 0f; // 게임에서 시작 대기 중에 나왔어도 0 부터
         SetupGenerator(bundle);
         OnApplyChangeSpeed();
         OnApplyChangeSync();
