@@ -536,6 +536,13 @@ public class MusicDB : MonoBehaviour
             {
                 musicPacks[i] = new MusicBundle.MusicPack(videoUrl, audioPath);
             }
+            // 번호가 비거나 건너뛰면 그 자리까지 원곡 팩으로 채움
+            MusicBundle.MusicPack Pack(int index)
+            {
+                if (index >= musicPacks.Length)
+                    musicPacks = musicPacks.Concat(Enumerable.Range(0, index + 1 - musicPacks.Length).Select(_ => new MusicBundle.MusicPack(videoUrl, audioPath))).ToArray();
+                return musicPacks[Mathf.Max(index, 0)];
+            }
             string option = "hidden";
             foreach (var path in videoFileCollection)
             {
@@ -547,10 +554,7 @@ public class MusicDB : MonoBehaviour
                     var substr = path.Substring(startIndex, finalIndex - startIndex);
                     index = int.Parse(substr) - 1;
                 }
-                // 번호가 비거나 건너뛰면 그 자리까지 원곡 팩으로 채움
-                if (index >= musicPacks.Length)
-                    musicPacks = musicPacks.Concat(Enumerable.Range(0, index + 1 - musicPacks.Length).Select(_ => new MusicBundle.MusicPack(videoUrl, audioPath))).ToArray();
-                musicPacks[Mathf.Max(index, 0)].videoUrl = path;
+                Pack(index).videoUrl = path;
             }
             foreach (var path in audioFileCollection)
             {
@@ -562,9 +566,7 @@ public class MusicDB : MonoBehaviour
                     var substr = path.Substring(startIndex, finalIndex - startIndex);
                     index = int.Parse(substr) - 1;
                 }
-                if (index >= musicPacks.Length)
-                    musicPacks = musicPacks.Concat(Enumerable.Range(0, index + 1 - musicPacks.Length).Select(_ => new MusicBundle.MusicPack(videoUrl, audioPath))).ToArray();
-                musicPacks[Mathf.Max(index, 0)].audioUrl = path;
+                Pack(index).audioUrl = path;
             }
             if (musicPacks.Length == 0)
             {
