@@ -15,11 +15,11 @@ public class CardSe : MonoBehaviour
 
     protected void Start()
     {
-        NoteGenerator.Instance.onPauseGame += OnPuaseGame;
+        NoteGenerator.Instance.onPauseGame += OnPauseGame;
         NoteGenerator.Instance.onUnpauseGame += OnUnpauseGame;
     }
 
-    protected virtual void OnPuaseGame()
+    protected virtual void OnPauseGame()
     {
         isPlayingShieldFx = shieldFx.isPlaying;
         if(isPlayingShieldFx) 

@@ -61,11 +61,11 @@ public class GearBack : Singleton<GearBack>
 
         if (isShowingBack)
         {
-            rec.FilpLocalX(false);
+            rec.FlipLocalX(false);
             return;
         }
 
-        rec.FilpLocalX(position == 2);
+        rec.FlipLocalX(position == 2);
     }
 
     public void OnUpdateJudgeBar(SKIN_ID id)

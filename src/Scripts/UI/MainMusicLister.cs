@@ -210,7 +210,7 @@ public class MainMusicLister : MusicSelectRoot
                 bundles = BundlePackage.allBundles.Where(b => BundlePackage.userRecord.IsFavority(b.rootFileName)).ToArray();
                 break;
             case NORMAL_CATEGORY.Isedol:
-                bundles = BundlePackage.allBundles.Where(b => 0 <= b.info.musicCategory && b.info.musicCategory <= MUSIC_CATEGORY.INTERVIEW).ToArray();
+                bundles = BundlePackage.allBundles.Where(b => MUSIC_CATEGORY.INE <= b.info.musicCategory && b.info.musicCategory <= MUSIC_CATEGORY.INTERVIEW).ToArray();
                 break;
             case NORMAL_CATEGORY.Wakgood:
                 bundles = BundlePackage.allBundles.Where(b => b.info.musicCategory == MUSIC_CATEGORY.WAKGOOD).ToArray();
@@ -666,8 +666,7 @@ public class MainMusicLister : MusicSelectRoot
         isChangedMusic = true;
         changeVideoDelay = 0.35f;
 
-        int slider_index = Array.IndexOf(categoryBundles, selectBar.bundle);
-        slider.MoveSlider(slider_index, categoryBundles.Length);
+        slider.MoveSlider(Array.IndexOf(categoryBundles, selectBar.bundle), categoryBundles.Length);
 
         AudioManager.Instance.PlaySe(AudioManager.SE.SlideMove, false);
     }
@@ -766,24 +765,24 @@ public class MainMusicLister : MusicSelectRoot
 
             if (!IsInside(isDown ? list.First().rect : list.Last().rect))
             {
-                MainMusicBar outMusicBar = list.First();
-                MainMusicBar intoMusicBar = list.Last();
+                MainMusicBar topMusicBar = list.First();
+                MainMusicBar bottomMusicBar = list.Last();
 
                 if (isDown)
                 {
-                    int nextIndex = Array.IndexOf(categoryBundles, intoMusicBar.bundle) + 1;
+                    int nextIndex = Array.IndexOf(categoryBundles, bottomMusicBar.bundle) + 1;
                     if (nextIndex >= categoryBundles.Length) nextIndex = 0;
 
-                    outMusicBar.rect.localPosition = intoMusicBar.rect.localPosition + Vector3.down * barOffset;
-                    outMusicBar.Setup(categoryBundles[nextIndex], true);
+                    topMusicBar.rect.localPosition = bottomMusicBar.rect.localPosition + Vector3.down * barOffset;
+                    topMusicBar.Setup(categoryBundles[nextIndex], true);
                 }
                 else
                 {
-                    int nextIndex = Array.IndexOf(categoryBundles, outMusicBar.bundle) - 1;
+                    int nextIndex = Array.IndexOf(categoryBundles, topMusicBar.bundle) - 1;
                     if (nextIndex < 0) nextIndex = categoryBundles.Length - 1;
 
-                    intoMusicBar.rect.localPosition = outMusicBar.rect.localPosition + Vector3.up * barOffset;
-                    intoMusicBar.Setup(categoryBundles[nextIndex], true);
+                    bottomMusicBar.rect.localPosition = topMusicBar.rect.localPosition + Vector3.up * barOffset;
+                    bottomMusicBar.Setup(categoryBundles[nextIndex], true);
                 }
                 return;
             }
@@ -828,9 +827,9 @@ public class MainMusicLister : MusicSelectRoot
 
                 if(intersectNames.Length >= randomNames.Length)
                 {
-                    foreach (var temp in intersectNames)
+                    foreach (var fileName in intersectNames)
                     {
-                        BundlePackage.userRecord.playedRandomList.Remove(temp);
+                        BundlePackage.userRecord.playedRandomList.Remove(fileName);
                     }
 
                     if(intersectNames.Length > 1)

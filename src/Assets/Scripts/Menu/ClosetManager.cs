@@ -11,7 +11,7 @@ public class ClosetManager : MenuWindow
 
     protected void Start()
     {
-        athorCloseKeys = new KeyCode[]{ KeyCode.LeftControl, KeyCode.RightControl };
+        otherCloseKeys = new KeyCode[]{ KeyCode.LeftControl, KeyCode.RightControl };
     }
     
     protected void OnEnable()

@@ -13,7 +13,7 @@ public class EquipManager : MenuWindow
 
     protected void Start()
     {
-        athorCloseKeys = new KeyCode[] { KeyCode.Space };
+        otherCloseKeys = new KeyCode[] { KeyCode.Space };
     }
 
     protected void OnEnable()

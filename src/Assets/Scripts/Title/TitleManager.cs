@@ -26,7 +26,7 @@ public class TitleManager : MonoBehaviour
 
 	private MENU			selectMenu;
 	private STORY_DIFFICULT	difficult;
-	private List<string>	cheetKeyInput = new List<string>();
+	private List<string>	cheatKeyInput = new List<string>();
 
 	private bool isUpdate = false;
 
@@ -76,10 +76,10 @@ public class TitleManager : MonoBehaviour
 			else if (Input.GetKeyDown(KeyCode.X))
 				input = "X";
 
-			if (cheetKeyInput.Count >= 5)
-				cheetKeyInput.RemoveAt(0);
+			if (cheatKeyInput.Count >= 5)
+				cheatKeyInput.RemoveAt(0);
 			if (!string.IsNullOrEmpty(input))
-				cheetKeyInput.Add(input);
+				cheatKeyInput.Add(input);
 		}
 
 		if (Windows.isShowing || !Input.anyKeyDown || !isUpdate)
@@ -194,7 +194,7 @@ public class TitleManager : MonoBehaviour
 	public void OpenOption()
 	{
 		SwitchMenuPanel(false);
-		Option.Show(Option.SCENE.Title, new System.Action<string>(OnCloseOption));
+		Option.Show(Option.SCENE.Title, OnCloseOption);
     }
 
 	public void OpenCredit()

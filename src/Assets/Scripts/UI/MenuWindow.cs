@@ -28,7 +28,7 @@ public class MenuWindow : MonoBehaviour
 
     protected float inputDelayTime;
     protected float cancelDelayTime;
-    protected KeyCode[] athorCloseKeys = new KeyCode[0];
+    protected KeyCode[] otherCloseKeys = new KeyCode[0];
     protected bool isLockUpdate;
     protected bool isInitButton;
 
@@ -78,8 +78,8 @@ public class MenuWindow : MonoBehaviour
                     var currentRow = i / layoutColumn;
                     var currentColumn = i % layoutColumn;
 
-                    var firstRow = i - 1 < 0 ? -1 : (i - 1) / layoutColumn;
-                    var lastRow = i + 1 > lastIndex ? activeButton.Length : (i + 1) / layoutColumn;
+                    var previousRow = i - 1 < 0 ? -1 : (i - 1) / layoutColumn;
+                    var nextRow = i + 1 > lastIndex ? activeButton.Length : (i + 1) / layoutColumn;
 
                     var maxColumn = layoutColumn - 1;
                     var remainingColumn = (layoutColumn * (lastIndex / layoutColumn)) + currentColumn; // 남은 줄에서 현재 열에 있는게 몇번째 번호인지
@@ -87,8 +87,8 @@ public class MenuWindow : MonoBehaviour
                     
                     up = i - layoutColumn < 0 ? remainingColumn : i - layoutColumn; // 현재 인덱스에서 칸수만큼 빼서 음수면 [열]의 마지막 인덱스
                     down = i + layoutColumn > lastIndex ? currentColumn : i + layoutColumn; // 현재 인덱스에서 칸수만큼 더해서 큰수면 [열]의 첫번째 인덱스
-                    left = firstRow == currentRow ? i - 1 : i + maxColumn <= lastIndex ? i + maxColumn : lastIndex;
-                    right = lastRow == currentRow ? i + 1 : i - currentColumn;
+                    left = previousRow == currentRow ? i - 1 : i + maxColumn <= lastIndex ? i + maxColumn : lastIndex;
+                    right = nextRow == currentRow ? i + 1 : i - currentColumn;
                     break;
                 case LAYOUT.Vertical:
                     up = i - 1 < 0 ? lastIndex : i - 1;
@@ -146,18 +146,18 @@ public class MenuWindow : MonoBehaviour
         }
         else
         {
-            var isAthorClose = false;
+            var isOtherClose = false;
 
-            foreach (var key in athorCloseKeys)
+            foreach (var key in otherCloseKeys)
             {
                 if (Input.GetKeyDown(key))
                 {
-                    isAthorClose = true;
+                    isOtherClose = true;
                     break;
                 }
             }
 
-            if (isAthorClose && onClose != null && cancelDelayTime <= 0f)
+            if (isOtherClose && onClose != null && cancelDelayTime <= 0f)
             {
                 OnCloseForce();
                 return;

@@ -38,9 +38,7 @@ public class TextAnimation : MonoBehaviour
 
     IEnumerator IEPlayText(string content)
     {
-        var charCode = content.ToCharArray();
-
-        foreach (var c in charCode)
+        foreach (var c in content.ToCharArray())
         {
             yield return textWait;
 

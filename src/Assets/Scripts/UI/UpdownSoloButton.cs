@@ -123,7 +123,7 @@ public abstract class UpdownSoloButton<TPanel, TData> : UIButton where TPanel : 
     }
 
     protected virtual void UpdateSlider(bool isUp, bool isDown) { }
-    protected virtual void UpdateSlider(int currrent, int max) { }
+    protected virtual void UpdateSlider(int currentIndex, int max) { }
 
     void UpdateContent()
     {

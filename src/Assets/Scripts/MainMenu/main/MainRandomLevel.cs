@@ -11,7 +11,7 @@ public class MainRandomLevel : MenuWindow
 
 	protected void Start()
 	{
-		athorCloseKeys = new KeyCode[1] { KeyCode.Return };
+		otherCloseKeys = new KeyCode[1] { KeyCode.Return };
 	}
 
 	protected void OnEnable()

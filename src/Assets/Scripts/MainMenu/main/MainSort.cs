@@ -20,7 +20,7 @@ public class MainSort : MenuWindow
 
 	protected void Start()
 	{
-		athorCloseKeys = new KeyCode[1] { KeyCode.F4 };
+		otherCloseKeys = new KeyCode[1] { KeyCode.F4 };
 	}
 
 	protected void OnEnable()

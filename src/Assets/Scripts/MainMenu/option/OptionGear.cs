@@ -48,7 +48,7 @@ public class OptionGear : MenuWindow
 	{
 		int position;
 		position = BundlePackage.setting.GetGearPosition(out _);
-		CustomMethod.FilpLocalX(optionPanel, position == 2);
+		CustomMethod.FlipLocalX(optionPanel, position == 2);
 		gearPreview.OnUpdatePreviewPosition();
 	}
 

@@ -16,13 +16,13 @@ public class BossSkillActive : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        NoteGenerator.Instance.onPauseGame += OnPuaseGame;
+        NoteGenerator.Instance.onPauseGame += OnPauseGame;
         NoteGenerator.Instance.onUnpauseGame += OnUnpauseGame;
 
         int gearPosition = BundlePackage.setting.GetGearPosition(out float _);
         if(gearPosition == 2)
         {
-            CustomMethod.FilpLocalX(transform, gearPosition == 2);
+            CustomMethod.FlipLocalX(transform, gearPosition == 2);
 
             transform.Rotate(Vector3.up * 180.0f);
             bossImage.transform.Rotate(Vector3.up * 180.0f);
@@ -30,7 +30,7 @@ public class BossSkillActive : MonoBehaviour
         }
     }
 
-    private void OnPuaseGame()
+    private void OnPauseGame()
     {
         anim["BossSkillActive"].speed = 0;
         anim["BossSkillJammer"].speed = 0;

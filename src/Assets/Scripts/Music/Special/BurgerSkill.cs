@@ -12,11 +12,11 @@ public class BurgerSkill : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        NoteGenerator.Instance.onPauseGame += OnPuaseGame;
+        NoteGenerator.Instance.onPauseGame += OnPauseGame;
         NoteGenerator.Instance.onUnpauseGame += OnUnpauseGame;
     }
 
-    private void OnPuaseGame()
+    private void OnPauseGame()
     {
         anim["JingburgerSkill"].speed = 0;
         isPlayingFx = fx.isPlaying;

@@ -10,11 +10,11 @@ public class JururuBlind : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        NoteGenerator.Instance.onPauseGame += OnPuaseGame;
+        NoteGenerator.Instance.onPauseGame += OnPauseGame;
         NoteGenerator.Instance.onUnpauseGame += OnUnpauseGame;
     }
 
-    private void OnPuaseGame()
+    private void OnPauseGame()
     {
         anim["JururuBlind"].speed = 0;
     }

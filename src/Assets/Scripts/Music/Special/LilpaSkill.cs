@@ -17,11 +17,11 @@ public class LilpaSkill : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        NoteGenerator.Instance.onPauseGame += OnPuaseGame;
+        NoteGenerator.Instance.onPauseGame += OnPauseGame;
         NoteGenerator.Instance.onUnpauseGame += OnUnpauseGame;
     }
 
-    private void OnPuaseGame()
+    private void OnPauseGame()
     {
         isPlayingLilpaFx = lilpaFx.isPlaying;
         if(isPlayingLilpaFx) lilpaFx.Pause();

@@ -21,9 +21,9 @@ public class StorySE : CardSe
     bool isPlayingGosegu = false;
     bool isPlayingViichanFx = false;
 
-    protected override void OnPuaseGame()
+    protected override void OnPauseGame()
     {
-        base.OnPuaseGame();
+        base.OnPauseGame();
         isPlayingInelFx = ineFx.isPlaying;
         isPlayingGosegu = goseguFx.isPlaying;
         isPlayingViichanFx = viichanFx.isPlaying;

@@ -13,11 +13,11 @@ public class StorySystemPopup : SystemPopup
     protected new void Start()
     {
         base.Start();
-        NoteGenerator.Instance.onPauseGame += OnPuaseGame;
+        NoteGenerator.Instance.onPauseGame += OnPauseGame;
         NoteGenerator.Instance.onUnpauseGame += OnUnpauseGame;
     }
 
-    void OnPuaseGame()
+    void OnPauseGame()
     {
         anim["SystemPopup"].speed = 0;
     }

@@ -97,7 +97,7 @@ public class StoryGenerator : NoteGenerator
 
             var standX = bossStanding.GetComponent<RectTransform>();
             var currentPoint = BundlePackage.setting.GetGearPosition(out var rate);
-            standX.FilpLocalX(currentPoint == (int)Point.Left);
+            standX.FlipLocalX(currentPoint == (int)Point.Left);
         }
     }
 

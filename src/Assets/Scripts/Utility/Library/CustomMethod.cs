@@ -32,7 +32,7 @@ public static class CustomMethod
     /// <summary>
     /// 좌우 반전 (로컬 X 위치를 반대편으로)
     /// </summary>
-    public static void FilpLocalX(this Transform transform, bool isFlip)
+    public static void FlipLocalX(this Transform transform, bool isFlip)
     {
         var position = transform.localPosition;
         position.x = Mathf.Abs(position.x) * (isFlip ? -1 : 1);
