@@ -166,26 +166,26 @@ public class Setting : IBundle
         noteKey4 = new KeyCode[4];
         noteKey6 = new KeyCode[6];
 
-        KeyCode[] defalutKeyCode4 = { KeyCode.D, KeyCode.F, KeyCode.J, KeyCode.K };
+        KeyCode[] defaultKeyCode4 = { KeyCode.D, KeyCode.F, KeyCode.J, KeyCode.K };
         for (int i = 0; i < noteKey4.Length; i++)
         {
             if (PlayerPrefs.HasKey(KEY_INPUT_MAIN_4[i]))
-                noteKey4[i] = (KeyCode)PlayerPrefs.GetInt(KEY_INPUT_MAIN_4[i], (int)defalutKeyCode4[i]);
+                noteKey4[i] = (KeyCode)PlayerPrefs.GetInt(KEY_INPUT_MAIN_4[i], (int)defaultKeyCode4[i]);
             else
-                noteKey4[i] = defalutKeyCode4[i];
+                noteKey4[i] = defaultKeyCode4[i];
         }
 
-        KeyCode[] defalutKeyCode6 = { KeyCode.S, KeyCode.D, KeyCode.F, KeyCode.J, KeyCode.K, KeyCode.L };
+        KeyCode[] defaultKeyCode6 = { KeyCode.S, KeyCode.D, KeyCode.F, KeyCode.J, KeyCode.K, KeyCode.L };
         for (int i = 0; i < noteKey6.Length; i++)
         {
             if (PlayerPrefs.HasKey(KEY_INPUT_MAIN_6[i]))
-                noteKey6[i] = (KeyCode)PlayerPrefs.GetInt(KEY_INPUT_MAIN_6[i], (int)defalutKeyCode6[i]);
+                noteKey6[i] = (KeyCode)PlayerPrefs.GetInt(KEY_INPUT_MAIN_6[i], (int)defaultKeyCode6[i]);
             else
-                noteKey6[i] = defalutKeyCode6[i];
+                noteKey6[i] = defaultKeyCode6[i];
         }
 
         if (PlayerPrefs.HasKey(KEY_SORT_TYPE))
-            sortType = (SORTER)PlayerPrefs.GetInt(KEY_SORT_TYPE, 0);
+            sortType = (SORTER)PlayerPrefs.GetInt(KEY_SORT_TYPE, (int)SORTER.DEFAULT_UP);
         else
             sortType = SORTER.DEFAULT_UP;
 
@@ -227,7 +227,7 @@ public class Setting : IBundle
 
         if (PlayerPrefs.HasKey(KEY_VIDEO_SHOWING))
         {
-            videoShow = (VIDEO_SHOW)PlayerPrefs.GetInt(KEY_VIDEO_SHOWING, 1);
+            videoShow = (VIDEO_SHOW)PlayerPrefs.GetInt(KEY_VIDEO_SHOWING, (int)VIDEO_SHOW.THUMNAIL);
         }
         else
         {
@@ -279,19 +279,19 @@ public class Setting : IBundle
 
     public KeyCode GetKey(KEY key, int index)
     {
-        KeyCode[] strs =null;
+        KeyCode[] keys =null;
         switch (key)
         {
             case KEY.Key4:
-                strs = noteKey4;
+                keys = noteKey4;
                 break;
             case KEY.Key5:
-                strs = noteKey6;
+                keys = noteKey6;
                 break;
         }
-        if (strs == null)
-            return 0;
-        return strs[index];
+        if (keys == null)
+            return KeyCode.None;
+        return keys[index];
     }
 
     public void SetKey(KEY key, int index, KeyCode inputKey)
@@ -314,15 +314,12 @@ public class Setting : IBundle
         {
             if (i == index)
                 continue;
-            var this_key = keys[i];
-            if (this_key == inputKey)
+            if (keys[i] == inputKey)
             {
-                this_key = currentKey;
-                keys[i] = this_key;
+                keys[i] = currentKey;
             }
         }
-        currentKey = inputKey;
-        keys[index] = currentKey;
+        keys[index] = inputKey;
     }
     private int[] refreshRateValue = new int[]
 {
@@ -488,9 +485,9 @@ public class Setting : IBundle
 
     void SetDirectVolumn()
     {
-        var toalVolumn = volumnMaster * 0.1f;
+        var totalVolumn = volumnMaster * 0.1f;
         var hitVolumn = VolumnHit * 0.1f;
-        volumnDirectHit = toalVolumn * hitVolumn *0.95f;
+        volumnDirectHit = totalVolumn * hitVolumn *0.95f;
     }
 
     public void UpdateVolumn()

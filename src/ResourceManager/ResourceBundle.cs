@@ -181,8 +181,7 @@ public class ResourceBundle : ScriptableObject
 
     public Card GetCardEquip(CARD id)
     {
-        var card = equipCardList.Where(c => c.id == id).First();
-        return card;
+        return equipCardList.Where(c => c.id == id).First();
     }
 
     public Card[] GetCardGacha()
@@ -191,7 +190,7 @@ public class ResourceBundle : ScriptableObject
         var handCards = save.haveCards;
         var exceptCards = handCards.Where(c => c.isMaxLevel).Select(c => c.id);
 
-        List<Card> cardNames = new List<Card>();
+        List<Card> candidates = new List<Card>();
         foreach (var c in storyCardList)
         {
             if (exceptCards.Contains(c.id))
@@ -229,22 +228,22 @@ public class ResourceBundle : ScriptableObject
             if (c.id == CARD.Water && save.hp >= save.maxHp)
                 continue;
 
-            cardNames.Add(card);
+            candidates.Add(card);
 
         }
         var select = new Card[3];
         for (int i = 0; i < select.Length; i++)
         {
-            var total = cardNames.Select(q => q.Weight).Sum();
+            var total = candidates.Select(q => q.Weight).Sum();
             var select_weight = total * UnityEngine.Random.value;
             float value = 0;
-            for (int n = 0; n < cardNames.Count; n++)
+            for (int n = 0; n < candidates.Count; n++)
             {
-                value += cardNames[n].Weight;
+                value += candidates[n].Weight;
                 if (select_weight > value)
                     continue;
-                select[i] = cardNames[n];
-                cardNames.RemoveAt(n);
+                select[i] = candidates[n];
+                candidates.RemoveAt(n);
                 break;
             }
         }
@@ -263,7 +262,7 @@ public class ResourceBundle : ScriptableObject
         return equipCardList[index];
     }
 
-    public Card GeEquiptCard(CARD id)
+    public Card GetEquipCard(CARD id)
     {
         return equipCardList.Where(c => c.id == id).First();
     }

@@ -58,9 +58,8 @@ public class MainMusicBar : MonoBehaviour
 
         var ur = BundlePackage.userRecord;
         bool isPlusMode = BundlePackage.closet.isPlusMode;
-        bool favority = BundlePackage.userRecord.IsFavority(bundle.rootFileName);
 
-        SwitchFavority(favority);
+        SwitchFavority(BundlePackage.userRecord.IsFavority(bundle.rootFileName));
 
         bool isRandom = bundle.isRandom;
         for(MODE i = MODE.Messi; i <= MODE.Minsu; ++i)

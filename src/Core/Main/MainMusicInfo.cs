@@ -107,8 +107,7 @@ public class MainMusicInfo : MonoBehaviour
 
         if (!isRandom)
         {
-            var recordBundle = BundlePackage.userRecord;
-            var highScore = recordBundle.GetHighScore(rootFileName, mode, BundlePackage.closet.isPlusMode);
+            var highScore = BundlePackage.userRecord.GetHighScore(rootFileName, mode, BundlePackage.closet.isPlusMode);
 
             score = highScore.noteScore.score;
 
@@ -164,10 +163,10 @@ public class MainMusicInfo : MonoBehaviour
         
         bool isMinsu = mode == MODE.Minsu;
         
-        modeToggles[0].gameObject.SetActive(!isRandom && !isMinsu && IsContains(MODE.Messi));
-        modeToggles[1].gameObject.SetActive(!isRandom && !isMinsu && IsContains(MODE.Angel));
-        modeToggles[2].gameObject.SetActive(!isRandom && !isMinsu && IsContains(MODE.Wakgood));
-        modeToggles[3].gameObject.SetActive(!isRandom & isMinsu);
+        modeToggles[(int)MODE.Messi].gameObject.SetActive(!isRandom && !isMinsu && IsContains(MODE.Messi));
+        modeToggles[(int)MODE.Angel].gameObject.SetActive(!isRandom && !isMinsu && IsContains(MODE.Angel));
+        modeToggles[(int)MODE.Wakgood].gameObject.SetActive(!isRandom && !isMinsu && IsContains(MODE.Wakgood));
+        modeToggles[(int)MODE.Minsu].gameObject.SetActive(!isRandom & isMinsu);
 
         modeToggles[(int)mode].SwitchToggle(!isRandom); 
     }
@@ -175,12 +174,12 @@ public class MainMusicInfo : MonoBehaviour
     private void SetArrow(MODE mode, bool isRandom, int activeModeLength, Func<MODE, bool> IsContains)
     {
         bool isActiveOrigin = mode == MODE.Minsu && activeModeLength > 1;
-        bool isActiveMinus = mode < MODE.Minsu && IsContains(MODE.Minsu);
+        bool isActiveMinsu = mode < MODE.Minsu && IsContains(MODE.Minsu);
 
         if (!BundlePackage.user.isStoryMode)
         {
             leftArrow.SetActive(!isRandom && isActiveOrigin);
-            rightArrow.SetActive(!isRandom && isActiveMinus);
+            rightArrow.SetActive(!isRandom && isActiveMinsu);
         }
         else
         {

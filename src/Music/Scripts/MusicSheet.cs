@@ -136,7 +136,7 @@ public class MusicSheet
     {
         var file = Paths.GetMusicFilePath(folder, fileName, "txt");
         
-        var data = this.data;
+        var previousData = this.data;
         try
         {
             using (StreamReader reader = new StreamReader(file))
@@ -151,7 +151,7 @@ public class MusicSheet
         catch
         {
             Singleton<SystemPopup>.Instance.Show($"시트 일기 실패!\n 경로가 잘못되었습니다. {file}");
-            this.data = data;
+            this.data = previousData;
             return false;
         }
         return true;

@@ -49,19 +49,19 @@ public class ClosetIconManager : UIButton
         }
 
         var iconIds = new string[0];
-        var lockList = new bool[0];
+        var unlockList = new bool[0];
         var currentIndex = 0;
 
         switch (type)
         {
             case ICON_TYPE.HIT:
                 iconIds = GetSeHits().Select(id => id.ToString()).ToArray();
-                lockList = iconIds.Select(id => BundlePackage.user.IsHaveItem((HIT_ID)System.Enum.Parse(typeof(HIT_ID), id))).ToArray();
+                unlockList = iconIds.Select(id => BundlePackage.user.IsHaveItem((HIT_ID)System.Enum.Parse(typeof(HIT_ID), id))).ToArray();
                 currentIndex = (int)BundlePackage.closet.hitID + 1;
                 break;
             case ICON_TYPE.SKIN:
                 iconIds = GetSkins().Select(id => id.ToString()).ToArray();
-                lockList = iconIds.Select(id => BundlePackage.user.IsHaveItem((SKIN_ID)System.Enum.Parse(typeof(SKIN_ID), id))).ToArray();
+                unlockList = iconIds.Select(id => BundlePackage.user.IsHaveItem((SKIN_ID)System.Enum.Parse(typeof(SKIN_ID), id))).ToArray();
                 currentIndex = (int)BundlePackage.closet.skinID + 1;
                 break;
         }
@@ -86,7 +86,7 @@ public class ClosetIconManager : UIButton
         }
 
         for (int i = 0; i < buttons.Length; i++)
-            buttons[i].Unlock(lockList[i]);
+            buttons[i].Unlock(unlockList[i]);
 
         current = buttons[currentIndex];
 
@@ -150,8 +150,8 @@ public class ClosetIconManager : UIButton
                 {
                     if (BundlePackage.closet.EquipItem(skinID))
                     {
-                        var targetBundle = skinID == SKIN_ID.RANDOM ? Closet.randomSkinID : skinID;
-                        AudioManager.Instance.PlayVoice(BundlePackage.resourceBundle.GetGearBundle(targetBundle).audio.equip);
+                        var targetSkinID = skinID == SKIN_ID.RANDOM ? Closet.randomSkinID : skinID;
+                        AudioManager.Instance.PlayVoice(BundlePackage.resourceBundle.GetGearBundle(targetSkinID).audio.equip);
                         UpdateEquip();
                     }
                     else

@@ -76,7 +76,7 @@ public class EquipManager : MenuWindow
         {
             if (BundlePackage.closet.jenihunCard.Count > i)
             {        
-                equipCards[i].Setup(BundlePackage.resourceBundle.GeEquiptCard(BundlePackage.closet.jenihunCard[i].id));
+                equipCards[i].Setup(BundlePackage.resourceBundle.GetEquipCard(BundlePackage.closet.jenihunCard[i].id));
             }
             else
             {
@@ -98,8 +98,8 @@ public class EquipManager : MenuWindow
 
     public void OnEquipCard(int index)
     {
-        var id = BundlePackage.resourceBundle.GetEquipCard(index);
-        if (!BundlePackage.closet.IsEquipCard(id))
+        var card = BundlePackage.resourceBundle.GetEquipCard(index);
+        if (!BundlePackage.closet.IsEquipCard(card))
         {
             if (BundlePackage.closet.jenihunCard.Count >= 3)
             {
@@ -107,11 +107,11 @@ public class EquipManager : MenuWindow
                 return;
             }
 
-            BundlePackage.closet.EquipCard(id);
+            BundlePackage.closet.EquipCard(card);
         }
         else
         {
-            BundlePackage.closet.UnEquipCard(id);
+            BundlePackage.closet.UnEquipCard(card);
         }           
 
         UpdateEquip();

@@ -21,9 +21,9 @@ public class GearPreview : MonoBehaviour
             Destroy(pivotBasement.GetChild(0).gameObject);
             Destroy(pivotBase.GetChild(0).gameObject);
 
-            basements = new GearBack[8];
-            bases = new GameObject[8];
-            for (var skinId = SKIN_ID.DEFAULT; (int)skinId < 8; skinId++)
+            basements = new GearBack[(int)SKIN_ID.MAX];
+            bases = new GameObject[(int)SKIN_ID.MAX];
+            for (var skinId = SKIN_ID.DEFAULT; skinId < SKIN_ID.MAX; skinId++)
             {
                 var prefab = BundlePackage.resourceBundle.GetGearBundle(skinId);
                 basements[(int)skinId] = Instantiate(prefab.gearBasement, pivotBasement);
@@ -41,7 +41,7 @@ public class GearPreview : MonoBehaviour
 
         currentSkinID = skinID;
 
-        for (var id = SKIN_ID.DEFAULT; (int)id < 8; id++)
+        for (var id = SKIN_ID.DEFAULT; id < SKIN_ID.MAX; id++)
         {
             basements[(int)id].gameObject.SetActive(false);
             bases[(int)id].SetActive(false);
@@ -88,7 +88,7 @@ public class GearPreview : MonoBehaviour
     {
         var rect = GetComponent<RectTransform>();
         BundlePackage.setting.GetGearPosition(out var pos);
-        rect.localPosition = new Vector3((float)pos, rect.localPosition.y, 0);
+        rect.localPosition = new Vector3(pos, rect.localPosition.y, 0);
 
         basements[(int)currentSkinID].OnUpdateCharacter();
     }

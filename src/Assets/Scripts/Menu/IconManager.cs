@@ -59,13 +59,13 @@ public class IconManager : MenuWindow
         countText.text = $"{count.Item1}/{count.Item2}";
 
         var iconIds = new string[0];
-        var lockList = new bool[0];
+        var unlockList = new bool[0];
         var currentId = string.Empty;
 
         if (managerType == ICON_TYPE.ICON)
         {
             iconIds = GetIcons().Select(id => id.ToString()).ToArray();
-            lockList = iconIds.Select(id => BundlePackage.user.IsHaveItem((ICON_ID)System.Enum.Parse(typeof(ICON_ID), id))).ToArray();
+            unlockList = iconIds.Select(id => BundlePackage.user.IsHaveItem((ICON_ID)System.Enum.Parse(typeof(ICON_ID), id))).ToArray();
             currentId = BundlePackage.closet.iconID.ToString();
         }
 
@@ -96,24 +96,24 @@ public class IconManager : MenuWindow
         }
 
         for (int i = 0; i < buttons.Length; i++)
-            buttons[i].SwitchLock(!lockList[i]);
+            buttons[i].SwitchLock(!unlockList[i]);
 
         UpdateEquip(currentId);
         gameObject.SetActive(true);
     }
 
-    protected void UpdateEquip(string currendID)
+    protected void UpdateEquip(string currentID)
     {
         var items = buttons.OfType<IconItem>().ToArray();
 
         foreach (var item in items)
             item.SwitchEquip(false);
 
-        items.FirstOrDefault(b => b.ID == currendID).SwitchEquip(true);
+        items.FirstOrDefault(b => b.ID == currentID).SwitchEquip(true);
 
         if (managerType == ICON_TYPE.ICON)
         {
-            BundlePackage.closet.EquipItem((ICON_ID)System.Enum.Parse(typeof(ICON_ID), currendID));
+            BundlePackage.closet.EquipItem((ICON_ID)System.Enum.Parse(typeof(ICON_ID), currentID));
             Singleton<UserInfo>.Instance.Setup();
         }
 

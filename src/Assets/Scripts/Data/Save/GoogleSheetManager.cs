@@ -43,13 +43,13 @@ public class GoogleSheetManager : MonoBehaviour
 
     static IEnumerator Upload()
     {
-        UserRecordSheet msg = new UserRecordSheet();
-        msg.id = BundlePackage.user.UserID;
-        msg.jsons = SplitCount(JsonUtility.ToJson(new UserRecordLow(BundlePackage.userRecord)), 4500);
+        UserRecordSheet sheet = new UserRecordSheet();
+        sheet.id = BundlePackage.user.UserID;
+        sheet.jsons = SplitCount(JsonUtility.ToJson(new UserRecordLow(BundlePackage.userRecord)), 4500);
 
         WebMessage webMessage = new WebMessage();
         webMessage.msg = "Upload";
-        webMessage.value = msg;
+        webMessage.value = sheet;
 
         WWWForm form = new WWWForm();
         form.AddField("json", JsonUtility.ToJson(webMessage));

@@ -28,7 +28,7 @@ public class UserInfo : Singleton<UserInfo>
         userIcon.sprite = BundlePackage.resourceBundle.GetIcon("icon", BundlePackage.closet.iconID.ToString().ToLower());
         userName.text = BundlePackage.user.UserName;
         userLevel.text = ConvertLevel(BundlePackage.user.UserLevel);
-        UpdateExp((float)BundlePackage.user.UserExp % (float)User.LEVEL_EXP / (float)User.LEVEL_EXP);
+        UpdateExp((float)BundlePackage.user.UserExp % User.LEVEL_EXP / User.LEVEL_EXP);
 	}
 
 	public void AddExp()
@@ -38,8 +38,7 @@ public class UserInfo : Singleton<UserInfo>
 
 	private IEnumerator ExpProcess()
 	{
-		var (beforeLevel, beforeExp) = BundlePackage.user.AddExp();
-		int startLevel = beforeLevel;
+		var (startLevel, beforeExp) = BundlePackage.user.AddExp();
 		float currentExp = beforeExp;
 		float endExp = BundlePackage.user.UserExp;
 		float offsetExp = endExp - currentExp;

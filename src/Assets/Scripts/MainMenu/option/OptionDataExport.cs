@@ -97,8 +97,7 @@ public class OptionDataExport : MenuWindow
 	private IEnumerator IEExplanation()
 	{
 		yield return null;
-		string dataPath = Application.dataPath;
-		string parentDirectory = Path.GetDirectoryName(dataPath);
+		string parentDirectory = Path.GetDirectoryName(Application.dataPath);
 		string folderPath = Path.Combine(parentDirectory, Paths.FOLDER_SAVE_DATA);
 		ScreenCapture.CaptureScreenshot(Path.Combine(folderPath, "사용설명서.png"));
 		yield return new WaitForSeconds(1f);

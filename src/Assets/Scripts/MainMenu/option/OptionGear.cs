@@ -41,7 +41,7 @@ public class OptionGear : MenuWindow
 
 	public void OnUpdateVideoBrightness()
 	{
-		backBrightnessImage.color = new Color(0f, 0f, 0f, (float)(10 - BundlePackage.setting.VideoBrightness) / 10f);
+		backBrightnessImage.color = new Color(0f, 0f, 0f, (10 - BundlePackage.setting.VideoBrightness) / 10f);
 	}
 
 	public void OnUpdateGearPosition()

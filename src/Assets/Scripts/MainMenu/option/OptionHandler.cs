@@ -29,7 +29,7 @@ public class OptionHandler : Singleton<OptionHandler>
 	private void Start()
 	{
 		isPauseScene = optionType == Option.SCENE.Game || optionType == Option.SCENE.Timming;
-		inputDelay = 0.5f;
+		inputDelay = INPUT_DELAY;
 	}
 
 	private void Update()
@@ -38,7 +38,7 @@ public class OptionHandler : Singleton<OptionHandler>
 		{
 			return;
 		}
-		inputDelay = Mathf.Clamp(inputDelay - Time.deltaTime, 0f, 0.5f);
+		inputDelay = Mathf.Clamp(inputDelay - Time.deltaTime, 0f, INPUT_DELAY);
 		if (!(inputDelay > 0f))
 		{
 			if ((!Application.isFocused && isPauseScene) || Input.GetKeyDown(KeyCode.Escape))
@@ -63,7 +63,7 @@ public class OptionHandler : Singleton<OptionHandler>
             {
                 if (command != "continue" && command != "continue1")
                 {
-                    inputDelay = 0.5f;
+                    inputDelay = INPUT_DELAY;
                 }
 
                 onClosePause?.Invoke(command);

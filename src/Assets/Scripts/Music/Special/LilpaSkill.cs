@@ -11,7 +11,7 @@ public class LilpaSkill : MonoBehaviour
     private Music music;
     private bool isPlayingLilpaFx;
     private bool isPlayingBloodLeft;
-    private bool isplayingBloodRight;
+    private bool isPlayingBloodRight;
     private bool isPlayingAudio;
 
     // Start is called before the first frame update
@@ -27,8 +27,8 @@ public class LilpaSkill : MonoBehaviour
         if(isPlayingLilpaFx) lilpaFx.Pause();
         isPlayingBloodLeft = bloodLeftFx.isPlaying;
         if(isPlayingBloodLeft) bloodLeftFx.Pause();
-        isplayingBloodRight = bloodRightFx.isPlaying;
-        if(isplayingBloodRight) bloodRightFx.Pause();
+        isPlayingBloodRight = bloodRightFx.isPlaying;
+        if(isPlayingBloodRight) bloodRightFx.Pause();
         isPlayingAudio = whiteNoice.isPlaying;
         if(isPlayingAudio) whiteNoice.Pause();
     }
@@ -37,7 +37,7 @@ public class LilpaSkill : MonoBehaviour
     {
         if(isPlayingLilpaFx) lilpaFx.Play();
         if(isPlayingBloodLeft) bloodLeftFx.Play();
-        if(isplayingBloodRight) bloodRightFx.Play();
+        if(isPlayingBloodRight) bloodRightFx.Play();
         if(isPlayingAudio) whiteNoice.Play();
     }
 
