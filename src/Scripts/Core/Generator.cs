@@ -125,7 +125,6 @@ public abstract class Generator : MonoBehaviour
 				Tool.Shuffle(lineRange); // 랜덤
 				break;
 		}
-		bool isCircleNote = BundlePackage.closet.isCircleNote;
 
 		var notes = bundle.sheet.notes.Distinct().ToArray();
 
@@ -235,13 +234,13 @@ public abstract class Generator : MonoBehaviour
 
 	protected virtual void ChangeSpeed()
 	{
-		int inputKey = InputChangeSpeed();
-		if (inputKey != 0)
+		int direction = InputChangeSpeed();
+		if (direction != 0)
 		{
-			if (inputKey < 0 && BundlePackage.user.UserSpeed == User.MIN_USER_SPEED) return;
-			if (inputKey > 0 && BundlePackage.user.UserSpeed == User.MAX_USER_SPEED) return;
+			if (direction < 0 && BundlePackage.user.UserSpeed == User.MIN_USER_SPEED) return;
+			if (direction > 0 && BundlePackage.user.UserSpeed == User.MAX_USER_SPEED) return;
 
-			BundlePackage.user.UserSpeed = Mathf.Clamp(BundlePackage.user.UserSpeed + 0.1f * inputKey, User.MIN_USER_SPEED, User.MAX_USER_SPEED);
+			BundlePackage.user.UserSpeed = Mathf.Clamp(BundlePackage.user.UserSpeed + 0.1f * direction, User.MIN_USER_SPEED, User.MAX_USER_SPEED);
 			if (!isEditMode) AudioManager.Instance.PlaySe(AudioManager.SE.SlideMove);
 
 			OnApplyChangeSpeed();

@@ -53,7 +53,7 @@ public class Judgement : Singleton<Judgement>
 
 	private float addingRatio;
 
-	private int noobProPersent;
+	private int noobProPercent;
 
 	private CARD noobProCard = CARD.None;
 
@@ -66,7 +66,7 @@ public class Judgement : Singleton<Judgement>
 		hitSource = Singleton<DirectWav>.Instance;
 
 		result = new ScoreBase();
-		judgeTypes = new JUDGE[5];
+		judgeTypes = new JUDGE[(int)JUDGE.Count];
 		for (int i = 0; i < judgeTypes.Length; i++)
 		{
 			judgeTypes[i] = (JUDGE)i;
@@ -132,11 +132,11 @@ public class Judgement : Singleton<Judgement>
 	public void SetupNote(List<Note> noteList)
 	{
 		List<Note> _noteList = new();
-		double musicDuration = music.currentSample / (double)music.maxSample * (music.maxTime * 1000);
+		double currentMilliSec = music.currentSample / (double)music.maxSample * (music.maxTime * 1000);
 
 		foreach (var note in noteList)
 		{
-			if (musicDuration - note.data.headMilliSec <= judgeMillSec[JUDGE.Miss] && note.data.headMilliSec <= music.endMilliSec)
+			if (currentMilliSec - note.data.headMilliSec <= judgeMillSec[JUDGE.Miss] && note.data.headMilliSec <= music.endMilliSec)
 			{
 				_noteList.Add(note);
 			}
@@ -261,7 +261,7 @@ public class Judgement : Singleton<Judgement>
 			}
 		}
 
-		if (judge >= cutJudge && judge != JUDGE.None && noobProPersent > 0 && Random.value * 100 < noobProPersent)
+		if (judge >= cutJudge && judge != JUDGE.None && noobProPercent > 0 && Random.value * 100 < noobProPercent)
 		{
 			judge = JUDGE.Perfect;
 			NoteGenerator.Instance.ActiveCard(noobProCard);
@@ -305,16 +305,16 @@ public class Judgement : Singleton<Judgement>
 					line.HitEffect();
 				}
 			}
-			bool t0 = false;
+			bool isReleased = false;
 			if (isAutoPlay && tailTime <= delta)
 			{
-				t0 = true;
+				isReleased = true;
 			}
 			if (!isAutoPlay)
 			{
-				t0 = Input.GetKeyUp(key);
+				isReleased = Input.GetKeyUp(key);
 			}
-			if (t0)
+			if (isReleased)
 			{
 				JUDGE endJudge = TryJudge(tailTime, isPlusMode ? 1.5f : 1f);
 				if (endJudge == JUDGE.None)
@@ -359,43 +359,42 @@ public class Judgement : Singleton<Judgement>
 
 		for (int i = 0; i < judgeLines.Length; i++)
 		{
-			var judge = judgeLines[i];
+			var judgeLine = judgeLines[i];
 			if (!isAutoPlay)
 			{
-				if (Input.GetKeyDown(judge.mainKey))
+				if (Input.GetKeyDown(judgeLine.mainKey))
 				{
-					judge.Press(true);
+					judgeLine.Press(true);
 				}
-				else if (Input.GetKeyUp(judge.mainKey))
+				else if (Input.GetKeyUp(judgeLine.mainKey))
 				{
-					judge.Press(false);
+					judgeLine.Press(false);
 				}
 			}
 
-			if (judge.noteList.Count <= 0)
+			if (judgeLine.noteList.Count <= 0)
 				continue;
 
-			bool t1 = false;
-			double time = judge.noteList.Peek().data.headMilliSec;
+			bool isPressed = false;
+			double time = judgeLine.noteList.Peek().data.headMilliSec;
 			if (isAutoPlay && time <= delta)
 			{
-				t1 = true;
+				isPressed = true;
 			}
 			if (!isAutoPlay)
 			{
-				t1 = Input.GetKeyDown(judge.mainKey);
+				isPressed = Input.GetKeyDown(judgeLine.mainKey);
 			}
-			if (t1)
+			if (isPressed)
 			{
-				var peekNote = judge.noteList.Peek();
-				var ratio = 1d;
-				JUDGE judgeType = TryJudge(time, ratio);
+				var peekNote = judgeLine.noteList.Peek();
+				JUDGE judgeType = TryJudge(time, 1d);
 
 				if (judgeType != JUDGE.None)
 				{
 					bool isSingle = peekNote.data.type == NOTE.Single;
 
-					peekNote = judge.noteList.Dequeue();
+					peekNote = judgeLine.noteList.Dequeue();
 
 					if (judgeType >= cutJudge)
 					{
@@ -419,7 +418,7 @@ public class Judgement : Singleton<Judgement>
 						lastInputMilliSec = delta;
 
 						peekNote.HitSuccess();
-						judge.HitEffect();
+						judgeLine.HitEffect();
 						if (isSingle)
 						{
 							HitNote(judgeType, judgeType);
@@ -432,7 +431,7 @@ public class Judgement : Singleton<Judgement>
 						}
 						else
 						{
-							StartCoroutine(IELongNote(peekNote, judge, judgeType, judge.mainKey));
+							StartCoroutine(IELongNote(peekNote, judgeLine, judgeType, judgeLine.mainKey));
 						}
 					}
 				}
@@ -496,9 +495,9 @@ public class Judgement : Singleton<Judgement>
 		}
 	}
 
-	public void AddNoobProCard(CARD noobProCard, int noobProPersent)
+	public void AddNoobProCard(CARD noobProCard, int noobProPercent)
 	{
 		this.noobProCard = noobProCard;
-		this.noobProPersent = noobProPersent;
+		this.noobProPercent = noobProPercent;
 	}
 }

@@ -15,7 +15,7 @@ public class GearBox : MonoBehaviour
     protected void Awake()
     {
         OnSetupBGA();
-        OnSetupPoisition();
+        OnSetupPosition();
     }
 
     protected virtual void OnSetupBGA()
@@ -40,7 +40,7 @@ public class GearBox : MonoBehaviour
         backBrightness.color = new Color(0, 0, 0, (10 - BundlePackage.setting.VideoBrightness) / 10f);
     }
 
-    private void OnSetupPoisition()
+    private void OnSetupPosition()
     {
         BundlePackage.setting.GetGearPosition(out float x);
 

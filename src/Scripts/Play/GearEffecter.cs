@@ -47,8 +47,8 @@ public class GearEffecter : Singleton<GearEffecter>
 
         var id = BundlePackage.closet.skinID;
         if (id == SKIN_ID.RANDOM) id = Closet.randomSkinID;
-        var aduio = BundlePackage.resourceBundle.GetGearBundle(id).audio;
-        AudioManager.Instance.PlayVoice(aduio.fullCombo);
+        var audio = BundlePackage.resourceBundle.GetGearBundle(id).audio;
+        AudioManager.Instance.PlayVoice(audio.fullCombo);
 
         AudioManager.Instance.PlaySe(fullComboClip, 0.7f);
     }

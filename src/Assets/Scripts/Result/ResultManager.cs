@@ -54,18 +54,18 @@ public class ResultManager : Singleton<ResultManager>
     private IEnumerator IEResultProcess()
     {
         WaitForSeconds flipSecond = new WaitForSeconds(0.1f);
-        WaitForSeconds halfSecond = new WaitForSeconds(0.35f);
-        WaitForSeconds oneSecond = new WaitForSeconds(0.75f);
+        WaitForSeconds shortWait = new WaitForSeconds(0.35f);
+        WaitForSeconds longWait = new WaitForSeconds(0.75f);
 
-        yield return oneSecond;
+        yield return longWait;
 
         Singleton<Fader>.Instance.FadeIn();
 
-        yield return halfSecond;
+        yield return shortWait;
 
         resultMusicInfo.Setup(BundlePackage.user.selectedBundle);
 
-        yield return halfSecond;
+        yield return shortWait;
 
         var beforeScore = BundlePackage.userRecord.GetHighScore(BundlePackage.user.selectedBundle, BundlePackage.closet.isPlusMode).oldScore;
         if(beforeScore == null) beforeScore = new ScoreBase();
@@ -100,16 +100,16 @@ public class ResultManager : Singleton<ResultManager>
         yield return flipSecond;
 
         var dif = currentScore - beforeScore;
-        scores[0].ShowIncrese(Compare(dif.noteScore.highCombo), Mathf.Abs(dif.noteScore.highCombo).ToString("#,##0"));
-        scores[1].ShowIncrese(Compare(dif.noteScore.hitCount), Mathf.Abs(dif.noteScore.hitCount).ToString("#,##0"));
-        scores[2].ShowIncrese(Compare(dif.noteScore.perfect), Mathf.Abs(dif.noteScore.perfect).ToString("#,##0"));
-        scores[3].ShowIncrese(Compare(dif.noteScore.great), Mathf.Abs(dif.noteScore.great).ToString("#,##0"));
-        scores[4].ShowIncrese(Compare(dif.noteScore.good), Mathf.Abs(dif.noteScore.good).ToString("#,##0"));
-        scores[5].ShowIncrese(Compare(dif.noteScore.bad), Mathf.Abs(dif.noteScore.bad).ToString("#,##0"), BundlePackage.closet.isPlusMode);
-        scores[6].ShowIncrese(Compare(dif.noteScore.miss), Mathf.Abs(dif.noteScore.miss).ToString("#,##0"), true);
-        scores[7].ShowIncrese(Compare(dif.noteScore.rate), Mathf.Abs(dif.noteScore.rate).ToString("F2") + "%");
+        scores[0].ShowIncrease(Compare(dif.noteScore.highCombo), Mathf.Abs(dif.noteScore.highCombo).ToString("#,##0"));
+        scores[1].ShowIncrease(Compare(dif.noteScore.hitCount), Mathf.Abs(dif.noteScore.hitCount).ToString("#,##0"));
+        scores[2].ShowIncrease(Compare(dif.noteScore.perfect), Mathf.Abs(dif.noteScore.perfect).ToString("#,##0"));
+        scores[3].ShowIncrease(Compare(dif.noteScore.great), Mathf.Abs(dif.noteScore.great).ToString("#,##0"));
+        scores[4].ShowIncrease(Compare(dif.noteScore.good), Mathf.Abs(dif.noteScore.good).ToString("#,##0"));
+        scores[5].ShowIncrease(Compare(dif.noteScore.bad), Mathf.Abs(dif.noteScore.bad).ToString("#,##0"), BundlePackage.closet.isPlusMode);
+        scores[6].ShowIncrease(Compare(dif.noteScore.miss), Mathf.Abs(dif.noteScore.miss).ToString("#,##0"), true);
+        scores[7].ShowIncrease(Compare(dif.noteScore.rate), Mathf.Abs(dif.noteScore.rate).ToString("F2") + "%");
 
-        yield return halfSecond;
+        yield return shortWait;
 
         bool isNewScore = HighScoreData.isNewScore;
         if(isNewScore)
@@ -118,11 +118,11 @@ public class ResultManager : Singleton<ResultManager>
             scores[8].ShowNew();
         }
 
-        yield return halfSecond;
+        yield return shortWait;
 
         rank.Show(currentScore.rank);
 
-        yield return halfSecond;
+        yield return shortWait;
 
         BundlePackage.archivement.OnCheck(ARCHIVEMENT.RankCollector, true);
         BundlePackage.archivement.OnCheck(ARCHIVEMENT.PerfectPlay, true);
@@ -131,7 +131,7 @@ public class ResultManager : Singleton<ResultManager>
 
         commant.Show(currentScore.rank);
 
-        yield return halfSecond;
+        yield return shortWait;
 
         BundlePackage.archivement.OnCheck(ARCHIVEMENT.PointRich, true);
 
@@ -180,7 +180,7 @@ public class ResultManager : Singleton<ResultManager>
         bool isSelectCard = false;
         CardSelector.onEndSelect += () => { isSelectCard = true; };
         Destroy(talker.gameObject);
-        if(BundlePackage.story.value.storyLevel < 12 && (int)BundlePackage.story.value.difficult < 4)
+        if(BundlePackage.story.value.storyLevel < 12 && BundlePackage.story.value.difficult < STORY_DIFFICULT.Hell)
         {
             CardSelector.pickCount = 1;
             SceneManager.LoadSceneAsync("SelectCard", LoadSceneMode.Additive);

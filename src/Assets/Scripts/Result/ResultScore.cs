@@ -31,7 +31,7 @@ public class ResultScore : MonoBehaviour
         newText.SetActive(true);
     }
 
-    public void ShowIncrese(NUMSIGN numSign, string str, bool isReverse = false)
+    public void ShowIncrease(NUMSIGN numSign, string str, bool isReverse = false)
     {
         switch(numSign)
         {
