@@ -348,8 +348,8 @@ public class EditGenerator : Generator
         {
             var scroll = Input.GetAxis("Mouse ScrollWheel");
 
-            if (scroll > 0) Singleton<EditSliderUI>.Instance.ScollSlider(true);
-            else if (scroll < 0) Singleton<EditSliderUI>.Instance.ScollSlider(false);
+            if (scroll > 0) Singleton<EditSliderUI>.Instance.ScrollSlider(true);
+            else if (scroll < 0) Singleton<EditSliderUI>.Instance.ScrollSlider(false);
         }
     }
 
@@ -464,7 +464,7 @@ public class EditGenerator : Generator
                 NoteData data = new NoteData
                 {
                     type = isTap ? NOTE.Single : NOTE.Long,
-                    index = (int)previewNote.editIndex,
+                    index = previewNote.editIndex,
                     headMilliSec = headMilli,
                     tailMilliSec = tailMilli
                 };

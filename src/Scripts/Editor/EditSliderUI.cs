@@ -39,7 +39,7 @@ public class EditSliderUI : Singleton<EditSliderUI>
     /// <summary>
     /// 마우스 휠 : 비트 스냅 한 칸만큼 노래 위치 이동
     /// </summary>
-    public void ScollSlider(bool isUp)
+    public void ScrollSlider(bool isUp)
     {
         var music = Music.Instance;
         if (!music.isSetMusic) return;

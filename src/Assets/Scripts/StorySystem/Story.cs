@@ -49,7 +49,7 @@ public class Story
         storyRows = new Dictionary<STORY_STATE, StoryRow[]>();
 
         List<StoryRow> rows = new List<StoryRow>();
-        STORY_STATE rowsIndex = STORY_STATE.None;
+        STORY_STATE rowsState = STORY_STATE.None;
 
         for(int index = 1; index < source.Length; index++)
         {
@@ -61,15 +61,15 @@ public class Story
             //열거형이 있으면 딕셔너리 추가
             if (!string.IsNullOrEmpty(storyValue[0]))
             {
-                storyRows.Add(rowsIndex, rows.ToArray());
+                storyRows.Add(rowsState, rows.ToArray());
 
-                rowsIndex = (STORY_STATE)Enum.Parse(typeof(STORY_STATE), storyValue[0]);
+                rowsState = (STORY_STATE)Enum.Parse(typeof(STORY_STATE), storyValue[0]);
                 rows.Clear();
             }
 
             rows.Add(new StoryRow(source[index]));
         }
 
-        storyRows.Add(rowsIndex, rows.ToArray());
+        storyRows.Add(rowsState, rows.ToArray());
     }
 }

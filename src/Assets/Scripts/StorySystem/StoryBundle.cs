@@ -194,10 +194,9 @@ public class StoryBundle : SaveBundle<StorySaveData>
     //maxHp의 변경사항을 체크합니다.
     private void CheckMaxHp()
     {
-        int maxHp = value.maxHp;
+        int beforeMaxHp = value.maxHp;
 
-        STORY_DIFFICULT _difficult = value.difficult;
-        value.maxHp = _difficult switch
+        value.maxHp = value.difficult switch
         {
             STORY_DIFFICULT.Easy => MAXHP_EASY,
             STORY_DIFFICULT.Normal => MAXHP_NORMAL,
@@ -217,11 +216,11 @@ public class StoryBundle : SaveBundle<StorySaveData>
             }
         }
         //maxHp가 조절됐다면, 나머지도 조절
-        int temp = value.maxHp - maxHp;
-        if(temp != 0)
+        int addedMaxHp = value.maxHp - beforeMaxHp;
+        if(addedMaxHp != 0)
         {
-            value.hp += temp;
-            value.failHp += temp;
+            value.hp += addedMaxHp;
+            value.failHp += addedMaxHp;
         }
 
         Save();
@@ -295,8 +294,8 @@ public class StoryBundle : SaveBundle<StorySaveData>
         if (value.difficult == STORY_DIFFICULT.Hell)
         {
             //Minsu *4
-            MinsuBundle[] minsueep = new MinsuBundle[4];
-            int minsueepIndex = 0;
+            MinsuBundle[] minsuBundles = new MinsuBundle[4];
+            int minsuBundleIndex = 0;
             foreach (STORY_CATEGORY s in target)
             {
                 STORY_CATEGORY member = s;
@@ -304,16 +303,16 @@ public class StoryBundle : SaveBundle<StorySaveData>
                 PlayMusicBundle[] b = BundlePackage.allBundles.Where(b => b.info.storyCategory == member && b.IsContains(MODE.Minsu)).ToArray();
                 b.Shuffle(50);
 
-                minsueep[minsueepIndex++] = new MinsuBundle(member, b[Random.Range(0, b.Length)]);
+                minsuBundles[minsuBundleIndex++] = new MinsuBundle(member, b[Random.Range(0, b.Length)]);
             }
             // sorting
-            System.Array.Sort(minsueep, (a, b) => 
+            System.Array.Sort(minsuBundles, (a, b) => 
                 a.bundle.sheet.level < b.bundle.sheet.level ? -1 : (
                     a.bundle.sheet.level > b.bundle.sheet.level ? 1 : 0
                 )
             );
 
-            foreach (MinsuBundle s in minsueep) {
+            foreach (MinsuBundle s in minsuBundles) {
                 MinsuBundle member = s;
                 PlayMusicBundle[] b = BundlePackage.allBundles.Where(b => b.info.storyCategory == member.id && b.rootFileName != member.bundle.rootFileName).ToArray();
                 b.Shuffle();
@@ -333,10 +332,10 @@ public class StoryBundle : SaveBundle<StorySaveData>
                 //정렬된 파일들로 등장하도록 함
                 _bundles = _bundles.OrderBy(a => a.sheet.level).ToArray();
 
-                string[] bundles = _bundles.Select(a => a.rootFileName).ToArray();
+                string[] rootFileNames = _bundles.Select(a => a.rootFileName).ToArray();
                 
-                selectedMusicName.AddRange(bundles);
-                value.stages[stageIndex++] = new Stage(member.id, bundles);
+                selectedMusicName.AddRange(rootFileNames);
+                value.stages[stageIndex++] = new Stage(member.id, rootFileNames);
             }
         }
         else
@@ -365,11 +364,11 @@ public class StoryBundle : SaveBundle<StorySaveData>
 
                 _bundles = _bundles.OrderBy(b => b.sheet.level).ToArray();
 
-                string[] bundles = _bundles.Select(a => a.rootFileName).ToArray();
+                string[] rootFileNames = _bundles.Select(a => a.rootFileName).ToArray();
 
-                selectedMusicName.AddRange(bundles);
+                selectedMusicName.AddRange(rootFileNames);
 
-                value.stages[stageIndex++] = new Stage(id, bundles);
+                value.stages[stageIndex++] = new Stage(id, rootFileNames);
             }
 
             Stage[] _stage = new Stage[4];
@@ -386,7 +385,7 @@ public class StoryBundle : SaveBundle<StorySaveData>
         }
         
         // 4.이세돌 스테이지 추가
-        if ((int)value.difficult >= (int)STORY_DIFFICULT.Trials)
+        if (value.difficult >= STORY_DIFFICULT.Trials)
             value.stages[4] = new Stage(STORY_CATEGORY.ISEDOL, "Rewind");
         else
         {

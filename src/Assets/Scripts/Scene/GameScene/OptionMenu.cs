@@ -21,8 +21,8 @@ public class OptionMenu : MenuWindow
     {
         foreach (var g in buttons) g.SwitchEnable(false);
 
-        var test = typeButtons.Where(t => t.type == Option.scene).First().buttons;
-        foreach(var g in test)
+        var sceneButtons = typeButtons.Where(t => t.type == Option.scene).First().buttons;
+        foreach(var g in sceneButtons)
         {
             g.SwitchEnable(true);
             g.transform.SetAsLastSibling();

@@ -258,14 +258,14 @@ public class StoryMain : MusicSelectRoot
         {
             if (mode > MODE.Messi)
             {
-                mode = (MODE)Mathf.Clamp((int)mode - 1, 0, 3);
+                mode = (MODE)Mathf.Clamp((int)mode - 1, (int)MODE.Messi, (int)MODE.Minsu);
             }
         }
 
         int downLevelCount = BundlePackage.story.value.downLevelCount;
         if (downLevelCount > 0)
         {
-            mode = (MODE)Mathf.Clamp((int)mode - downLevelCount, 0, 3);
+            mode = (MODE)Mathf.Clamp((int)mode - downLevelCount, (int)MODE.Messi, (int)MODE.Minsu);
         }
 
         BundlePackage.closet.gameMode = modes[BundlePackage.story.value.storyLevel].Item2 ? GAMEMODE.PLUS : GAMEMODE.OFF;

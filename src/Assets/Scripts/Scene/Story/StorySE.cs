@@ -17,17 +17,17 @@ public class StorySE : CardSe
     private ParticleSystem viichanFx = null;
 
 
-    bool isPlayingInelFx = false;
+    bool isPlayingIneFx = false;
     bool isPlayingGosegu = false;
     bool isPlayingViichanFx = false;
 
     protected override void OnPauseGame()
     {
         base.OnPauseGame();
-        isPlayingInelFx = ineFx.isPlaying;
+        isPlayingIneFx = ineFx.isPlaying;
         isPlayingGosegu = goseguFx.isPlaying;
         isPlayingViichanFx = viichanFx.isPlaying;
-        if (isPlayingInelFx)
+        if (isPlayingIneFx)
         {
             ineFx.Pause();
         }
@@ -44,7 +44,7 @@ public class StorySE : CardSe
     protected override void OnUnpauseGame()
     {
         base.OnUnpauseGame();
-        if (isPlayingInelFx)
+        if (isPlayingIneFx)
         {
             ineFx.Play();
         }

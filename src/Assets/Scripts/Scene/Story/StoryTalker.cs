@@ -48,7 +48,7 @@ public class StoryTalker : Singleton<StoryTalker>
 
     bool isTalking = false;
     bool isShowSkip = false;
-    bool isSkiped = false;
+    bool isSkipped = false;
 
     public void SetupStory(bool isBGM, bool isShowSkip, Action onEndTalk)
     {
@@ -120,7 +120,7 @@ public class StoryTalker : Singleton<StoryTalker>
 
             while (true)
             {
-                if (Input.anyKeyDown && isSkiped == false && Input.GetKeyDown(KeyCode.Escape) == false)
+                if (Input.anyKeyDown && isSkipped == false && Input.GetKeyDown(KeyCode.Escape) == false)
                 {
                     break;
                 }
@@ -129,7 +129,7 @@ public class StoryTalker : Singleton<StoryTalker>
         }
 
         isTalking = false;
-        if (isSkiped == false)
+        if (isSkipped == false)
         {
             onEndTalk?.Invoke();
         }
@@ -157,7 +157,7 @@ public class StoryTalker : Singleton<StoryTalker>
             skipCircle.fillAmount = pressTime / fullTime;
             if (pressTime >= fullTime)
             {
-                isSkiped = true;
+                isSkipped = true;
                 onEndTalk?.Invoke();
                 break;
             }

@@ -320,22 +320,22 @@ public class TimmingGuide : Generator
 
     public void OnHitMilliText(JUDGE judge, double perfectMilliSec, double noteTime)
     {
-        if (-1 < (int)judge && (int)judge < 4)
+        if (-1 < (int)judge && (int)judge < (int)JUDGE.Miss)
         {
-            var jugeTiming = Mathf.RoundToInt((float)(deltaCurrentMilliSec - noteTime));
-            var absJugeTiming = Mathf.Abs(jugeTiming);
-            var isFast = jugeTiming < 0;
+            var judgeTiming = Mathf.RoundToInt((float)(deltaCurrentMilliSec - noteTime));
+            var absJudgeTiming = Mathf.Abs(judgeTiming);
+            var isFast = judgeTiming < 0;
 
             hitCount++;
-            totalMilliSec += jugeTiming;
+            totalMilliSec += judgeTiming;
             var averageOffset = Mathf.RoundToInt((float)totalMilliSec / hitCount);
 
             var stringBuilder = new StringBuilder();
-            if(absJugeTiming <= perfectMilliSec * 0.75)
+            if(absJudgeTiming <= perfectMilliSec * 0.75)
 			{
                 stringBuilder.AppendLine("<color=#FBC02D>아주 정확해요!</color>");
             }
-			else if(absJugeTiming < perfectMilliSec * 1.5)
+			else if(absJudgeTiming < perfectMilliSec * 1.5)
 			{
                 stringBuilder.AppendLine((isFast ? "<color=#E57373>약간 빨라요" : "<color=#81D4FA>조금 느려요") + "</color>");
             }
@@ -344,7 +344,7 @@ public class TimmingGuide : Generator
                 stringBuilder.AppendLine((isFast ? "<color=#B71C1C>많이 빨라요" : "<color=#00BFA5>많이 느려요") + "</color>");
             }
             stringBuilder.AppendLine($"평균 : {(averageOffset >= 0 ? "+" : string.Empty )}{averageOffset}밀리초");
-            stringBuilder.AppendLine($"현재 : {(jugeTiming >= 0 ? "+" : string.Empty)}{jugeTiming}밀리초");
+            stringBuilder.AppendLine($"현재 : {(judgeTiming >= 0 ? "+" : string.Empty)}{judgeTiming}밀리초");
 
             offsetMilliText.text = stringBuilder.ToString();
         }

@@ -26,19 +26,18 @@ public class StoryGameOver : GameOver
 
     private IEnumerator IEStoryDefeat()
     {
-        var isStoyOver = false;
+        var isStoryOver = false;
         storyBundle.value.isBeforeFail = true;
         storyBundle.value.musicState = MUSIC_STATE.Fail;
         if (storyBundle.value.difficult == STORY_DIFFICULT.Hell)
         {
             storyBundle.value.isStoryData = false;
-            isStoyOver = true;
+            isStoryOver = true;
         }
         else
         {
             var failParam = 1.1f;
-            var addFail = storyBundle.value.failHp * failParam;
-            storyBundle.value.failHp = Mathf.Clamp((int)addFail, 0, storyBundle.value.maxHp);
+            storyBundle.value.failHp = Mathf.Clamp((int)(storyBundle.value.failHp * failParam), 0, storyBundle.value.maxHp);
         }
         storyBundle.SaveStory();
 
@@ -61,7 +60,7 @@ public class StoryGameOver : GameOver
         Destroy(talker.gameObject);
         yield return new WaitForSeconds(0.5f);
 
-        if (isStoyOver)
+        if (isStoryOver)
         {
             storyOverPanel.SetActive(true);
         }

@@ -61,8 +61,8 @@ public class StoryGenerator : NoteGenerator
                 }
                 else
                 {
-                    var nowClears = Enumerable.Range(0, 6).ToArray().Except(BundlePackage.story.value.stages.Select(s => (int)s.category)).ToArray();
-                    bosses.AddRange(nowClears.Select(index => (STORY_CATEGORY)index).ToArray());
+                    var unselectedMembers = Enumerable.Range(0, 6).ToArray().Except(BundlePackage.story.value.stages.Select(s => (int)s.category)).ToArray();
+                    bosses.AddRange(unselectedMembers.Select(index => (STORY_CATEGORY)index).ToArray());
                 }
             }
             else
@@ -95,9 +95,9 @@ public class StoryGenerator : NoteGenerator
                 }
             }
 
-            var standX = bossStanding.GetComponent<RectTransform>();
-            var currentPoint = BundlePackage.setting.GetGearPosition(out var rate);
-            standX.FlipLocalX(currentPoint == (int)Point.Left);
+            var standingRect = bossStanding.GetComponent<RectTransform>();
+            var currentPoint = BundlePackage.setting.GetGearPosition(out _);
+            standingRect.FlipLocalX(currentPoint == (int)Point.Left);
         }
     }
 
