@@ -50,7 +50,7 @@ namespace DB.Handler
 
         public IEnumerator Downloads(Action<object[]> onEndedLoad)
         {
-            bool m = false;
+            bool isSuccess = false;
             var files = Directory.GetFiles(Paths.GetMusicFolderPath(folder)).
                         Select(path => new { path, extention = Path.GetExtension(path) }).
                         Where(file => file.extention != ".meta");
@@ -76,11 +76,11 @@ namespace DB.Handler
                         }
                     }
                     onEndedLoad?.Invoke(results.ToArray());
-                    m = true;
+                    isSuccess = true;
                     break;
                 }
             }
-            if (!m) onEndedLoad?.Invoke(null);
+            if (!isSuccess) onEndedLoad?.Invoke(null);
         }
     }
 

@@ -58,7 +58,7 @@ namespace Lordetra.UserRecord
 
         public static RecordNote operator -(RecordNote before, RecordNote current)
         {
-            var compare = new RecordNote()
+            return new RecordNote()
             {
                 highCombo = before.highCombo - current.highCombo,
                 hitCount = before.hitCount - current.hitCount,
@@ -70,7 +70,6 @@ namespace Lordetra.UserRecord
                 rate = before.rate - current.rate,
                 score = before.score - current.score,
             };
-            return compare;
         }
     }
 
@@ -107,14 +106,13 @@ namespace Lordetra.UserRecord
 
         public ScoreBase GetCopy()
         {
-            var copy = new ScoreBase
+            return new ScoreBase
             {
                 rootFileName = this.rootFileName,
                 rank = this.rank,
                 isFullCombo = this.isFullCombo,
                 noteScore = this.noteScore
             };
-            return copy;
         }
 
         // SECTION 값 복사 함수
@@ -264,9 +262,9 @@ namespace Lordetra.UserRecord
             {
                 endHitCount++;
                 ratePoint += JUDGE_PER_RATE[(int)endJudge] * SCORE_RATIO;
-                double perHitRate = endHitCount * JUDGE_PER_RATE[(int)JUDGE.Perfect];
+                double maxRatePoint = endHitCount * JUDGE_PER_RATE[(int)JUDGE.Perfect];
 
-                noteScore.rate = Mathf.RoundToInt((float)(ratePoint / perHitRate * 10000.0f)) * 0.01f;
+                noteScore.rate = Mathf.RoundToInt((float)(ratePoint / maxRatePoint * 10000.0f)) * 0.01f;
 
                 scorePoint += JUDGE_PER_SCORE[(int)endJudge] * SCORE_RATIO;
                 if (noteScore.perfect >= MAX_COMBO) scorePoint = MAX_SCORE * SCORE_RATIO;

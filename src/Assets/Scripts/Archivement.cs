@@ -180,12 +180,12 @@ public class Archivement : IBundle
             // 조건 다르게
             case ARCHIVEMENT.OhMyEye:
                 string noteRate = Mathf.RoundToInt(Judgement.result.noteScore.rate * 100f).ToString();
-                if (!int.TryParse(noteRate, out int ingeter))
+                if (!int.TryParse(noteRate, out int rate))
                 {
-                    ingeter = 0;
+                    rate = 0;
                 }
 
-                archive.SetProgress(ingeter);
+                archive.SetProgress(rate);
                 break;
 
             // 특정 값의 연산을 요구하는 업적들

@@ -49,7 +49,7 @@ public class ArchivementPanel : MonoBehaviour, ISoloButtons<ArchiveData>
         {
             int curProgress = 0;
             int maxProgress = 0;
-            string taxt = string.Empty;
+            string text = string.Empty;
             if (data.id == ARCHIVEMENT.PointRich)
             {
                 curProgress = data.progress;
@@ -57,21 +57,21 @@ public class ArchivementPanel : MonoBehaviour, ISoloButtons<ArchiveData>
 
                 if (curProgress < 1000000)
                 {
-                    taxt = curProgress.ToString("#,##0") + " / " + maxProgress.ToString("#,##0");
+                    text = curProgress.ToString("#,##0") + " / " + maxProgress.ToString("#,##0");
                 }
                 else
                 {
-                    taxt = string.Format("{0}만 / {1}만", (int)(curProgress * 0.0001), (int)(maxProgress * 0.0001));
+                    text = string.Format("{0}만 / {1}만", (int)(curProgress * 0.0001), (int)(maxProgress * 0.0001));
                 }
             }
             else
             {
                 curProgress = data.progress;
                 maxProgress = data.maxProgress;
-                taxt = curProgress.ToString("#,##0") + " / " + maxProgress.ToString("#,##0");
+                text = curProgress.ToString("#,##0") + " / " + maxProgress.ToString("#,##0");
             }
 
-            progressText.text = taxt;
+            progressText.text = text;
             progressFill.fillAmount = (float)curProgress / maxProgress;
         }
 

@@ -34,12 +34,12 @@ public class ArchivementPopup : Singleton<ArchivementPopup>
     private Coroutine coUpdate;
     public void ShowPopup(ArchiveData bundle)
     {
-        ShowBundle tmp;
-        tmp.icon = bundle.icon;
-        tmp.rankFrame = bundle.rankFrame;
-        tmp.title = bundle.title;
-        tmp.description = bundle.ClearDescription;
-        bundles.Enqueue(tmp);
+        ShowBundle item;
+        item.icon = bundle.icon;
+        item.rankFrame = bundle.rankFrame;
+        item.title = bundle.title;
+        item.description = bundle.ClearDescription;
+        bundles.Enqueue(item);
         
         if (coUpdate == null)
         {

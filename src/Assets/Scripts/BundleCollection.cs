@@ -46,7 +46,7 @@ public class MainMusicBundle
             }
             else
             {
-                return (float)bundle.info.bpm;
+                return bundle.info.bpm;
             }
         }
     }
@@ -543,10 +543,10 @@ public class MusicDB : MonoBehaviour
                     musicPacks = musicPacks.Concat(Enumerable.Range(0, index + 1 - musicPacks.Length).Select(_ => new MusicBundle.MusicPack(videoUrl, audioPath))).ToArray();
                 return musicPacks[Mathf.Max(index, 0)];
             }
-            string option = "hidden";
+            string hiddenTag = "hidden";
             foreach (var path in videoFileCollection)
             {
-                int startIndex = path.LastIndexOf(option, StringComparison.OrdinalIgnoreCase) + option.Length;
+                int startIndex = path.LastIndexOf(hiddenTag, StringComparison.OrdinalIgnoreCase) + hiddenTag.Length;
                 int finalIndex = path.IndexOf(".mp4");
                 int index = 0; // 원본은 무조건 0번째이니
                 if (startIndex < finalIndex)
@@ -558,7 +558,7 @@ public class MusicDB : MonoBehaviour
             }
             foreach (var path in audioFileCollection)
             {
-                int startIndex = path.LastIndexOf(option, StringComparison.OrdinalIgnoreCase) + option.Length;
+                int startIndex = path.LastIndexOf(hiddenTag, StringComparison.OrdinalIgnoreCase) + hiddenTag.Length;
                 int finalIndex = path.IndexOf(".ogg");
                 int index = 0; // 원본은 무조건 0번째이니
                 if (startIndex < finalIndex)
