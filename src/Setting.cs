@@ -150,7 +150,7 @@ public class Setting : IBundle
     private Action onSave;
     private Action onLoad;
 
-    public void RegestedEvent(Action onSave, Action onLoad)
+    public void RegisterEvent(Action onSave, Action onLoad)
     {
         this.onSave = onSave;
         this.onLoad = onLoad;

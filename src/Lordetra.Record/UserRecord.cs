@@ -122,7 +122,7 @@ public class UserRecord : IBundle
         return isFavority;
     }
 
-    public void RegestedEvent(Action onSave, Action onLoad)
+    public void RegisterEvent(Action onSave, Action onLoad)
     {
         this.onSave = onSave;
         this.onLoad = onLoad;

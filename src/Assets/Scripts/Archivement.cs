@@ -277,7 +277,7 @@ public class Archivement : IBundle
         Debug.Log("ROLLBACK : " + gamramStone);
     }
 
-    void IBundle.RegestedEvent(Action save, Action load)
+    void IBundle.RegisterEvent(Action save, Action load)
     {
         this.onSave = save;
         this.onLoad = load;

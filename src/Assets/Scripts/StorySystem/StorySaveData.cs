@@ -78,7 +78,7 @@ public class StorySaveData : IBundle
     [Header("Exist")]
     public bool isStoryData;
 
-    public void RegestedEvent(Action save, Action load)
+    public void RegisterEvent(Action save, Action load)
     {
     }
 }

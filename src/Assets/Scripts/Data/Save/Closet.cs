@@ -90,7 +90,7 @@ public class Closet : IBundle
     /// </summary>
     /// <param name="onSave"></param>
     /// <param name="onLoad"></param>
-    public void RegestedEvent(Action onSave, Action onLoad)
+    public void RegisterEvent(Action onSave, Action onLoad)
     {
         this.onSave = onSave;
         this.onLoad = onLoad;
@@ -459,6 +459,6 @@ public class ClosetBundle : SaveBundle<Closet>
         }
 
         value.Copy(LoadFromJson());
-        value.RegestedEvent(Save, Load);
+        value.RegisterEvent(Save, Load);
     }
 }

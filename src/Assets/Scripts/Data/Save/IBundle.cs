@@ -5,5 +5,5 @@ using System;
 /// </summary>
 public interface IBundle
 {
-    void RegestedEvent(Action save, Action load);
+    void RegisterEvent(Action save, Action load);
 }

@@ -98,7 +98,7 @@ public abstract class SaveBundle<T> : ScriptableObject where T : class, IBundle,
         }
 
         value = LoadFromJson();
-        value.RegestedEvent(Save, Load);
+        value.RegisterEvent(Save, Load);
     }
 
     /// <summary>

@@ -137,7 +137,7 @@ public class User : IBundle
 
     #endregion
 
-    public void RegestedEvent(Action onSave, Action onLoad)
+    public void RegisterEvent(Action onSave, Action onLoad)
     {
         this.onSave = onSave;
         this.onLoad = onLoad;

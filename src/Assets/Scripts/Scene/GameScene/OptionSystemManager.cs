@@ -13,7 +13,7 @@ public class OptionSystemManager : MenuWindow
             if(index == 0)
             {
                 PlayerPrefs.DeleteKey(Paths.KEY_SAVE_STORY);
-                BundlePackage.story.Init(Paths.KEY_SAVE_STORY, "Story.lordetra");
+                BundlePackage.story.Init(Paths.KEY_SAVE_STORY, Paths.SAVE_STORY);
             }
         });
     }
