@@ -17,7 +17,7 @@ public static partial class Game
         AddPopups();
         var canvas = new GameObject("Canvas").transform;
         var gear = Pivot("Gear", canvas);
-        Add<B>("GearBox", canvas).Set("gearContents", new[] { (RectTransform)gear });
+        Add<B>("GearBox", canvas).Set("gearContents", new[] { gear });
 
         // 씬에 놓인 기어는 Generator 가 스킨의 기어로 바꾼다
         var backPivot = Pivot("GearBackPivot", gear);
@@ -79,7 +79,7 @@ public static partial class Game
             .Set("noteParent", notes)
             .Set("notePrefab", single)
             .Set("longNotePrefab", longNote)
-            .Set("syncPivot", (RectTransform)sync)
+            .Set("syncPivot", sync)
             .Set("beatManager", beats)
             .Set("gearBackPivot", backPivot)
             .Set("gearBack", sceneBack)

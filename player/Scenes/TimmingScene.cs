@@ -59,7 +59,7 @@ public static partial class Game
                 .Set("noteParent", Pivot("Notes", guide.transform))
                 .Set("notePrefab", Template<Note>("Note", guide.transform))
                 .Set("longNotePrefab", Template<LongNote>("LongNote", guide.transform))
-                .Set("syncPivot", (RectTransform)syncPivot)
+                .Set("syncPivot", syncPivot)
                 .Set("beatManager", guide.GetComponent<BeatBarManager>())
                 .Set("gearBackPivot", Pivot("GearBackPivot", root.transform))
                 .Set("gearBack", Add<GearBack>("GearBack", root.transform))

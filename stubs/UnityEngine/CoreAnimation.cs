@@ -190,7 +190,7 @@ namespace UnityEngine
                         : t == typeof(float) ? e.floatParameter
                         : t == typeof(AnimationEvent) ? e
                         : t.IsEnum ? Enum.ToObject(t, e.intParameter)
-                        : (object)e.objectReferenceParameter,
+                        : e.objectReferenceParameter,
                     };
                 }
                 Messages.Call(mb, m, args);
