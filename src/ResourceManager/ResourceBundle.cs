@@ -262,11 +262,6 @@ public class ResourceBundle : ScriptableObject
         return equipCardList[index];
     }
 
-    public Card GetEquipCard(CARD id)
-    {
-        return equipCardList.Where(c => c.id == id).First();
-    }
-
     [System.Serializable]
     public class ModeSprite
     {

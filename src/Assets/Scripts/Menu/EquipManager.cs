@@ -76,7 +76,7 @@ public class EquipManager : MenuWindow
         {
             if (BundlePackage.closet.jenihunCard.Count > i)
             {        
-                equipCards[i].Setup(BundlePackage.resourceBundle.GetEquipCard(BundlePackage.closet.jenihunCard[i].id));
+                equipCards[i].Setup(BundlePackage.resourceBundle.GetCardEquip(BundlePackage.closet.jenihunCard[i].id));
             }
             else
             {
